@@ -1,0 +1,9 @@
+namespace BlockItem
+{
+    public class BlockItem
+    {
+        public BlockItem()
+        {
+        }
+    }
+}
