@@ -1,6 +1,5 @@
 namespace n_ASMLabel {
     using System;
-    using n_PrintForm;
     public static class ASMLabel {
         public static string[][] NodeSet;
         private static Int32 Length;

@@ -1,7 +1,6 @@
 namespace n_ATMEGA_Label {
     using System;
     using System.Text;
-    using n_PrintForm;
     public static class ATMEGA_Label {
         private static string[][] NodeSet;
         private static Int32 Length;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using n_Config;
-using n_PrintForm;
 using n_ASMLabel;
 using i_Compiler;
 using n_OS;

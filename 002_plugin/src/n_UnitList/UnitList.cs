@@ -1,0 +1,51 @@
+namespace n_UnitList
+{
+	using System.Collections.Generic;
+
+	//元件列表, 元件名为全称, 例如 #.led
+	public static class UnitList
+	{
+		public static int length;
+		static string[] NameList;
+		static Dictionary<string, int> NameDic;
+
+		public static void Init()
+		{
+			NameList = new string[1000];
+			NameDic = new Dictionary<string, int>();
+			length = 0;
+		}
+
+		public static void Clear()
+		{
+			NameDic.Clear();
+			length = 0;
+		}
+
+		public static int Add(string Name)
+		{
+			if (length == NameList.Length) {
+				System.Array.Resize(ref NameList, length * 2);
+			}
+			NameList[length] = Name;
+			NameDic[Name] = length;
+			length++;
+			return length - 1;
+		}
+
+		//返回元件的索引, 不是元件时返回-1
+		public static int GetIndex(string Name)
+		{
+			int Index;
+			if (NameDic.TryGetValue(Name, out Index)) {
+				return Index;
+			}
+			return -1;
+		}
+
+		public static string GetName(int Index)
+		{
+			return NameList[Index];
+		}
+	}
+}
