@@ -129,6 +129,7 @@ namespace n_MySerialPort
         /// <returns></returns>
         private static string[] MulGetHardwareInfo(HardwareEnum hardType)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) return null; //Mono 没有实现 WMI, 只显示串口号
 
             List<string> ReturnValue = new List<string>();
             try
