@@ -156,6 +156,7 @@ namespace n_AVRdude
                 }
                 TimeCount++;
             }
+            myProcess.WaitForExit(); //等待异步读取的输出全部到达
             int Per1 = TimeCount != 0 ? ATMEGA_Assembler.Address / TimeCount : 0;
             if(Per1 != 0)PerTime = Per1;
             ErrorMes = null;
@@ -190,7 +191,7 @@ namespace n_AVRdude
                 }
             }
 
-            if (OutputResult.IndexOf("can't open device") != -1)
+            if (OutputResult.IndexOf("can't open device") != -1 || OutputResult.IndexOf("cannot open port") != -1)
             {
                 ErrorMes = "指定的串口号打不开, 请选择正确的串口号或关闭其他占用此串口的程序";
                 ErrorMes1 = "(每次插拔数据线到不同的电脑USB口, 串口号会改变)";
