@@ -659,7 +659,7 @@ namespace n_PyExpression
 			string unitname=null;
 
 			int fileid=-1;
-			n_PyParse.Parse.GetMemberNames(Deploy.UnitName,fType,ref unitname,ref fileid);
+			n_PyParse.Parse.GetMemberNames(Deploy.UnitName,fType,out unitname,out fileid);
 
 			bool isClassFunc=false;
 			
