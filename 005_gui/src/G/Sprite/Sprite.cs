@@ -241,7 +241,7 @@ namespace n_Sprite
 			InitWidth = Width;
 			InitHeight = Height;
 			Owner.DataList[Addr_MidX] = (int)(MidX * 1000);
-			Owner.DataList[Addr_MidX] = (int)(MidY * 1000);
+			Owner.DataList[Addr_MidY] = (int)(MidY * 1000);
 			Owner.DataList[Addr_Angle] = (int)(Angle * 1000);
 			if(NotHitList != "")
 				{

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using n_Common;
 using n_SG;
+using static n_SG.SG;
 using n_KeyBoard;
 
 using n_SG_MyControl;

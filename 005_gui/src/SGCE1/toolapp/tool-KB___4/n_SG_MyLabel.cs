@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using n_SG;
+using static n_SG.SG;
 using n_Common;
 
 using n_SG_MyControl;
@@ -244,7 +245,7 @@ namespace n_SG_MyLabel
                 else
                     if (Command == 17)//17命令是Font
                     {
-                        Common.Font F = Common.GetFontFromString(S);
+                        System.Drawing.Font F = Common.GetFontFromString(S);
                         this.FontSize = (int)F.Size;
                     }
                     else

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using n_SG;
+using static n_SG.SG;
 using n_Common;
 
 using n_SG_MyControl;
@@ -164,10 +165,10 @@ namespace n_SG_MyOpenCV
                             {
                                 this.V_Decode(163, Buffer);
                             }
-            if (Command == CMD_SetFont)
+            else if (Command == CMD_SetFont)
             {
                 Name = MyControl.DecodeGBK(Buffer);
-                Common.Font F = Common.GetFontFromString(Name);
+                System.Drawing.Font F = Common.GetFontFromString(Name);
                 this.FontSize = (int)F.Size;
             }
             else

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using n_SG;
+using static n_SG.SG;
 using n_Common;
 
 using n_SG_MyControl;
@@ -237,7 +238,7 @@ namespace n_SG_MySerialPort
                                             if (Command == CMD_SetFont)
                                             {
                                                 Name = MyControl.DecodeGBK(Buffer);
-                                                Common.Font F = Common.GetFontFromString(Name);
+                                                System.Drawing.Font F = Common.GetFontFromString(Name);
                                                 this.FontSize = (int)F.Size;
                                             }
                                             else

@@ -131,14 +131,10 @@ namespace n_SG_MyBle20
                     DL[v_CData] = RBuffer[des];
                     V_Decode(Command, Buffer);
                     break;
-            }
-
-            switch (Command)
-            {
                 case CMD_SetFont:
                     {
                         s = DecodeGBK(Buffer);
-                        n_Common.Common.Font f = n_Common.Common.GetFontFromString(s);
+                        System.Drawing.Font f = n_Common.Common.GetFontFromString(s);
                         FontSize = (int)f.Size;
                         break;
                     }
@@ -147,6 +143,29 @@ namespace n_SG_MyBle20
                     V_Decode(Command, Buffer);
                     break;
             }
+        }
+
+        protected override int ExRead(int Addr)
+        {
+            if (Addr == v_Data)
+            {
+                return DL[v_Data];
+            }
+            else
+                if (Addr == v_Number)
+                {
+                    return DL[v_Number];
+                }
+                else
+                    if (Addr == v_CData)
+                    {
+                        return DL[v_CData];
+                    }
+                    else
+                    {
+                        VCodeReadError(Addr);
+                        return 0;
+                    }
         }
 
         private void DataReceived(byte b)

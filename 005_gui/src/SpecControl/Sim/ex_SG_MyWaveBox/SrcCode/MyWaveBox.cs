@@ -19,6 +19,7 @@ namespace n_SG_MyWaveBox
 		public const int CMD_AddValue=32;	// 添加数据
 
 		public const int CMD_SetChannel = 33;
+		public const int CMD_Font = 17;
 		private const int MaxLength = 1000;
 		private const int CNumber = 3;
 		private int[][] DataBuffer;
@@ -199,7 +200,7 @@ namespace n_SG_MyWaveBox
 				string s = DecodeGBK(Buffer);
 				if (Command == CMD_Font)
 				{
-					n_Common.Common.Font f = Common.GetFontFromString(s);
+					System.Drawing.Font f = Common.GetFontFromString(s);
 					this.FontSize = (int)f.Size;
 				}
 			}
