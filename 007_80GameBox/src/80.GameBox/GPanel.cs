@@ -73,7 +73,7 @@ namespace n_GPanel
             GBlockListLenght = 0;
 
             Map.Init();
-            OpenMap(OS.SystemRoot + "history\\");
+            OpenMap(OS.SystemRoot + "history" + OS.PATH_S);
 
             World.Init(Rootmap.BackImg);
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using n_Trans;
 using n_mainForm;
 using n_GPanel;
-using n_C;
 using n_OS;
 using n_GameBlock;
 using n_DotList;
@@ -32,7 +31,7 @@ namespace n_Map
 
             MPath = path;
             Name = MPath.Remove(MPath.Length - 1);
-            Name = Name.Remove(0, Name.LastIndexOf("\\") + 1);
+            Name = Name.Remove(0, Name.LastIndexOf(OS.PATH_S) + 1);
             ContainScreen = false;
             myShopMes = new ShopMes();
 
@@ -229,7 +228,7 @@ namespace n_Map
 
             foreach (System.IO.DirectoryInfo NextFolder in sList)
             {
-                MapList[MapLen] = new Map(this, sSourcePath + "\\" + NextFolder.ToString() + "\\", Scale, MidX, MidY, Width, Height);
+                MapList[MapLen] = new Map(this, sSourcePath + NextFolder.Name + OS.PATH_S, Scale, MidX, MidY, Width, Height);
                 MapLen++;
             }
         }
