@@ -144,8 +144,9 @@ namespace n_Interface
 				}
 			}
 			catch (Exception e) {
-				isRunning = false;
+				//先报告错误再停止, 等待停止的一方可以立即读到错误
 				if (ShowError != null) ShowError("虚拟机运行出错 (PC=" + PC + "): " + e.Message);
+				isRunning = false;
 			}
 		}
 
