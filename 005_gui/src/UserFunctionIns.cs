@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using n_OneUserEXP;
 using n_MyIns;
 using System.Collections.Generic;
 using n_Language;

@@ -6,7 +6,7 @@ using n_Head_MtButton;
 using n_NL;
 using n_GNote;
 using n_GVar;
-using G;
+using static G;
 
 namespace n_VarListPanel
 {

@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using n_OneUserEXP;
 using n_EXP;
 using n_MyIns;
 using n_Language;

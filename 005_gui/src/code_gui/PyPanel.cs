@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;
-using G;
+using static G;
 using n_SG;
 using n_PyVar;
 

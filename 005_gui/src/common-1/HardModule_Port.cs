@@ -4,20 +4,12 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using n_OS;
 using n_GUIcoder;
-using n_ImageConst;
 using n_MainSystemData;
-using n_ImageArray;
 using n_MyObject;
 using n_MyObjectList;
 using n_MidPortList;
 using n_ImagePanel;
-using n_STEP;
-using n_ExtOSManage;
-using n_DealString;
-using n_OneCompile;
-using n_Resource;
 using n_UserModule;
-using n_TSF;
 
 namespace n_HardModule
 {

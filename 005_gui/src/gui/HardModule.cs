@@ -9,7 +9,6 @@ namespace n_HardModule {
 	using n_SimulateObj;
 	
 	using n_GUIcoder;
-	using n_Port;
 	using n_Shape;
 	using n_UserModule;
 	using n_MyObject;
@@ -26,13 +25,10 @@ namespace n_HardModule {
 	using n_Common;
 	using n_GUIset;
 	using n_GroupList;
-	using n_MyMidPort;
-	using n_CGPanel;
-	using n_MidLine;
 	
 	
 	
-	public class HardModule : MyFileObject {
+	public partial class HardModule : MyFileObject {
 		public static float Scale=0.5f;
 		
 		public float tmyX;

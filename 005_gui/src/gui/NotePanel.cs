@@ -2,17 +2,12 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using n_FMain;
 using n_Debug;
-using n_IMMessage;
 using n_MyPanel;
 using n_MyButton;
 using n_GUICommon;
-using n_IMeMessage;
 using n_MyTextBox;
-using n_MyTextBox1;
 using n_MyLabel;
-using n_ImageSrc;
 using n_GNote;
 
 namespace n_NotePanel 

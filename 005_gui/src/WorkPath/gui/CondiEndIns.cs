@@ -1,7 +1,6 @@
 using n_GUICommon;
 using n_GUIset;
 using System.Drawing;
-using n_CondiIns;
 using n_IfElseIns;
 using n_Language;
 using n_MyIns;

@@ -3,7 +3,6 @@ using n_GUIset;
 using System.Collections.Generic;
 using System.Drawing;
 using n_EXP;
-using n_CondiIns;
 using n_CondiEndIns;
 using n_ElseIns;
 using n_Language;
@@ -57,7 +56,7 @@ namespace n_IfElseIns
             InsEnd.PreIns.NextIns = ElseIns;
             InsEnd.PreIns = ElseIns;
 
-            this.G.CGPanel.myModuleList.Add(ElseIns);
+            G.CGPanel.myModuleList.Add(ElseIns);
 
             if (ElseIns.InsStart.isSelect)
                 ElseIns.isSelect = true;

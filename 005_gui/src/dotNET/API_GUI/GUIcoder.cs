@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.Windows.Forms;
 
-using n_MyEXP;
 using n_EXP;
 
 using n_EventIns;
@@ -29,24 +28,17 @@ using n_Compiler;
 
 using n_GroupList;
 
-using n_FileHeap;
-using n_Shell;
 
 using n_MyFileObject;
 using n_Debug;
 
-using n_StringTokenizer;
-using n_FuncList;
 using n_VarList;
-using n_ShareGlobal;
 using n_OS;
 
 using n_AVRdude;
 
 using n_GNote;
 
-using n_GPanel;
-using n_GPanelList;
 
 using n_ExtIns;
 using n_UserFunctionIns;

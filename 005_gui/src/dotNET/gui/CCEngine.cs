@@ -1,18 +1,11 @@
 using n_HardModule;
 using n_ConstString;
-using n_Bmp;
 using System;
 using System.Windows.Forms;
-using n_PointCv;
 using n_CCode;
 using System.Drawing;
-using n_RC;
 
-using n_Vector;
-using n_Input;
 using n_OS;
-using n_GUI;
-using n_GraphicalObject;
 using n_Data;
 using E_CC_Type = n_HardModule.Elm.E_CC_Type;
 namespace n_CCEngine

@@ -4,24 +4,15 @@ using System.Drawing.Drawing2D;
 using n_Shape;
 using n_MyObject;
 using n_GUICommon;
-using n_MyNumber;
 using n_MyTextBox;
-using n_UserFunctionDef;
 using n_UserFunctionIns;
 using n_MyPanel;
 using n_VarType;
-using n_InputBox;
-using n_OneLineCPU;
 using n_CharType;
-using n_GeneralCPU;
-using n_InputPanel;
 using n_Debug;
 using n_MyControl;
-using n_MyList;
-using n_UserFunctionBlock;
 using n_GroupList;
 using n_MyButton;
-using n_UserVarIns;
 
 namespace n_GroupPanel {
     public class GroupPanel : MyPanel {

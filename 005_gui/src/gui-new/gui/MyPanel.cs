@@ -4,16 +4,10 @@ using System.Drawing.Drawing2D;
 using n_Shape;
 using n_MyObject;
 using n_GUICommon;
-using n_MyNumber;
 using n_MyTextBox;
-using n_UserFunctionDef;
 using n_UserFunctionIns;
 using n_VarType;
-using n_InputBox;
-using n_OneLineCPU;
 using n_CharType;
-using n_GeneralCPU;
-using n_InputPanel;
 using n_Debug;
 using n_MyControl;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using n_OS;
-using n_GraphicCP;
 using n_GUIset;
 using n_Shape;
 using n_GUIcoder;
@@ -14,9 +13,6 @@ using n_MainSystemData;
 using n_MyObject;
 using n_MyObjectList;
 using n_DescriptionForm;
-using n_LinkObject;
-using n_ModuleTree;
-using n_MyModuleLibPanel;
 using n_MesPanel;
 
 namespace n_ModuleLibPanel
@@ -78,10 +74,10 @@ namespace n_ModuleLibPanel
             {
                 BackPanelBrush = new SolidBrush(Color.FromArgb(255, 255, 255));
             }
-            GT_Img = new Bitmap(OS.SystemRoot + @"Resource\gui\Lib\GT.png");
-            COM_Img = new Bitmap(OS.SystemRoot + @"Resource\gui\Lib\COM.png");
-            SL_Img = new Bitmap(OS.SystemRoot + @"Resource\gui\Lib\SL.png");
-            UART_Img = new Bitmap(OS.SystemRoot + @"Resource\gui\Lib\UART.png");
+            GT_Img = new Bitmap(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "Lib" + OS.PATH_S + "GT.png");
+            COM_Img = new Bitmap(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "Lib" + OS.PATH_S + "COM.png");
+            SL_Img = new Bitmap(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "Lib" + OS.PATH_S + "SL.png");
+            UART_Img = new Bitmap(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "Lib" + OS.PATH_S + "UART.png");
         }
 
 

@@ -72,7 +72,7 @@ namespace n_Head_MtButton
 			}
 			this.TextBrush = Brushes.WhiteSmoke;
 		}
-		public C_MyButton(C_MyButton.E_ButtonType bt, string path, string path1, string path2, int width, int height, SolidBrush backBrush)
+		public C_MyButton(C_MyButton.E_ButtonType bt, string path, string path1, string path2, int width, int height, SolidBrush backBrush = null)
 		{
 			this.ButtonType = bt;
 			this.Width = width;

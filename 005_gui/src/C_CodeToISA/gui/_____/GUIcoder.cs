@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
-using n_DrawPanel;
 using n_MyObjectList;
 using n_MyIns;
-using n_ComponentBase;
 using n_Debug;
-using n_defineNameList;
 using n_MyObject;
-using n_TempAssemble;
 using n_ImagePanel;
-using n_ChipTracked;
 using n_GVar;
 using n_MyFileObject;
 using n_GroupList;
-using n_MyLogicModule;
-using n_common;
 
 
 namespace n_GUIcoder

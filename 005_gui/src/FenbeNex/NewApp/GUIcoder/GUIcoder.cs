@@ -1,39 +1,20 @@
 using System;
-using n_FileTree;
 using System.Collections.Generic;
 using System.Text;
 using n_MyObject;
-using n_Module;
-using n_WireNode;
 using System.Drawing;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization;
 using System.IO;
 using n_Debug;
-using n_Dir;
 using n_ImagePanel;
 using n_GUIset;
 using System.Windows.Forms;
-using n_SimCircuit;
-using n_gui;
-using n_protocalGUI;
 using n_OS;
-using n_PublicArray;
-using n_SC;
-using n_MAIN;
-using n_Program;
-using n_SimProgram;
-using n_UART;
-using n_MachineType;
-using n_CPUcomponent;
-using n_ICstudio;
-using n_CLICode;
-using n_ICcoder;
 using n_Language;
 using n_UserModule;
 
-using n_OSKernal;
 
 namespace n_GUIcoder
 {

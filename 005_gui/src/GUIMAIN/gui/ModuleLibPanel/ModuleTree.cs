@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using n_IComponent;
 using n_MyObjectList;
 
 using n_OS;
@@ -14,18 +13,10 @@ using n_GUIcoder;
 using n_GNote;
 using n_MyObject;
 using n_Shape;
-using n_TextEditor;
-using n_MainForm;
-using n_DebugWire;
-using n_LogicSystem;
-using n_GUITracer;
 
-using n_AddonModule;
 using n_HardModule;
-using n_GCommMacro;
 
 using n_ModuleLibDecoder;
-using n_GCommLib;
 using n_Head;
 using n_MainSystemData;
 using n_ModMngForm;
@@ -63,8 +54,8 @@ namespace n_ModuleLibPanel
                 else
                     PerHeight = (int)sz.Height + 10;
 
-                ExtImg = new Icon(OS.SystemRoot + "Resource\\gui\\GFormControls\\Exp.ico");
-                ClsImg = new Icon(OS.SystemRoot + "Resource\\gui\\GFormControls\\Cls.ico");
+                ExtImg = new Icon(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "GFormControls" + OS.PATH_S + "Exp.ico");
+                ClsImg = new Icon(OS.SystemRoot + "Resource" + OS.PATH_S + "gui" + OS.PATH_S + "GFormControls" + OS.PATH_S + "Cls.ico");
             }
 
             public ItemView(string text, string path, int line, int column)

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using n_GUIset;
 using n_HardModule;
-using n_GUIObject;
 using n_ImagePanel;
-using c_MyObjectSet;
 using n_MyObjectList;
 using n_UIModule;
 using n_EventLink;
@@ -17,6 +15,7 @@ using n_CondiEndIns;
 using n_Debug;
 using n_OS;
 using n_HModCommon;
+using n_Common;
 
 namespace n_GUIcoder
 {
@@ -937,7 +936,7 @@ namespace n_GUIcoder
                 switch (ConfigList[i][0])
                 {
                     case "[组件文件]":
-                        string currPath = FilePath.Remove(FilePath.LastIndexOf("\\") + 1);
+                        string currPath = FilePath.Remove(FilePath.LastIndexOf(OS.PATH_S) + 1);
                         cModule = new HardModule(currPath + ConfigList[i][1]);
                         break;
                     case "[公共引用]":

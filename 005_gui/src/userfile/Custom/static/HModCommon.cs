@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-using n_User;
 using n_MyObject;
 using n_CCode;
 using n_MainSystemData;
-using n_GHModule;
 namespace n_HModCommon
 {
     public static class HModCommon

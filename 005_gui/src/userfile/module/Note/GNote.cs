@@ -1,13 +1,11 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using n_User;
 using n_MyObject;
 using n_CCode;
 using n_HModCommon;
 using n_GUIset;
 using n_NotePanel;
-using n_ModItem;
 using n_MainSystemData;
 using n_Debug;
 namespace n_GNote

@@ -2,12 +2,10 @@ using System;
 using System.Windows.Forms;
 using n_GUIcoder;
 using n_OS;
-using n_FileString;
 using n_ConstString;
 using n_MyObject;
 using n_MyObjectList;
 using n_HardModule;
-using n_ResourceList;
 using n_HModCommon;
 using n_Debug;
 

@@ -11,7 +11,6 @@ using c_FormMover;
 
 
 using n_GVar;
-using n_SwitchFunctionIns;
 using n_UserFunctionIns;
 using n_EventIns;
 using n_GroupList;

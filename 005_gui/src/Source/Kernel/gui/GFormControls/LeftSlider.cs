@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 using n_MainSystemData;
-using n_ScaleLabel;
 using n_Compiler;
 using n_GUIset;
 using n_ModuleLibPanel;
@@ -9,32 +8,11 @@ using n_ModuleLibPanel;
 using n_ISP;
 using n_AVRdude;
 using n_VexLoaderForm;
-using n_CodeWNDAPI;
-using n_LockForm;
 using n_OS;
-using n_Chart;
-using n_MyChart;
-using n_3DCtrl;
-using n_Wifi_RobotForm;
-using n_VirtualProject;
-using n_frmTop;
 using n_ImagePanel;
 using n_SG;
-using n_RoomForm;
 using Microsoft.Win32;
 using n_Language;
-using n_ViewForm;
-using n_Slide;
-using n_Paint;
-using n_LanguagePad;
-using n_FormExpand;
-using n_ProductForm;
-using n_YHCenterForm;
-using n_ShengHC;
-using Printechar;
-using Vixor;
-using Vixor_VarForm;
-using n_SysDockForm;
 
 namespace n_Head
 {

@@ -118,7 +118,7 @@ namespace n_ModuleLibDecoder
         {
             String Ret = "";
 
-            String FilePath = OS.SystemRoot + "Lib\\第三方模块库";
+            String FilePath = OS.SystemRoot + "Lib" + OS.PATH_S + "第三方模块库";
             DirectoryInfo TheFolder = new DirectoryInfo(FilePath);
             DirectoryInfo[] NextFolder = TheFolder.GetDirectories();
 
@@ -132,7 +132,7 @@ namespace n_ModuleLibDecoder
                     continue;
                 }
 
-                String List = FilePath + "\\" + iterator + "\\list.txt";
+                String List = FilePath + OS.PATH_S + iterator.Name + OS.PATH_S + "list.txt";
 
                 if (!File.Exists(List))
                 {
@@ -140,7 +140,7 @@ namespace n_ModuleLibDecoder
                 }
 
                 String FileString = VIO.OpenTextFile(List);
-                Ret = Ret + "<setpath>第三方模块库\\" + iterator + "\\\n";
+                Ret = Ret + "<setpath>第三方模块库" + OS.PATH_S + iterator.Name + OS.PATH_S + "\n";
                 Ret = Ret + FileString;
             }
 

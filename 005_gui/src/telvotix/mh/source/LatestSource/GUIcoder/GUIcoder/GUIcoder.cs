@@ -18,7 +18,7 @@ using n_FuncIns;
 using n_Sprite;
 using n_SimModule;
 namespace n_GUIcoder {
-    public static class GUIcoder{
+    public static partial class GUIcoder{
         public  /*
           *作用: 
           *　Coder使用的配置文件内容生成

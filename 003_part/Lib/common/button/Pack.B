@@ -1,0 +1,8 @@
+//[配置信息开始],
+//[组件名称] Button Button 按键,
+//[语言列表] english chinese,
+//[元素子项] function_void OS_init OS_init OS_init,
+//[元素子项] event press_down press_down 按下时,
+//[元素子项] event press_up press_up 松开时,
+//[元素子项] var_bool pressed pressed 已按下,
+//[配置信息结束],

@@ -1,0 +1,45 @@
+namespace n_TextForm
+{
+	using System;
+	using System.Drawing;
+	using System.Windows.Forms;
+
+	//变量初始值的输入窗口
+	public class TextForm : Form
+	{
+		TextBox ValueBox;
+		string Result;
+
+		public TextForm()
+		{
+			Text = "输入数值";
+			ClientSize = new Size(420, 100);
+			FormBorderStyle = FormBorderStyle.FixedDialog;
+			StartPosition = FormStartPosition.CenterScreen;
+			ValueBox = new TextBox();
+			ValueBox.Multiline = false;
+			ValueBox.SetBounds(10, 10, 400, 100 - 60);
+			Controls.Add(ValueBox);
+			Button ok = new Button();
+			ok.Text = "确定";
+			ok.SetBounds(240, 100 - 40, 80, 28);
+			ok.Click += delegate { Result = ValueBox.Text.Replace("\r", ""); Visible = false; };
+			Button cancel = new Button();
+			cancel.Text = "取消";
+			cancel.SetBounds(330, 100 - 40, 80, 28);
+			cancel.Click += delegate { Visible = false; };
+			Controls.Add(ok);
+			Controls.Add(cancel);
+			AcceptButton = ok;
+		}
+
+		//编辑数值, 确定时返回新的数值, 取消时返回null
+		public string Run(string Value)
+		{
+			Result = null;
+			ValueBox.Text = Value == null ? "" : Value.Replace("\n", "\r\n");
+			ShowDialog();
+			return Result;
+		}
+	}
+}

@@ -1,0 +1,174 @@
+namespace n_UIModule
+{
+	using System;
+	using System.Drawing;
+	using System.Drawing.Drawing2D;
+	using n_MyObject;
+	using n_MyFileObject;
+	using n_HardModule;
+	using n_MyFileObjectPanel;
+	using n_Shape;
+	using n_Common;
+
+	//电脑端的界面控件模块 (模块文件中 [isClientModule] True): 按背景/边框/文字颜色和文字绘制
+	public class UIModule : MyFileObject
+	{
+		//仿真界面上对应的虚拟控件
+		public n_SG_MyControl.MyControl myControl;
+
+		int Start_mX, Start_mY;
+
+		public UIModule(HardModule m)
+		{
+			Name = m.Name;
+			GroupMes = m.GroupMes;
+			Language = m.Language;
+			Version = m.Version;
+			ImageName = m.ImageName;
+			NameList = m.NameList;
+			isClientChannel = m.isClientChannel;
+			isControlModule = m.isControlModule;
+			isUserPathMod = m.isUserPathMod;
+			CanSwap = m.CanSwap;
+			ResourceList = m.ResourceList;
+			UIModuleEXList = m.UIModuleEXList;
+			IncPackFilePath = m.IncPackFilePath;
+			PyFilePath = m.PyFilePath;
+			MacroFilePath = m.MacroFilePath;
+			MacroFilePathPart = m.MacroFilePathPart;
+			IncBasePath = m.IncBasePath;
+			BasePath = m.BasePath;
+			SimulateType = m.SimulateType;
+			PyValue = m.PyValue;
+			CommonRefFile = m.CommonRefFile;
+			ModuleImageList = m.ModuleImageList;
+			ChipType = m.ChipType;
+			MesFilePath = m.MesFilePath;
+			EXMes = m.EXMes;
+			LanguageList = m.LanguageList;
+			InterfaceList = m.InterfaceList;
+			LinkInterfaceList = m.LinkInterfaceList;
+			EventList = m.EventList;
+			VarList = m.VarList;
+			ElementList = m.ElementList;
+			mm = m.mm;
+			BackColor = m.BackColor;
+			FrameColor = m.FrameColor;
+			ForeColor = m.ForeColor;
+			TextFont = m.TextFont;
+			Text = m.Text;
+			ExtendValue = m.ExtendValue;
+			ExtendValue1 = m.ExtendValue1;
+			SX = m.SX;
+			SY = m.SY;
+			Width = m.Width;
+			Height = m.Height;
+			Angle = m.Angle;
+			CreateIPortList();
+			VPanel = new MyFileObjectPanel(this);
+			RefreshPanelLocation();
+		}
+
+		//有控件属性的模块是界面控件
+		public bool isGUIControl()
+		{
+			return UIModuleEXList != null;
+		}
+
+		public string GetControlType()
+		{
+			return ImageName;
+		}
+
+		public override void Remove()
+		{
+			CommonRemove();
+		}
+
+		public override bool MouseIsInEX(int mX, int mY)
+		{
+			return false;
+		}
+
+		public override void Draw1(Graphics g)
+		{
+			if (isNewTick != 0) return;
+			GraphicsPath p = Shape.CreateRoundedRectanglePath(new Rectangle(SX, SY, Width, Height));
+			g.FillPath(BackBrush, p);
+			g.DrawPath(isMouseOnBase || isSelect ? Pens.OrangeRed : FramePen, p);
+			g.DrawString(Text, TextFont, ForeBrush, new Rectangle(SX, SY, Width, Height), n_GUIset.GUIset.MidFormat);
+			g.DrawString(Name, n_GUIset.GUIset.ModuleNameFont, Brushes.LightSlateGray, SX, SY - 20);
+		}
+
+		public override void Draw2(Graphics g)
+		{
+			if (isNewTick != 0) return;
+			if (myObjectList.MouseOnObject == this) DrawInterface(g);
+		}
+
+		public override void Draw3(Graphics g)
+		{
+		}
+
+		public override void DrawSim(Graphics g)
+		{
+		}
+
+		public override void DrawHighLight(Graphics g)
+		{
+			if (isNewTick != 0 || isMousePress) return;
+			VPanel.Draw(g);
+		}
+
+		public override bool MouseDown1(int mX, int mY)
+		{
+			if (!MouseIsInside(mX, mY)) {
+				isHighLight = false;
+				return false;
+			}
+			if (IPortListMouseDown(mX, mY)) return true;
+			if (myObjectList.MouseOnObject == this && isMouseOnBase) {
+				isMousePress = true;
+				Last_mX = mX;
+				Last_mY = mY;
+				Start_mX = SX;
+				Start_mY = SY;
+			}
+			return true;
+		}
+
+		public override void MouseUp1(int mX, int mY)
+		{
+			if (isNewTick == 0) {
+				isMousePress = false;
+				ignoreHit = false;
+			}
+		}
+
+		public override int MouseMove1(int mX, int mY)
+		{
+			if (isNewTick == 3) {
+				isNewTick--;
+				isMousePress = true;
+				SX = mX - Width / 2;
+				SY = mY - Height / 2;
+				Start_mX = SX;
+				Start_mY = SY;
+				Last_mX = mX;
+				Last_mY = mY;
+				RefreshPanelLocation();
+				return 2;
+			}
+			if (isNewTick > 0) isNewTick--;
+			if (!MouseIsInside(mX, mY) && !isMousePress) return 0;
+			for (int i = 0; i < IPortList.Length; i++) {
+				if (IPortList[i].isMouseInPort(mX, mY)) myObjectList.MouseOnIPort = IPortList[i];
+			}
+			if (!isMousePress) return 1;
+			SX = Common.GetCrossValue(Start_mX + mX - Last_mX);
+			SY = Common.GetCrossValue(Start_mY + mY - Last_mY);
+			RefreshPanelLocation();
+			return 2;
+		}
+	}
+}
