@@ -84,6 +84,16 @@ namespace n_AddressList
 			return VdataList.Get(v).StartAddress;
 		}
 
+		//释放一个变量占用的地址, Addr 为 ApplyVarAddress 的返回值
+		public static void FreeVarAddress(string Type, int Addr)
+		{
+			int v = VdataList.GetIndex(VarType.GetStoreType(Type));
+			int Start = Addr - VdataList.Get(v).StartAddress;
+			for (int k = 0; k < VarType.GetSize(Type); k++) {
+				Address[v][Start + k] = false;
+			}
+		}
+
 		public static void RefreshMaxStaticUsedAddress(int VdataIndex, int LastAddr)
 		{
 			if (LastAddr > StaticMaxAddr[VdataIndex]) {

@@ -55,7 +55,7 @@ namespace n_FunctionList
 			if (Name == null) {
 				return -1;
 			}
-			return GetDirectIndex(Name);
+			return GetDirectIndex(n_Link.Link.Resolve(Name));
 		}
 
 		public static string Show()

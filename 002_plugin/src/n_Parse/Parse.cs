@@ -53,6 +53,28 @@ namespace n_Parse
 			}
 		}
 
+		//类型节点的类型字符串, 例如 uint8, #.code uint8, [10 #.base int16 (数组个数为?时是 [? ...)
+		public static string GetType(string UnitName, int Index)
+		{
+			string[] Node = ParseNet.NodeSet[Index];
+			if (Node[0] == "@终结词") {
+				return WordList.GetWord(Index);
+			}
+			if (Node[0] == "@存储类型") {
+				string v = null;
+				int p = 0;
+				GetMemberNames(UnitName, int.Parse(Node[1]), ref v, ref p);
+				return v + " " + WordList.GetWord(int.Parse(Node[2]));
+			}
+			string e = GetType(UnitName, int.Parse(Node[2]));
+			int c = int.Parse(Node[4]);
+			string n = "?";
+			if (c != -1 && (ParseNet.NodeSet[c][0] != "@终结词" || WordList.GetWord(c) != "?")) {
+				n = n_ConstString.ConstExpression.GetExpressionValue(c, UnitName) ?? "1";
+			}
+			return "[" + n + " " + e;
+		}
+
 		//由访问类型词取得访问性和引用类型: public, private, link
 		public static void GetMemberType(int Index, out string VisitType, out string RealRefType)
 		{

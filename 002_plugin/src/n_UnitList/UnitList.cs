@@ -37,7 +37,7 @@ namespace n_UnitList
 		public static int GetIndex(string Name)
 		{
 			int Index;
-			if (NameDic.TryGetValue(Name, out Index)) {
+			if (NameDic.TryGetValue(n_Link.Link.Resolve(Name), out Index)) {
 				return Index;
 			}
 			return -1;

@@ -65,7 +65,7 @@ namespace n_VarList
 			if (Name == null) {
 				return -1;
 			}
-			return GetDirectStaticIndex(Name);
+			return GetDirectStaticIndex(n_Link.Link.Resolve(Name));
 		}
 
 		//返回在中断和主程序中都被访问但没有互锁的变量, 没有时返回-1 (Config.DealLockError 关闭时不检查)
