@@ -162,9 +162,17 @@ namespace n_Compiler
 			return Target;
 		}
 
-		//当前芯片的汇编程序转换为目标文件
+		//当前芯片的汇编程序转换为目标文件: AVR 为 Intel HEX 文本; VM 的字节码在 n_Decode.Decode 中, 返回null; 其他芯片为汇编程序
 		static string Assemble(string ASM)
 		{
+			string CPU = Config.GetCPU();
+			if (CPU.StartsWith("MEGA")) {
+				return n_ATMEGA_Assembler.ATMEGA_Assembler.Assemble(ASM);
+			}
+			if (CPU == "VM") {
+				n_Decode.Decode.Assemble(ASM);
+				return null;
+			}
 			return ASM;
 		}
 

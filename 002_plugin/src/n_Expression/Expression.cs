@@ -20,8 +20,8 @@ namespace n_Expression
 	//  static/local/temp: 变量;  const: 常量 (Value 为数值, "@标号" 为代码地址, "&变量索引" 为变量地址);
 	//  ref: 数组元素, Value 为存放元素地址的变量, RealRefType 为 ram 或 code;  bitref: 变量的一位, Value 为 "变量 位号"
 	//中间代码 (# 之后的数字是变量索引, #x 是常数或标号):
-	//  赋值/转换/负/取反/非 # d s;  加/减/乘/除/余/与/或/异或/左移/右移/等于/小于 # d a b;  取位 # d s #k;  置位 # v #k s
-	//  取址 # p v;  索引 # p i #元素字节数;  传参 # v #偏移;  读系统量 # d
+	//  赋值/转换/负/取反/非 # d s;  加/减/乘/除/余/与/或/异或/左移/右移/等于/小于 # d a b;  取位 # d s #k
+	//  取址 # p v;  索引 # p i #元素字节数;  传参 # v #偏移;  读系统量 # d  (写入一位时用 与/或/左移 实现)
 	public static class Expression
 	{
 		//在当前函数的代码后添加一条中间代码
@@ -585,8 +585,17 @@ namespace n_Expression
 				return -1;
 			}
 			if (a == "bitref") {
+				//x = (x & ~(1<<k)) | ((r & 1) << k)
 				string[] b = d.Value.Split(' ');
-				AddIns("置位 # " + b[0] + " #" + b[1] + " " + r);
+				int x = int.Parse(b[0]);
+				string T = VT(x);
+				r = Binary("&", Convert(T, r, true, Pos), NewConst(T, "1", Pos), Pos);
+				r = Binary("<<", r, NewConst("uint8", b[1], Pos), Pos);
+				r = Binary("|", Binary("&", x, NewConst(T, Wrap(~(1L << int.Parse(b[1])), T).ToString(), Pos), Pos), r, Pos);
+				if (r == -1) {
+					return -1;
+				}
+				AddIns("赋值 # " + x + " " + r);
 			}
 			else {
 				AddIns("赋值 # " + l + " " + r);

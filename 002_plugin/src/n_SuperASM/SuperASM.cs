@@ -14,12 +14,13 @@ namespace n_SuperASM
 	using n_WordList;
 
 	//把函数的中间代码转换为宏指令, 分配局部变量和临时变量的地址, 结果添加到 Malloc.Result
-	//宏指令的模型: 32位累加器A和B, 指针P; 运算数都先读入A (按类型扩展为32位), 运算后写回(按类型截断). 宏指令:
-	//  A常量 k, A标号 L, A读静态_n 地址, A读局部_n 偏移, A读远局部_n 偏移, A读代码_n 地址, A读指针_n, A读代码指针_n, A局部地址 偏移,
-	//  A扩展_n_u/_s (n=1,2,3), A写静态_n, A写局部_n, A写远局部_n, A写指针_n, A到B, B到A, A到P,
-	//  加 减 乘 除_u 除_s 余_u 余_s 与 或 异或 取反 负 非 左移 右移_u 右移_s 等于 小于_u 小于_s 定点乘 定点除 定点化 取整 取位 k 置位 k 减一,
+	//宏指令的模型: 32位累加器A和B, 指针P; 运算数都先读入A (按类型扩展为32位), 运算后写回(按类型截断). 宏指令 (n为字节数,
+	//读1-3字节时后缀 _u/_s 表示零扩展/符号扩展):
+	//  A常量 k, A标号 L, A代码地址 地址, A局部地址 偏移, A读静态_n 地址, A读局部_n 偏移, A读远局部_n 偏移, A读代码_n 地址, A读指针_n, A读代码指针_n,
+	//  A写静态_n, A写局部_n, A写远局部_n, A写指针_n, A到B (之后A的值不再使用), B到A (之后B为指针), A到P,
+	//  加 减 乘 除_u 除_s 余_u 余_s 与 或 异或 取反 负 非 左移 右移_u 右移_s 等于 小于_u 小于_s 定点乘 定点除 定点化 取整 取位 k 减一,
 	//  跳转 L, 否定跳转 L, 肯定跳转 L, 为零跳转 L, 标号 L, 函数名称 L, 函数调用 n, 返回, 中断返回, 保护现场, 恢复现场, 写系统量, 读系统量,
-	//  分支比较 表地址 个数 缺省标号, 分支散转 表地址, 设置堆栈/转移形参/堆栈递增/堆栈递减 函数 (由 Macro 计算尺寸)
+	//  分支比较 表地址 个数 缺省标号 空闲偏移, 分支散转 表地址 空闲偏移, 设置堆栈/转移形参/堆栈递增/堆栈递减 函数 (由 Macro 计算尺寸)
 	//局部变量的偏移相对于函数的帧 (最多63时用 局部, 否则用 远局部); 实参写到调用者的帧之后 (帧尺寸+形参偏移)
 	public static class SuperASM
 	{
@@ -148,10 +149,15 @@ namespace n_SuperASM
 		}
 
 		//帧内的偏移: 最多63时用 局部, 否则用 远局部
-		static string Local(string Op, VarNode n)
+		static string Local(string Op, VarNode n, string Sfx)
 		{
 			int d = int.Parse(n.Address);
-			return (d + Size(n) - 1 <= 63 ? Op + "局部_" : Op + "远局部_") + Size(n) + " " + d;
+			return (d + Size(n) - 1 <= 63 ? Op + "局部" : Op + "远局部") + Sfx + " " + d;
+		}
+
+		static string Code(int v)
+		{
+			return VarType.StoreTypeisVcode(VarList.Get(v).Type) ? "A代码地址 " : "A常量 ";
 		}
 
 		//读取变量到A, 并按类型扩展为32位
@@ -165,26 +171,25 @@ namespace n_SuperASM
 					Out.Add("A标号 " + n.Value.Remove(0, 1));
 				}
 				else if (n.Value.StartsWith("&")) {
-					Out.Add("A常量 " + VarList.Get(int.Parse(n.Value.Remove(0, 1))).Address);
+					int a = int.Parse(n.Value.Remove(0, 1));
+					Out.Add(Code(a) + VarList.Get(a).Address);
 				}
 				else {
 					Out.Add("A常量 " + (long.Parse(n.Value) & 0xFFFFFFFFL));
 				}
 				return;
 			}
+			string Sfx = "_" + z + (z < 4 ? Signed(v) : "");
 			if (n.ActiveType == "static") {
-				Out.Add((VarType.StoreTypeisVcode(n.Type) ? "A读代码_" : "A读静态_") + z + " " + n.Address);
+				Out.Add((VarType.StoreTypeisVcode(n.Type) ? "A读代码" : "A读静态") + Sfx + " " + n.Address);
 			}
 			else if (n.ActiveType == "ref") {
 				Load(int.Parse(n.Value));
 				Out.Add("A到P");
-				Out.Add((n.RealRefType == "code" ? "A读代码指针_" : "A读指针_") + z);
+				Out.Add((n.RealRefType == "code" ? "A读代码指针" : "A读指针") + Sfx);
 			}
 			else {
-				Out.Add(Local("A读", n));
-			}
-			if (z < 4) {
-				Out.Add("A扩展_" + z + Signed(v));
+				Out.Add(Local("A读", n, Sfx));
 			}
 		}
 
@@ -204,7 +209,7 @@ namespace n_SuperASM
 				Out.Add("A写指针_" + Size(n));
 			}
 			else if (n.ActiveType == "local" || n.ActiveType == "temp") {
-				Out.Add(Local("A写", n));
+				Out.Add(Local("A写", n, "_" + Size(n)));
 			}
 			else {
 				ET.WriteParseError(n.Location, "<SuperASM> 不能写入的变量: " + n);
@@ -217,7 +222,7 @@ namespace n_SuperASM
 			VarNode n = VarList.Get(v);
 			Alloc(v);
 			if (n.ActiveType == "static") {
-				Out.Add("A常量 " + n.Address);
+				Out.Add(Code(v) + n.Address);
 			}
 			else if (n.ActiveType == "ref") {
 				Load(int.Parse(n.Value));
@@ -300,13 +305,6 @@ namespace n_SuperASM
 					Out.Add("取位 " + Lit[0]);
 					Store(v[0]);
 					break;
-				case "置位":
-					Load(v[1]);
-					Out.Add("A到B");
-					Load(v[0]);
-					Out.Add("置位 " + Lit[0]);
-					Store(v[0]);
-					break;
 				case "取址":
 					Addr(v[1]);
 					Store(v[0]);
@@ -348,10 +346,10 @@ namespace n_SuperASM
 					break;
 				case "分支比较":
 					Load(v[1]);
-					Out.Add(Name + " " + VarList.Get(v[0]).Address + " " + Lit[0] + " " + Lit[1]);
+					Out.Add(Name + " " + VarList.Get(v[0]).Address + " " + Lit[0] + " " + Lit[1] + " @FS0");
 					break;
 				case "分支散转":
-					Out.Add(Name + " " + VarList.Get(v[0]).Address);
+					Out.Add(Name + " " + VarList.Get(v[0]).Address + " @FS0");
 					break;
 				case "设置堆栈":
 				case "转移形参":

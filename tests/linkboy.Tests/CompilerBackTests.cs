@@ -1,0 +1,154 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using n_ET;
+using n_Interface;
+using n_VarList;
+using n_VM;
+using Xunit;
+
+namespace linkboy.Tests
+{
+	//编译器后端: n_Compiler.Compiler.Compile 生成 AVR 的 Intel HEX (avr-objdump 核对) 和 VM 的字节码 (在 AVM 上运行)
+	public class CompilerBackTests
+	{
+		static string[] Compile(string Source)
+		{
+			return n_Compiler.Compiler.Compile(CompilerFrontTests.Write(Source), false);
+		}
+
+		//avr-objdump 反汇编 HEX
+		static string Dump(string Hex)
+		{
+			string f = Path.Combine(Path.GetTempPath(), "lb-front", "t.hex");
+			File.WriteAllText(f, Hex);
+			ProcessStartInfo p = new ProcessStartInfo("avr-objdump", "-m avr5 -D " + f);
+			p.RedirectStandardOutput = true;
+			p.UseShellExecute = false;
+			using (Process x = Process.Start(p)) {
+				string s = x.StandardOutput.ReadToEnd();
+				x.WaitForExit();
+				Assert.Equal(0, x.ExitCode);
+				return s;
+			}
+		}
+
+		//HEX 的每条记录的校验和正确; 启动跳转之后的代码中没有非法指令
+		static void CheckHex(string Hex)
+		{
+			foreach (string r in Hex.Trim().Split('\n')) {
+				int Sum = 0;
+				for (int i = 1; i < r.Trim().Length; i += 2)
+					Sum += Convert.ToInt32(r.Substring(i, 2), 16);
+				Assert.True(r.StartsWith(":") && Sum % 256 == 0, r);
+			}
+			string d = Dump(Hex);
+			int s = d.IndexOf("   0:\t0c 94 ");
+			Assert.True(s != -1, d);
+			string Start = d.Substring(d.IndexOf("jmp\t0x", s) + 4).Split('\t', ' ')[0];
+			int Code = d.IndexOf("\n" + Convert.ToInt32(Start, 16).ToString("x").PadLeft(4) + ":");
+			Assert.True(Code != -1, Start);
+			Assert.DoesNotContain("????", d.Substring(Code));
+		}
+
+		[Fact]
+		public void AvrProgramBecomesHexForEachChip()
+		{
+			string[] hex = Compile(CompilerFrontTests.Program + "interrupt[0x0020] void T0() { D1 += 1; }\n" +
+				"#resetcompiler\n#setcpu MEGA328\nuint8 b;\nvoid main1() { b = 2; }\n#._start_ = main1;\n");
+			Assert.False(ET.isErrors(), ET.Show() + i_Compiler.Compiler.Message);
+			Assert.Equal(2, hex.Length);
+			CheckHex(hex[0]);
+			CheckHex(hex[1]);
+			Assert.Contains("\n  40:\t0c 94 ", Dump(hex[0]));
+			Assert.NotEqual(hex[0], hex[1]);
+
+			Assert.Null(Compile("#setcpu MEGA328\n[uint8*3000] big;\nvoid main0() { big[1] = 2; }\n#._start_ = main0;\n"));
+			Assert.Contains("存储空间不足: #.base 需要 3000 字节", i_Compiler.Compiler.Message);
+		}
+
+		//在 VM 上运行, 等到主函数返回(或 Stop 为 true 时等到 ticks>=3 再关闭)
+		static byte[] RunVm(string Source, bool Stop = false)
+		{
+			string[] r = Compile(Source);
+			Assert.False(ET.isErrors(), ET.Show() + i_Compiler.Compiler.Message);
+			Assert.Null(r[0]);
+			AVM.Init();
+			VM.Init();
+			AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
+			for (int i = 0; i < 500 && AVM.isRunning && !(Stop && Get("ticks") >= 3); i++)
+				Thread.Sleep(10);
+			if (Stop) {
+				Assert.True(AVM.isRunning);
+				AVM.Close();
+			}
+			Assert.False(AVM.isRunning);
+			return VM.BASE;
+		}
+
+		//变量的值 (按类型的字节数, 有符号类型扩展符号)
+		static long Get(string Name)
+		{
+			n_VarNode.VarNode v = VarList.Get(VarList.GetStaticIndex("#." + Name));
+			int a = int.Parse(v.Address);
+			int n = n_VarType.VarType.GetSize(v.Type);
+			long x = 0;
+			for (int k = n - 1; k >= 0; k--)
+				x = x * 256 + VM.BASE[a + k];
+			return n_Operation.Operation.isSigned(v.Type) && x >= 1L << (8 * n - 1) ? x - (1L << (8 * n)) : x;
+		}
+
+		[Fact]
+		public void VmRunsLoopsCallsAndTimerInterrupt()
+		{
+			RunVm("#setcpu VM\nuint16 count;\nint32 sum;\nuint8 res;\nuint16 ticks;\n" +
+				"int16 twice(int16 x, int8 y) { return x * 2 + y; }\n" +
+				"interrupt[1] void tick() { ticks += 1; }\n" +
+				"void main0()\n{\n\tloop( 10 ) { count += 1; }\n\tif( count == 10 ) { res = 1; } else { res = 2; }\n" +
+				"\tsum = twice(1000, -7);\n\tloop { }\n}\n#._start_ = main0;\n", true);
+			Assert.Equal(10, Get("count"));
+			Assert.Equal(1, Get("res"));
+			Assert.Equal(1993, Get("sum"));
+			Assert.True(Get("ticks") >= 3);
+		}
+
+		public const string Expressions = "uint8 u8;\nint8 i8;\nuint16 u16;\nint16 i16;\nuint24 u24;\nuint32 u32;\nint32 i32;\n" +
+			"fix fm;\nfix fd;\nbool lt;\nbool ltu;\nint16 shr;\nuint16 shl;\nint32 chain;\nint32 asum;\nuint8 ledn;\nbool logic;\nuint8 bits;\n" +
+			"uint8 rem;\nbool bit5;\nint32 conv;\n[uint8*5] arr;\n[#.code int16*?] tab = [100, -200, 300];\n" +
+			"public led = { public uint8 n; public void On(uint8 k) { n = n + k; } }\n" +
+			"int32 f3(int32 x) { return x + 1; }\nint32 f2(int32 x) { return f3(x) * 2; }\nint32 f1(int32 x) { return f2(x) - 3; }\n" +
+			"void main0()\n{\n" +
+			"\tu8 = 250; u8 = u8 + 10;\n\ti8 = 127; i8 += 1;\n\tu16 = 65535; u16 += 2;\n\ti16 = -32768; i16 -= 1;\n" +
+			"\tu24 = 0xFFFFFF; u24 += 1;\n\tu32 = 0xFFFFFFFF; u32 = u32 * 2;\n\ti32 = -7; i32 = i32 / 2;\n\trem = u8 + 13; rem %= 5;\n" +
+			"\tfm = 1.5; fm = fm * -2.25;\n\tfd = 10.0; fd = fd / 4.0;\n\tconv = (int32)(fd * 3);\n" +
+			"\tlt = i8 < 0;\n\tltu = u32 < 5;\n\tshr = -256; shr = shr >> 4;\n\tshl = 3; shl = shl << 10;\n" +
+			"\tchain = f1(5);\n\tuint8 i;\n\tfor( i = 0; i < 5; i += 1 ) { arr[i] = i * 3; }\n" +
+			"\tfor( i = 0; i < 5; i++ ) { asum = asum + arr[i]; }\n\tfor( i = 0; i < 3; i++ ) { asum += tab[i]; }\n" +
+			"\tled.On(7); led.On(5); ledn = led.n;\n\tlogic = !(u8 == 4) || (i16 > 0 && true);\n" +
+			"\tbits.5(bit) = 1; bits.0(bit) = 1; bits.5(bit) = bits.0(bit);\n\tbit5 = bits.5(bit) == 1;\n}\n#._start_ = main0;\n";
+
+		[Fact]
+		public void ExpressionsInEveryTypeRunOnVmAndCompileForAvr()
+		{
+			RunVm("#setcpu VM\n" + Expressions);
+			string[] Name = { "u8", "i8", "u16", "i16", "u24", "u32", "i32", "rem", "fm", "fd", "conv", "lt", "ltu", "shr", "shl", "chain", "asum", "ledn", "logic", "bits", "bit5" };
+			long[] Value = { 4, -128, 1, 32767, 0, 0xFFFFFFFE, -3, 2, -3456, 2560, 7, 1, 0, -16, 3072, 9, 230, 12, 1, 33, 1 };
+			for (int i = 0; i < Name.Length; i++)
+				Assert.True(Value[i] == Get(Name[i]), Name[i] + " = " + Get(Name[i]));
+
+			CheckHex(Compile("#setcpu MEGA328\n" + Expressions)[0]);
+		}
+
+		[Fact]
+		public void TypeErrorsPointAtTheirLine()
+		{
+			n_Compiler.Compiler.Check(CompilerFrontTests.Write("#setcpu VM\nint32 x;\nbool b;\nvoid main0()\n{\n\tx = \"abc\";\n\tled.Off();\n\tb = x + 1;\n\tx = b;\n}\n#._start_ = main0;\n"));
+			string e = ET.Show();
+			Assert.Contains("第6行有错: 类型不匹配: [4 #.code uint8 不能转换为 int32", e);
+			Assert.Contains("第7行有错: 未定义的函数: #.led.Off", e);
+			Assert.Contains("第8行有错: 类型不匹配: int32 不能转换为 bool", e);
+			Assert.Contains("第9行有错: 类型不匹配: bool 不能转换为 int32", e);
+		}
+	}
+}
