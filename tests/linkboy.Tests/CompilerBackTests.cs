@@ -102,14 +102,16 @@ namespace linkboy.Tests
 		[Fact]
 		public void VmRunsLoopsCallsAndTimerInterrupt()
 		{
-			RunVm("#setcpu VM\nuint16 count;\nint32 sum;\nuint8 res;\nuint16 ticks;\n" +
-				"int16 twice(int16 x, int8 y) { return x * 2 + y; }\n" +
+			AVM.Bind = n => n == "add" && (AVM.A = BitConverter.ToInt32(VM.BASE, AVM.FP) + BitConverter.ToInt32(VM.BASE, AVM.FP + 4)) != 0;
+			RunVm("#setcpu VM\nuint16 count;\nint32 sum;\nuint8 res;\nuint16 ticks;\nint32 host;\n" +
+				"int16 twice(int16 x, int8 y) { return x * 2 + y; }\ninterface[\"add\"] int32 hostadd(int32 a, int32 b);\n" +
 				"interrupt[1] void tick() { ticks += 1; }\n" +
 				"void main0()\n{\n\tloop( 10 ) { count += 1; }\n\tif( count == 10 ) { res = 1; } else { res = 2; }\n" +
-				"\tsum = twice(1000, -7);\n\tloop { }\n}\n#._start_ = main0;\n", true);
+				"\tsum = twice(1000, -7);\n\thost = hostadd(40, sum);\n\tloop { }\n}\n#._start_ = main0;\n", true);
 			Assert.Equal(10, Get("count"));
 			Assert.Equal(1, Get("res"));
 			Assert.Equal(1993, Get("sum"));
+			Assert.Equal(2033, Get("host"));
 			Assert.True(Get("ticks") >= 3);
 		}
 
@@ -124,7 +126,7 @@ namespace linkboy.Tests
 			"\tfm = 1.5; fm = fm * -2.25;\n\tfd = 10.0; fd = fd / 4.0;\n\tconv = (int32)(fd * 3);\n" +
 			"\tlt = i8 < 0;\n\tltu = u32 < 5;\n\tshr = -256; shr = shr >> 4;\n\tshl = 3; shl = shl << 10;\n" +
 			"\tchain = f1(5);\n\tuint8 i;\n\tfor( i = 0; i < 5; i += 1 ) { arr[i] = i * 3; }\n" +
-			"\tfor( i = 0; i < 5; i++ ) { asum = asum + arr[i]; }\n\tfor( i = 0; i < 3; i++ ) { asum += tab[i]; }\n" +
+			"\tfor( i = 0; i < 5; i++ ) { asum = asum + arr[i]; }\n\tfor( i = 0; i < 3; i++ ) { asum += tab[i]; }\n\tasum += [1000, 2000][i - 2];\n" +
 			"\tled.On(7); led.On(5); ledn = led.n;\n\tlogic = !(u8 == 4) || (i16 > 0 && true);\n" +
 			"\tbits.5(bit) = 1; bits.0(bit) = 1; bits.5(bit) = bits.0(bit);\n\tbit5 = bits.5(bit) == 1;\n}\n#._start_ = main0;\n";
 
@@ -133,7 +135,7 @@ namespace linkboy.Tests
 		{
 			RunVm("#setcpu VM\n" + Expressions);
 			string[] Name = { "u8", "i8", "u16", "i16", "u24", "u32", "i32", "rem", "fm", "fd", "conv", "lt", "ltu", "shr", "shl", "chain", "asum", "ledn", "logic", "bits", "bit5" };
-			long[] Value = { 4, -128, 1, 32767, 0, 0xFFFFFFFE, -3, 2, -3456, 2560, 7, 1, 0, -16, 3072, 9, 230, 12, 1, 33, 1 };
+			long[] Value = { 4, -128, 1, 32767, 0, 0xFFFFFFFE, -3, 2, -3456, 2560, 7, 1, 0, -16, 3072, 9, 2230, 12, 1, 33, 1 };
 			for (int i = 0; i < Name.Length; i++)
 				Assert.True(Value[i] == Get(Name[i]), Name[i] + " = " + Get(Name[i]));
 

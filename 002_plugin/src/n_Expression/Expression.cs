@@ -131,6 +131,11 @@ namespace n_Expression
 							CallList.AddSubFunction(Deploy.FunctionIndex, f.ToString());
 							return NewConst(PtrType(), "@" + Config.PreLabel.Function + f, w);
 						}
+						string[] m = N(P(n, 2));
+						if (VarList.GetStaticIndex(Name) == -1 && m[1] == "-1" && N(P(m, 3)).Length == 1) {
+							//当前函数中的标号
+							return NewConst(PtrType(), "@" + Config.PreLabel.Label + Deploy.FunctionIndex + "_" + WordList.GetWord(w), w);
+						}
 						int s = Static(Name, w);
 						return s == -1 ? -1 : NewConst(PtrType(), "&" + s, w);
 					}

@@ -12,7 +12,7 @@ namespace n_FunctionAndVar
 	using n_VarType;
 	using n_WordList;
 
-	//扫描函数(形参, 中断向量)和静态变量, 函数按语法树中的顺序编号, 与 Deploy 的顺序相同
+	//扫描函数(形参, 中断向量, 接口函数的绑定名称)和静态变量, 函数按语法树中的顺序编号, 与 Deploy 的顺序相同
 	public static class FunctionAndVar
 	{
 		static string UnitName;
@@ -76,6 +76,10 @@ namespace n_FunctionAndVar
 			}
 			FunctionNode fn = new FunctionNode(Visit, "real", Kind, Parse.GetType(UnitName, int.Parse(n[2])), Name, VarIndexList, w, null);
 			fn.VarSize = Size;
+			if (Kind == "interface") {
+				string t = Mod[3] == "-1" ? WordList.GetWord(w) : WordList.GetWord(int.Parse(Mod[3]));
+				fn.RefValue = t.Trim('"');
+			}
 			FunctionList.Add(fn);
 			if (Kind == "interrupt") {
 				string Addr = Mod[3] == "-1" ? null : ConstExpression.GetExpressionValue(int.Parse(Mod[3]), UnitName);

@@ -12,7 +12,7 @@ namespace n_ParseNet
 	//  @设置芯片 #setcpu CPU    @设置当前包 #resetcompiler   @设置编译参数 #param 词    @系统标志 #flag 词
 	//  @常量定义 访问 const 类型 名称 = 表达式 ;           @变量定义 访问 类型 名称 = 初值 ;
 	//  @虚拟数据定义 访问 vdata 名称 = (@地址范围 ( 起始 , 结束 ) 或 目标名称) ;
-	//  @函数 @函数修饰(访问 类型 中断地址) 返回类型 名称 ( 形参列表 ) { 语句列表 }
+	//  @函数 @函数修饰(访问 类型 中断地址或接口名称) 返回类型 名称 ( 形参列表 ) { 语句列表 }   (接口函数: ... ) ; 空语句列表 -1)
 	//  @形参列表 形参单元 , 形参单元 ...      @形参单元 类型 名称
 	//  类型: 类型词 | @存储类型 虚拟数据名 类型 | @数组类型 [ 元素类型 * 个数或? ]   ([] 虚拟数据名 元素类型 时个数为-1)
 	//  语句和表达式的格式见 n_Deploy, n_ControlSence, n_ConstString 和 n_Expression
@@ -211,6 +211,9 @@ namespace n_ParseNet
 					f = List("@形参列表", fl);
 				}
 				int r = Take(")");
+				if (Kind != -1 && WordList.GetWord(Kind) == "interface" && Is(";")) {
+					return Node("@函数", Mod, Ty, Nm, l, f, r, P++, List("@语句列表", new List<int>()), -1);
+				}
 				int b = Take("{");
 				int list = StmtList();
 				return Node("@函数", Mod, Ty, Nm, l, f, r, b, list, Take("}"));
