@@ -131,6 +131,13 @@ namespace n_Compiler
 			if (!Front(Path, false)) {
 				return null;
 			}
+			for (int i = 0; i < Config.ChipNumber; i++) {
+				Config.SetChipIndex(i);
+				if (!Config.GetCPU().StartsWith("MEGA") && Config.GetCPU() != "VM") {
+					ET.WriteLineError(0, 0, "暂不支持为芯片 " + Config.GetCPU() + " 生成目标代码 (只支持 MEGA328/644/2560 和 VM)");
+					return null;
+				}
+			}
 			CompilingStep(STEP_ApplyAddress);
 			Config.SetChipIndex(0);
 			string[] Code = Config.GetCPU().StartsWith("MCS") ? n_Malloc.MallocMcs51.ApplyAddress() : n_Malloc.MallocAvr.ApplyAddress();

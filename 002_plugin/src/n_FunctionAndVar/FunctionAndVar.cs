@@ -111,8 +111,14 @@ namespace n_FunctionAndVar
 				if (Type.StartsWith("[?")) {
 					Type = "[" + Length + Type.Remove(0, 2);
 				}
-				else if (Type.StartsWith("[") && int.Parse(Type.Remove(Type.IndexOf(' ')).Remove(0, 1)) < Length) {
-					ET.WriteParseError(w, "初值的个数超过了数组的长度: " + Name);
+				else if (Type.StartsWith("[")) {
+					int Count = int.Parse(Type.Remove(Type.IndexOf(' ')).Remove(0, 1));
+					if (Count < Length) {
+						ET.WriteParseError(w, "初值的个数超过了数组的长度: " + Name);
+					}
+					for (; Length < Count; Length++) {
+						Init += ",0";
+					}
 				}
 				if (!Type.StartsWith("[") || !VarType.StoreTypeisVcode(Type)) {
 					ET.WriteParseError(w, "只有存放在ROM(#.code)中的数组可以赋初值: " + Name);

@@ -108,6 +108,11 @@ namespace n_SuperASM
 			}
 			int Length = AddressList.MaxUsedAddressList[BaseIndex][Func] - VdataList.Get(BaseIndex).StartAddress;
 			Length = Length < 0 ? 0 : (Length + 4) / 4 * 4;
+			//中断函数的栈区(缺省50字节)至少要能放下自己的帧
+			n_FunctionNode.FunctionNode fn = FunctionList.Get(Func);
+			if ((fn.InterType == "interrupt" || fn.InterType == "callback") && fn.InterruptSpaceNumber == -1 && Length >= 50) {
+				fn.InterruptSpaceNumber = Length + 50;
+			}
 			foreach (string o in Out) {
 				int f = o.IndexOf(" @FS");
 				Malloc.Result.Append(f == -1 ? o : o.Remove(f + 1) + (Length + int.Parse(o.Substring(f + 4))));
