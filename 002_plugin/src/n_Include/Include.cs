@@ -60,7 +60,8 @@ namespace n_Include
 		static void AddText(string Text, int FileIndex)
 		{
 			string[] Lines = Text.Replace("\r", "").Split('\n');
-			string Dir = Path.GetDirectoryName(UseFileList.GetPath(FileIndex) ?? "");
+			string Dir = UseFileList.GetPath(FileIndex);
+			Dir = string.IsNullOrEmpty(Dir) ? "" : Path.GetDirectoryName(Dir);
 			for (int i = 0; i < Lines.Length; i++) {
 				string Line = Replace(Lines[i]);
 				string t = Line.Trim(' ', '\t');
