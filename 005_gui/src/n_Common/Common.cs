@@ -46,5 +46,22 @@ namespace n_Common
 			}
 			return new Font(Name, Size, Style);
 		}
+
+		//对齐到10像素的网格
+		public static int GetCrossValue(float v)
+		{
+			return (int)Math.Round(v / 10) * 10;
+		}
+
+		//字体的描述文字, GetFontFromString 的逆过程
+		public static string GetStringFromFont(Font f)
+		{
+			string s = f.Name + ", " + f.SizeInPoints.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt";
+			if (f.Style != FontStyle.Regular)
+			{
+				s += ", style=" + f.Style;
+			}
+			return s;
+		}
 	}
 }

@@ -18,7 +18,7 @@ namespace n_Head
 		public static int ShowX;
 		public static int HidWidth;
 		public static int MaxWidth, MaxHeight;
-		public static int ControlWidth = 60, ControlHeight = 30;
+		public static int ControlWidth = 60, ControlHeight = 38;
 		//鼠标所在按钮的说明文字位置, 按钮序号, 右侧按钮的起始序号
 		public static int CX;
 		public static int COnIndex;
@@ -134,7 +134,7 @@ namespace n_Head
 			ModuleTree.Height = h;
 			int x = w - (ControlWidth + 4) * ButtonLength - 10;
 			for (int i = 0; i < ButtonLength; i++) {
-				ButtonList[i].SetLocation(new Point(x + i * (ControlWidth + 4), 12));
+				ButtonList[i].SetLocation(new Point(x + i * (ControlWidth + 4), 8));
 			}
 			CX = x - 200;
 			RecycleChange();
@@ -166,7 +166,7 @@ namespace n_Head
 				g.DrawString(HeadLabel.SoftText, GUIset.FormTextFont, Brushes.WhiteSmoke, 10, 14);
 			}
 			for (int i = 0; i < TabList.Length; i++) {
-				TabList[i].Visible = HeadShow && ShowX > -140 + i * 70;
+				TabList[i].Visible = HeadShow && ShowX + (i + 1) * 70 > 0;
 				TabList[i].X = ShowX + i * 70;
 				TabList[i].TextBrush = (i == TabIndex) ? Brushes.White : Brushes.Black;
 				TabList[i].Draw(g);

@@ -31,9 +31,9 @@ namespace n_Language
 		public const string Forever = "反复执行";
 		public const string Loop1 = "反复执行";
 		public const string Loop2 = "次";
-		public const string I_While1 = "反复执行直到";
-		public const string I_While2 = "成立";
-		public const string I_Wait = "等待直到";
+		public const string I_While1 = "当";
+		public const string I_While2 = "时反复执行";
+		public const string I_Wait = "等待";
 		public const string I_Return = "返回";
 		public const string I_Break = "退出循环";
 		public const string I_Continue = "继续循环";
@@ -51,7 +51,7 @@ namespace n_Language
 		public const string ModuleFuncMes = "点击蓝色的\"新指令\"框, 可以选择要执行的模块功能";
 		public const string IfMes = "点击\"条件量\"框设置判断条件, 条件成立时执行下方的指令";
 		public const string I_IterMes = "遍历指令依次处理列表中的每一个角色";
-		public const string I_WhileMes = "条件成立之前, 反复执行下方的指令";
+		public const string I_WhileMes = "条件成立时, 反复执行下方的指令";
 		public const string GFixMes = "小数变量可以保存带小数点的数值, 例如 3.14";
 		public const string MusicVarMes = "点击音乐变量可以编辑乐谱";
 

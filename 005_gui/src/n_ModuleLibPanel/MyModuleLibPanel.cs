@@ -55,19 +55,16 @@ namespace n_ModuleLibPanel
 			ModuleDetail.Draw(g, SX, SY);
 		}
 
+		//鼠标在模块列表上移动; 离开模块列表时隐藏它 (设置为点击模式时除外), 在分类树上时保持显示
 		public static bool MouseMove(int mX, int mY)
 		{
 			if (!Visible) return false;
-			if (ModuleDetail.ShowDetail) {
+			bool inTree = mX - SX >= 0 && mX - SX < ModuleTree.Width && mY >= TopY;
+			if (ModuleDetail.ShowDetail && !inTree) {
 				ModuleDetail.UserMouseMove(mX - SX, mY - SY);
 				if (ModuleDetail.isMouseOn) return true;
 			}
-			if (mX - SX < 0 || mX - SX >= ModuleTree.Width || mY < TopY) {
-				if (!ModuleDetail.ShowDetail) CanelHilight();
-				return false;
-			}
-			ModuleTree.UserMouseMove(0, mX - SX, mY - SY);
-			return true;
+			return inTree;
 		}
 
 		//在模块列表中按下模块: 复制一个新模块放到画布上, 跟随鼠标移动
@@ -83,7 +80,9 @@ namespace n_ModuleLibPanel
 				}
 				if (ModuleDetail.isMouseOn) return true;
 			}
+			//点击分类: 展开或者折叠, 点击子类: 显示它的模块列表
 			if (mX - SX >= 0 && mX - SX < ModuleTree.Width && mY >= TopY) {
+				ModuleTree.UserMouseMove(0, mX - SX, mY - SY);
 				ModuleTree.UserMouseDown(mX - SX, mY - SY);
 				return true;
 			}

@@ -1,5 +1,6 @@
 //[配置信息开始],
 //[组件名称] Button Button 按键,
+//[仿真类型] 1,
 //[语言列表] english chinese,
 //[元素子项] function_void OS_init OS_init OS_init,
 //[元素子项] event press_down press_down 按下时,

@@ -1,5 +1,6 @@
 //[配置信息开始],
 //[组件名称] LED LED LED灯,
+//[仿真类型] 1,
 //[语言列表] english chinese,
 //[元素子项] function_void OS_init OS_init OS_init,
 //[元素子项] function_void light light 点亮,

@@ -1,0 +1,164 @@
+using System.Reflection;
+using System.Drawing;
+using n_OS;
+using n_ImagePanel;
+using n_HardModule;
+using n_MyIns;
+using n_EventIns;
+using n_FuncIns;
+using n_CondiEndIns;
+using n_ModuleLibPanel;
+using n_Debug;
+using Xunit;
+
+namespace linkboy.Tests
+{
+	//画布: 模块从模块库放到画布上, 拖动, 连线, 事件和指令, 删除, 框选
+	public class CanvasTests
+	{
+		//整个程序只启动一次, 每个测试使用清空的画布
+		public static ImagePanel Canvas()
+		{
+			if (G.CGPanel == null || G.CGPanel.IsDisposed) {
+				new n_App.MainForm();
+			}
+			G.CGPanel.Clear();
+			Warning.WarningMessage = null;
+			return G.CGPanel;
+		}
+
+		static void Move(ImagePanel p, int x, int y, int n = 4)
+		{
+			for (int i = 0; i < n; i++) p.LeftMouseMove(x, y);
+		}
+
+		static void Click(ImagePanel p, int x, int y)
+		{
+			Move(p, x, y, 1);
+			p.LeftMouseDown(x, y);
+			p.LeftMouseUp(x, y);
+		}
+
+		//从模块库拿出一个模块, 跟随鼠标放到 (x,y)
+		static HardModule Place(ImagePanel p, string Module, int x, int y)
+		{
+			HardModule m = MyModuleLibPanel.AddModule(OS.ModuleLibPath + "common/" + Module + "/Module.M");
+			Move(p, x, y);
+			p.LeftMouseUp(x, y);
+			return m;
+		}
+
+		//画一次画布 (事件框在绘制时连接到模块)
+		static void Draw(ImagePanel p)
+		{
+			using (Bitmap b = new Bitmap(800, 600)) {
+				p.DrawToBitmap(b, new Rectangle(0, 0, 800, 600));
+			}
+		}
+
+		static void ClickPort(ImagePanel p, Port t)
+		{
+			Click(p, (int)(t.Owner.MidX + t.X), (int)(t.Owner.MidY + t.Y));
+		}
+
+		[Fact]
+		public void PlaceMoveAndWireModules()
+		{
+			ImagePanel p = Canvas();
+			HardModule led = Place(p, "led", 400, 300);
+			Assert.Equal(new int[] { 400, 300 }, new int[] { led.MidX, led.MidY });
+			Assert.False(led.isMousePress);
+
+			//拖动模块
+			p.LeftMouseDown(400, 300);
+			Move(p, 450, 340);
+			p.LeftMouseUp(450, 340);
+			Assert.Equal(new int[] { 450, 340 }, new int[] { led.MidX, led.MidY });
+
+			//LED的D针脚连接到主控板的D13
+			HardModule uno = Place(p, "uno", 150, 150);
+			ClickPort(p, led.GetPort("D"));
+			Assert.Same(led.GetPort("D"), p.myModuleList.SelectPort);
+			ClickPort(p, uno.GetPort("D13"));
+			Assert.Same(uno.GetPort("D13"), led.GetPort("D").TargetPort);
+			Assert.Null(p.myModuleList.SelectPort);
+
+			//GND针脚不能连到数字针脚
+			ClickPort(p, led.GetPort("GND"));
+			ClickPort(p, uno.GetPort("D12"));
+			Assert.Null(led.GetPort("GND").TargetPort);
+			Assert.Contains("针脚类型不同", Warning.WarningMessage);
+		}
+
+		[Fact]
+		public void EventBlockWithTwoChainedBlocks()
+		{
+			ImagePanel p = Canvas();
+			HardModule key = Place(p, "button", 200, 200);
+
+			//鼠标在模块上时显示信息面板, 点击面板上的事件按钮, 新的事件框跟随鼠标
+			Move(p, 200, 200, 1);
+			Assert.True(key.isHighLight);
+			n_MyButton.MyButton b = ((n_MyButton.MyButton[])typeof(n_MyFileObjectPanel.MyFileObjectPanel)
+				.GetField("EventButtonList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(key.VPanel))[0];
+			Click(p, (int)(key.VPanel.X + b.X + 5), (int)(key.VPanel.Y + b.Y + 5));
+			Move(p, 500, 200, 6);
+			p.LeftMouseUp(500, 200);
+			Draw(p);
+			EventIns e = (EventIns)p.myModuleList.GetModuleFromName("@1");
+			Assert.Equal("按键_按下时", e.EventEntry);
+			Assert.Same(key, e.owner);
+			Assert.IsType<CondiEndIns>(e.NextIns);
+
+			//事件框下方的 + 按钮增加一条指令
+			Move(p, e.SX - 10, e.SY + e.Height - 12, 1);
+			p.LeftMouseDown(e.SX - 10, e.SY + e.Height - 12);
+			p.LeftMouseUp(e.SX - 10, e.SY + e.Height - 12);
+			Assert.IsType<FuncIns>(e.NextIns);
+
+			//从指令面板拖出一条新指令, 放到事件框下面
+			p.GHead.SetTab(1);
+			MyIns funci = (MyIns)typeof(n_InsPanel.InsPanel).GetField("funci", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p.GHead.myInsPanel);
+			p.GHead.MouseMove(60, funci.SY + 5);
+			Assert.True(p.GHead.MouseDown(60, funci.SY + 5));
+			MyIns f2 = (MyIns)p.myModuleList.ModuleList[p.myModuleList.MLength - 1];
+			Move(p, e.SX + 60, e.SY + e.Height + 28, 6);
+			Assert.Same(e, p.myModuleList.TipIns);
+			p.LeftMouseUp(e.SX + 60, e.SY + e.Height + 28);
+			Assert.Same(f2, e.NextIns);
+			Assert.IsType<FuncIns>(f2.NextIns);
+			Assert.IsType<CondiEndIns>(f2.NextIns.NextIns);
+		}
+
+		[Fact]
+		public void DeleteWiredModuleAndMoveSelection()
+		{
+			ImagePanel p = Canvas();
+			HardModule uno = Place(p, "uno", 150, 150);
+			HardModule led = Place(p, "led", 450, 150);
+			HardModule key = Place(p, "button", 450, 300);
+			ClickPort(p, led.GetPort("D"));
+			ClickPort(p, uno.GetPort("D13"));
+
+			//右键框选三个模块, 拖动选中的区域, 三个模块一起移动
+			p.RightMouseDown(20, 60);
+			Move(p, 600, 400, 1);
+			p.SelPanel.RightMouseUp(600, 400);
+			Assert.True(uno.isSelect && led.isSelect && key.isSelect);
+			Move(p, 300, 250, 1);
+			p.LeftMouseDown(300, 250);
+			Move(p, 320, 280, 1);
+			p.LeftMouseUp(320, 280);
+			Assert.Equal(new int[] { 170, 180, 470, 180, 470, 330 }, new int[] { uno.MidX, uno.MidY, led.MidX, led.MidY, key.MidX, key.MidY });
+
+			//只选中主控板, 按删除键; LED到主控板的导线随之删除
+			p.SelPanel.CancelSelect();
+			p.RightMouseDown(20, 60);
+			Move(p, 300, 260, 1);
+			p.SelPanel.RightMouseUp(300, 260);
+			p.SelPanel.DeleteSelect();
+			Assert.Null(p.myModuleList.GetModuleFromName(uno.Name));
+			Assert.Null(led.GetPort("D").TargetPort);
+		}
+	}
+}

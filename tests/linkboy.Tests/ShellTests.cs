@@ -1,0 +1,60 @@
+using System.IO;
+using System.Windows.Forms;
+using n_OS;
+using n_GUIcoder;
+using n_HardModule;
+using n_ImagePanel;
+using n_ModuleLibPanel;
+using Xunit;
+
+namespace linkboy.Tests
+{
+	//程序的启动, 模块文件的读取, 画布和文本的相互转换
+	public class ShellTests
+	{
+		[Fact]
+		public void StartFillsCanvasAndModuleTree()
+		{
+			var f = new n_App.MainForm();
+			f.Show();
+			Application.DoEvents();
+			Assert.NotNull(G.CompileMessageBox);
+			Assert.Same(G.CGPanel, f.Controls[0]);
+			Assert.True(ModuleTree.CurrentLine >= 1);
+			Assert.NotNull(G.ccode);
+			f.Close();
+		}
+
+		[Fact]
+		public void ReadsModuleFileWithDriverAndHelp()
+		{
+			CanvasTests.Canvas();
+			HardModule m = GUIcoder.GetModuleFromMacroFile(OS.ModuleLibPath + "common" + OS.PATH_S + "led" + OS.PATH_S + "Module.M");
+			Assert.Equal("LED", m.ImageName);
+			Assert.Equal(new string[] { "D", "GND" }, new string[] { m.PORTList[0].Name, m.PORTList[1].Name });
+			Assert.Equal(",IO,", m.PORTList[0].FuncName);
+			Assert.Equal("闪烁时间", m.VarList[0][4]);
+			Assert.Equal(5, m.ElementList.Length);
+			Assert.Equal("LED灯", m.mm[1].UserName);
+			Assert.Equal("点亮LED灯", m.mm[1].GetMemberMessageFromName("light").Mes);
+			Assert.Equal("ModuleLib common/led/Pack.B", m.IncPackFilePath);
+		}
+
+		[Fact]
+		public void CanvasTextRoundTrip()
+		{
+			ImagePanel p = CanvasTests.Canvas();
+			string Text = File.ReadAllText("data/canvas.linkb").Replace("\r", "");
+			GUIcoder.TextToVar(p, p.myModuleList, p.myMidPortList, Text);
+			string t1 = GUIcoder.VarToText(p);
+			Assert.Contains("//[链接] LED灯 D ->#3 主控板 D13,\n", t1);
+			Assert.Contains("//[IfElse结构链接] @2 ElseIns -> @4,\n", t1);
+			Assert.Contains("//[分组] 灯组,\n", t1);
+			Assert.Contains("//[参数] ?bool @OPER ( ?int32 @VAR N ) > ( ?int32 @WORD 3 ),\n", t1);
+			Assert.Contains("LED灯.driver.D = 主控板.D13;", GUIcoder.SysCode);
+			p.Clear();
+			GUIcoder.TextToVar(p, p.myModuleList, p.myMidPortList, t1);
+			Assert.Equal(t1, GUIcoder.VarToText(p));
+		}
+	}
+}
