@@ -128,6 +128,17 @@ namespace linkboy.Tests
 			Assert.Same(f2, e.NextIns);
 			Assert.IsType<FuncIns>(f2.NextIns);
 			Assert.IsType<CondiEndIns>(f2.NextIns.NextIns);
+
+			//框选事件框的整个结构, 复制并粘贴: 新的一组指令, 名称不同, 链接相同
+			p.RightMouseDown(e.SX - 30, e.SY - 30);
+			Move(p, e.SX + 250, f2.NextIns.NextIns.SY + 40, 1);
+			p.SelPanel.RightMouseUp(e.SX + 250, f2.NextIns.NextIns.SY + 40);
+			p.CopySelect();
+			MyIns e2 = (MyIns)n_GUIcoder.GUIcoder.AddTextToGPanel(p, ImagePanel.CopyText);
+			Assert.IsType<EventIns>(e2);
+			Assert.NotEqual(e.Name, e2.Name);
+			Assert.IsType<CondiEndIns>(e2.NextIns.NextIns.NextIns);
+			Assert.Same(e2, e2.NextIns.PreIns);
 		}
 
 		[Fact]

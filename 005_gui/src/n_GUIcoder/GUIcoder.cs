@@ -342,7 +342,7 @@ namespace n_GUIcoder
 		}
 
 		//指令的前后链接和结构链接
-		static string SaveInsLink(MyIns m)
+		public static string SaveInsLink(MyIns m)
 		{
 			string s = "";
 			if (m.PreIns != null) {
