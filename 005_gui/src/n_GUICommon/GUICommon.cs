@@ -6,7 +6,7 @@ namespace n_GUICommon
 
 	public static class GUICommon
 	{
-		//指令的内部名称为 @序号, 返回画布上还没有用到的最小序号
+		//指令的内部名称为 @序号, 返回比画布上已用的序号都大的序号
 		public static string SearchName(ImagePanel p)
 		{
 			int n = 1;

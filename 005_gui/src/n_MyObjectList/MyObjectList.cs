@@ -271,7 +271,7 @@ namespace n_MyObjectList
 				else if (mo != On) {
 					mo.isHighLight = false;
 				}
-				if (mo.isHighLight) {
+				if (mo.isHighLight && mo.VPanel != null) {
 					mo.VPanel.MouseMove(mX, mY);
 				}
 			}
