@@ -137,10 +137,10 @@ namespace n_AVRdude
 
             OutputResult = "";
             myProcess.Start();
-            myProcess.BeginOutputReadLine();
-            myProcess.BeginErrorReadLine(); //开始异步读取
             myProcess.OutputDataReceived += new DataReceivedEventHandler(DataHandler);//注册异步事件
             myProcess.ErrorDataReceived += new DataReceivedEventHandler(EDataHandler);//注册异步事件
+            myProcess.BeginOutputReadLine();
+            myProcess.BeginErrorReadLine(); //开始异步读取
             int TimeCount = 0;
             if(ISPStep != null)
                 ISPStep("下载程序...");
