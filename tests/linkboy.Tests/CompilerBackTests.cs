@@ -66,6 +66,9 @@ namespace linkboy.Tests
 
 			Assert.Null(Compile("#setcpu MEGA328\n[uint8*3000] big;\nvoid main0() { big[1] = 2; }\n#._start_ = main0;\n"));
 			Assert.Contains("存储空间不足: #.base 需要 3000 字节", i_Compiler.Compiler.Message);
+			//接口函数只在 VM 上有宿主服务
+			Assert.Null(Compile("#setcpu MEGA328\ninterface[\"add\"] int32 hostadd(int32 a);\nint32 h;\nvoid main0() { h = hostadd(1); }\n#._start_ = main0;\n"));
+			Assert.Contains("未知的汇编指令: bind", i_Compiler.Compiler.Message);
 		}
 
 		//在 VM 上运行, 等到主函数返回(或 Stop 为 true 时等到 ticks>=3 再关闭)
@@ -140,6 +143,77 @@ namespace linkboy.Tests
 				Assert.True(Value[i] == Get(Name[i]), Name[i] + " = " + Get(Name[i]));
 
 			CheckHex(Compile("#setcpu MEGA328\n" + Expressions)[0]);
+		}
+
+		//VM 上运行, 读回变量的值; 同一个程序为 AVR 编译; 出错的程序报告在出错的行
+		static void RunBoth(string Source, string Names, params long[] Value)
+		{
+			RunVm("#setcpu VM\n" + Source);
+			string[] Name = Names.Split(' ');
+			for (int i = 0; i < Name.Length; i++)
+				Assert.True(Value[i] == Get(Name[i]), Name[i] + " = " + Get(Name[i]));
+			CheckHex(Compile("#setcpu MEGA328\n" + Source)[0]);
+		}
+
+		static string CheckErrors(string Body)
+		{
+			n_Compiler.Compiler.Check(CompilerFrontTests.Write("#setcpu VM\nint32 a;\nuint8 x;\nint16 y;\nstruct S { uint8 a; }\nstruct S s1;\n->uint8 r;\n" +
+				"f0 = { public uint8 g() { return 1; } public void h(uint8 k) { } }\nvoid main0()\n{\n" + Body + "}\n#._start_ = main0;\n"));
+			return ET.Show();
+		}
+
+		[Fact]
+		public void RepeatAndUserFlowRunOnVmAndAvr()
+		{
+			RunBoth("int32 a;\nuint8 n;\nuint8 m;\nuint8 b;\nlock0 = { public uint8 c; public void enter() { c += 1; } public void leave() { c += 10; } }\n" +
+				"void main0()\n{\n\tuint8 i;\n\t反复执行 初始化 i = 0 直到 i == 5 每次 i += 1 { a += i; }\n" +
+				"\t反复执行 7 次 { n += 1; if( n == 5 ) { break; } }\n\t反复执行 初始化 m = 0 每次 m += 2 3 次 { continue; }\n" +
+				"\tlock0 { b = lock0.c; }\n}\n#._start_ = main0;\n", "a n m b lock0.c", 10, 5, 6, 1, 11);
+
+			string e = CheckErrors("\t反复执行 直到 a == 1 3 次 { }\n\tnolock { }\n");
+			Assert.Contains("第11行有错: <获取流程辅助语句> 当前控制语句中已经定义了条件语句", e);
+			Assert.Contains("第12行有错: 未找到自定义流程的 enter 函数", e);
+		}
+
+		[Fact]
+		public void StructsAndReferencesRunOnVmAndAvr()
+		{
+			RunBoth("OS0 = {\n\tpublic struct TCB { uint8 id; ->uint8 e_res_count; [uint8*3] buf; int16 w; }\n" +
+				"\tpublic [struct TCB*4] AppTCB;\n\tpublic uint8 CurrentTaskIndex;\n}\nstruct Pt { int16 x; int16 y; struct OS0.TCB t; }\n" +
+				"GUI = { link struct icon { } public ->struct icon cur; }\nGUI.icon -> Pt;\n" +
+				"struct Pt P1;\nuint8 cnt;\nuint8 cnt2;\nint16 sum;\nuint8 a1;\nint16 w2;\n" +
+				"->struct Pt getp() { return P1; }\nvoid bump(->uint8 c) { c += 5; }\nvoid main0()\n{\n" +
+				"\tOS0.CurrentTaskIndex = 2;\n\tOS0.AppTCB[OS0.CurrentTaskIndex].e_res_count -> cnt;\n\tOS0.AppTCB[2].e_res_count = 7;\n" +
+				"\tOS0.AppTCB[1].buf[2] = 9;\n\ta1 = OS0.AppTCB[1].buf[2] + OS0.AppTCB[2].e_res_count;\n" +
+				"\tP1.x = 100; P1.y = -3;\n\tGUI.cur -> getp();\n\tsum = GUI.cur.x + GUI.cur.y;\n\tGUI.cur.t.w = 1234;\n\tw2 = P1.t.w;\n" +
+				"\tbump(cnt2);\n\tbump(OS0.AppTCB[2].e_res_count);\n\tstruct Pt lp;\n\tlp.x = 5;\n\tsum += lp.x;\n}\n#._start_ = main0;\n",
+				"cnt cnt2 sum a1 w2", 12, 5, 102, 16, 1234);
+
+			string e = CheckErrors("\ts1.b = 1;\n\tx -> y;\n\tr -> y;\n\tr -> 5;\n\ts1 = s1;\n");
+			Assert.Contains("第11行有错: 结构体没有这个成员: #.S.b", e);
+			Assert.Contains("第12行有错: 引用连接运算 -> 的左边应为引用类型的变量: uint8", e);
+			Assert.Contains("第13行有错: 引用类型不匹配: ->uint8 不能指向 int16", e);
+			Assert.Contains("第14行有错: 引用类型不匹配: ->uint8 不能指向表达式的值", e);
+			Assert.Contains("第15行有错: 结构体不能整体赋值", e);
+			Assert.Contains("第2行有错: 未定义的结构体类型: #.Q", Check("#setcpu VM\nstruct Q q1;\n"));
+		}
+
+		static string Check(string Source)
+		{
+			n_Compiler.Compiler.Check(CompilerFrontTests.Write(Source));
+			return ET.Show();
+		}
+
+		[Fact]
+		public void MethodsAreReadByCallingThem()
+		{
+			RunBoth("led = { uint8 n; public void On(uint8 k) { n += k; } public uint8 count() { return n * 2; } public bool lit() { return n != 0; } }\n" +
+				"uint8 c1;\nint32 c2;\nbool b1;\nuint8 c3;\nvoid main0()\n{\n\tled.On(3);\n\tc1 = led.count;\n\tc2 = led.count + 1000;\n" +
+				"\tif( led.lit ) { b1 = true; }\n\tc3 = led.count.2(bit);\n}\n#._start_ = main0;\n", "c1 c2 b1 c3", 6, 1006, 1, 1);
+
+			string e = CheckErrors("\tf0.g = 2;\n\tf0.h;\n");
+			Assert.Contains("第11行有错: 赋值运算的左边应为RAM中的变量", e);
+			Assert.Contains("第12行有错: 函数调用缺少括号: #.f0.h", e);
 		}
 
 		[Fact]

@@ -79,6 +79,7 @@ namespace n_Compiler
 			VarList.Init();
 			n_UnitList.UnitList.Init();
 			n_VdataList.VdataList.Init();
+			n_StructList.StructList.Init();
 			FunctionList.Init();
 			n_LabelList.LabelList.Init();
 			n_UseFileList.UseFileList.Init();
@@ -109,6 +110,7 @@ namespace n_Compiler
 			VarList.Clear();
 			n_UnitList.UnitList.Clear();
 			n_VdataList.VdataList.Clear();
+			n_StructList.StructList.Clear();
 			FunctionList.Clear();
 			n_LabelList.LabelList.Clear();
 			n_Interrupt.Interrupt.Reset();
@@ -233,6 +235,11 @@ namespace n_Compiler
 				return false;
 			}
 			n_Vdata.Vdata.Record();
+			n_Struct.Struct.Record();
+			n_StructLink.StructLink.Record();
+			if (ET.isErrors()) {
+				return false;
+			}
 			n_FunctionAndVar.FunctionAndVar.Record();
 			if (ET.isErrors()) {
 				return false;

@@ -11,6 +11,8 @@ namespace n_Expression
 	using n_Operation;
 	using n_Parse;
 	using n_ParseNet;
+	using n_StructList;
+	using n_StructNode;
 	using n_VarList;
 	using n_VarNode;
 	using n_VarType;
@@ -18,7 +20,10 @@ namespace n_Expression
 
 	//表达式的中间代码生成. 表达式的值都放在变量节点中, 返回节点的索引, 出错时返回-1. 节点的 ActiveType:
 	//  static/local/temp: 变量;  const: 常量 (Value 为数值, "@标号" 为代码地址, "&变量索引" 为变量地址);
-	//  ref: 数组元素, Value 为存放元素地址的变量, RealRefType 为 ram 或 code;  bitref: 变量的一位, Value 为 "变量 位号"
+	//  ref: 数组元素或结构体成员, Value 为存放元素地址的变量, RealRefType 为 ram 或 code;  bitref: 变量的一位, Value 为 "变量 位号";
+	//  method: 方法, 即没有形参、有返回值的函数的名称 (不带括号), Value 为函数索引, 读取时调用函数
+	//引用类型 (->T) 的变量存放地址: 使用它的值时读取它指向的变量, 赋值时写入它指向的变量, "引用 -> 变量" 使它指向这个变量;
+	//表达式的结果要用 读取方法 得到值: 方法被调用, 引用得到它指向的变量, 位被读出
 	//中间代码 (# 之后的数字是变量索引, #x 是常数或标号):
 	//  赋值/转换/负/取反/非 # d s;  加/减/乘/除/余/与/或/异或/左移/右移/等于/小于 # d a b;  取位 # d s #k
 	//  取址 # p v;  索引 # p i #元素字节数;  传参 # v #偏移;  读系统量 # d  (写入一位时用 与/或/左移 实现)
@@ -110,8 +115,7 @@ namespace n_Expression
 							return -1;
 						}
 						if (op == "->") {
-							ET.WriteParseError(P(n, 2), "暂不支持引用连接运算 ->");
-							return -1;
+							return RefLink(l, r, P(n, 2));
 						}
 						if (op != "=") {
 							r = Binary(op.Remove(op.Length - 1), l, r, P(n, 2));
@@ -209,6 +213,10 @@ namespace n_Expression
 				ET.WriteParseError(w, "已经定义了同名的局部变量: " + Name);
 				return -1;
 			}
+			if (Type.IndexOf("struct ") != -1 && StructList.GetIndex(Type.Substring(Type.IndexOf("struct ") + 7)) == -1) {
+				ET.WriteParseError(w, "未定义的结构体类型: " + Type.Substring(Type.IndexOf("struct ") + 7));
+				return -1;
+			}
 			if (VarType.StoreTypeisVcode(Type) || Type.StartsWith("[?") || VarType.GetSize(Type) <= 0) {
 				ET.WriteParseError(w, "局部变量的类型错误: " + Type);
 				return -1;
@@ -217,8 +225,8 @@ namespace n_Expression
 			V(v).Name = Name;
 			V(v).ActiveType = "local";
 			if (n[5] != "-1") {
-				int r = 读取方法(表达式(P(n, 5)));
-				if (r == -1 || Assign(v, r, w) == -1) {
+				int r = 表达式(P(n, 5));
+				if (r == -1 || (Type.StartsWith("->") ? RefLink(v, r, w) : Assign(v, 读取方法(r), w)) == -1) {
 					return -1;
 				}
 			}
@@ -233,9 +241,25 @@ namespace n_Expression
 				return -1;
 			}
 			if (i == -1) {
+				i = Method(Name, w);
+			}
+			if (i == -1) {
 				ET.WriteParseError(w, (FunctionList.GetIndex(Name) != -1 ? "函数调用缺少括号: " : "未定义的变量: ") + Name);
 			}
 			return i;
+		}
+
+		//没有形参、有返回值的函数名称作为方法, 不是时返回-1
+		static int Method(string Name, int w)
+		{
+			int f = FunctionList.GetIndex(Name);
+			if (f == -1 || FunctionList.Get(f).VarIndexList != null || FunctionList.Get(f).ReturnType == "void") {
+				return -1;
+			}
+			int m = NewTemp(FunctionList.Get(f).ReturnType, w);
+			V(m).ActiveType = "method";
+			V(m).Value = f.ToString();
+			return m;
 		}
 
 		//名称, 成员, 函数调用, 数组元素, 位
@@ -248,7 +272,7 @@ namespace n_Expression
 			string[] s = N(P(n, 3));
 			for (int i = 1; i < s.Length; i++) {
 				string[] x = N(int.Parse(s[i]));
-				if (v == -1 && x[0] == "@点运算") {
+				if (v == -1 && x[0] == "@点运算" && VarList.GetStaticIndex(Path) == -1 && FunctionList.GetIndex(Path) == -1) {
 					Pos = P(x, 2);
 					Path += "." + WordList.GetWord(Pos);
 					continue;
@@ -263,11 +287,17 @@ namespace n_Expression
 					if (v == -1) {
 						return -1;
 					}
+					if (V(v).ActiveType == "method" || VT(v).StartsWith("->")) {
+						v = 读取方法(v);
+					}
 					if (x[0] == "@数组下标") {
 						v = Element(v, P(x, 2), P(x, 1));
 					}
 					else if (x[0] == "@位运算") {
 						v = BitRef(v, P(x, 2));
+					}
+					else if (x[0] == "@点运算") {
+						v = Member(v, P(x, 2));
 					}
 					else {
 						ET.WriteParseError(P(x, 1), "不支持的成员运算: " + WordList.GetWord(P(x, 1)));
@@ -308,14 +338,20 @@ namespace n_Expression
 				AddIns("传参 # " + Arg[k] + " #" + Offset);
 				Offset += VarType.GetSize(V(Arg[k]).Type);
 			}
+			return CallFunction(f, Pos);
+		}
+
+		//调用函数 (实参已经传递), 返回值读到临时变量中
+		static int CallFunction(int f, int Pos)
+		{
 			AddIns("堆栈递增 #" + Deploy.FunctionIndex);
 			AddIns("#函数调用 " + f);
 			AddIns("堆栈递减 #" + Deploy.FunctionIndex);
 			CallList.AddSubFunction(Deploy.FunctionIndex, f.ToString());
-			if (fn.ReturnType == "void") {
+			if (FunctionList.Get(f).ReturnType == "void") {
 				return NewConst("void", "0", Pos);
 			}
-			int t = NewTemp(fn.ReturnType, Pos);
+			int t = NewTemp(FunctionList.Get(f).ReturnType, Pos);
 			AddIns("读系统量 # " + t);
 			return t;
 		}
@@ -347,9 +383,112 @@ namespace n_Expression
 			AddIns("索引 # " + p + " " + i + " #" + VarType.GetSize(Elem));
 			int r = NewTemp(Elem.StartsWith("[") ? Elem : VarType.GetElementType(Elem), Pos);
 			V(r).ActiveType = "ref";
-			V(r).RealRefType = VarType.StoreTypeisVcode(Type) ? "code" : "ram";
+			V(r).RealRefType = VarType.StoreTypeisVcode(Type) || V(a).RealRefType == "code" ? "code" : "ram";
 			V(r).Value = p.ToString();
 			return r;
+		}
+
+		//结构体的成员: 结构体的地址加上成员的偏移
+		static int Member(int v, int w)
+		{
+			string t = VT(v);
+			string Name = WordList.GetWord(w);
+			if (!t.StartsWith("struct ")) {
+				ET.WriteParseError(w, "不是结构体, 没有成员: " + Name + " (" + t + ")");
+				return -1;
+			}
+			int s = StructList.GetIndex(t.Remove(0, 7));
+			MemberNode m = s == -1 ? null : StructList.Get(s).GetMember(Name);
+			if (m == null) {
+				ET.WriteParseError(w, (s == -1 ? "未定义的结构体类型: " + t.Remove(0, 7) : "结构体没有这个成员: " + t.Remove(0, 7) + "." + Name));
+				return -1;
+			}
+			int p = NewTemp(PtrType(), w);
+			AddIns("取址 # " + p + " " + v);
+			if (m.Offset != 0) {
+				AddIns("索引 # " + p + " " + NewConst(PtrType(), m.Offset.ToString(), w) + " #1");
+			}
+			int r = NewTemp(m.Type.StartsWith("[") ? m.Type : VarType.GetElementType(m.Type), w);
+			V(r).ActiveType = "ref";
+			V(r).RealRefType = isCode(v) ? "code" : "ram";
+			V(r).Value = p.ToString();
+			return r;
+		}
+
+		//变量在只读的代码区中
+		static bool isCode(int v)
+		{
+			return V(v).ActiveType == "ref" ? V(v).RealRefType == "code" : V(v).ActiveType == "static" && VarType.StoreTypeisVcode(V(v).Type);
+		}
+
+		//引用指向的变量: 地址就是引用的值
+		static int Deref(int v)
+		{
+			string t = VT(v).Remove(0, 2);
+			int p = v;
+			if (V(v).ActiveType != "static" && V(v).ActiveType != "local" && V(v).ActiveType != "temp") {
+				p = NewTemp(PtrType(), V(v).Location);
+				AddIns("赋值 # " + p + " " + v);
+			}
+			int r = NewTemp(t.StartsWith("[") ? t : VarType.GetElementType(t), V(v).Location);
+			V(r).ActiveType = "ref";
+			V(r).RealRefType = VarType.StoreTypeisVcode(t) ? "code" : "ram";
+			V(r).Value = p.ToString();
+			return r;
+		}
+
+		//变量转换为 RefType (->T) 类型的引用, 即取得它的地址; 变量应为 T 类型
+		static int ToRef(string RefType, int v, int Pos)
+		{
+			if (Same(VT(v), RefType)) {
+				return v;
+			}
+			string t = RefType.Remove(0, 2);
+			string a = V(v).ActiveType;
+			if (!Same(VT(v), t.StartsWith("[") ? t : VarType.GetElementType(t)) || isCode(v) != VarType.StoreTypeisVcode(t) ||
+				(a != "static" && a != "local" && a != "ref") || V(v).isConst) {
+				ET.WriteParseError(Pos, "引用类型不匹配: " + RefType + " 不能指向" + (a == "static" || a == "local" || a == "ref" ? "" : "表达式的值") + " " + VT(v));
+				return -1;
+			}
+			int p = NewTemp(RefType, Pos);
+			AddIns("取址 # " + p + " " + v);
+			return p;
+		}
+
+		//类型相同, 结构体按连接之后的实际结构体比较
+		static bool Same(string a, string b)
+		{
+			int i = a.IndexOf("struct ");
+			int j = b.IndexOf("struct ");
+			if (i == -1 || j == -1) {
+				return a == b;
+			}
+			return a.Remove(i) == b.Remove(j) && StructList.GetIndex(a.Substring(i + 7)) == StructList.GetIndex(b.Substring(j + 7));
+		}
+
+		//引用连接: 左边的引用指向右边的变量
+		static int RefLink(int l, int r, int Pos)
+		{
+			if (!VT(l).StartsWith("->") || !Writable(l)) {
+				ET.WriteParseError(Pos, "引用连接运算 -> 的左边应为引用类型的变量: " + VT(l));
+				return -1;
+			}
+			r = ToRef(VT(l), 读取方法(r), Pos);
+			if (r == -1) {
+				return -1;
+			}
+			AddIns("赋值 # " + l + " " + r);
+			return NewConst("void", "0", Pos);
+		}
+
+		//可以写入的变量: RAM 中的静态变量, 局部变量, 数组元素, 结构体成员, 位
+		static bool Writable(int v)
+		{
+			string a = V(v).ActiveType;
+			if (a == "bitref") {
+				return Writable(int.Parse(V(v).Value.Split(' ')[0]));
+			}
+			return !V(v).isConst && (a == "static" || a == "local" || a == "ref") && !isCode(v);
 		}
 
 		static int BitRef(int v, int w)
@@ -441,6 +580,9 @@ namespace n_Expression
 			if (t == Type) {
 				return v;
 			}
+			if (Type.StartsWith("->")) {
+				return ToRef(Type, v, Pos);
+			}
 			if (t == "void" || t.StartsWith("[") || Type.StartsWith("[") || VarType.GetBaseSize(Type) == -1 || (!Explicit && !CanConv(v, Type))) {
 				ET.WriteParseError(Pos, "类型不匹配: " + t + " 不能转换为 " + Type);
 				return -1;
@@ -469,7 +611,7 @@ namespace n_Expression
 				return -1;
 			}
 			string tl = VT(l), tr = VT(r);
-			if (tl == "void" || tr == "void" || tl.StartsWith("[") || tr.StartsWith("[")) {
+			if (tl == "void" || tr == "void" || tl.StartsWith("[") || tr.StartsWith("[") || tl.StartsWith("struct ") || tr.StartsWith("struct ")) {
 				ET.WriteParseError(Pos, "运算数的类型错误: " + tl + " " + op + " " + tr);
 				return -1;
 			}
@@ -575,14 +717,17 @@ namespace n_Expression
 			if (l == -1 || r == -1) {
 				return -1;
 			}
+			if (V(l).ActiveType == "method" || VT(l).StartsWith("->")) {
+				l = 读取方法(l);
+			}
 			VarNode d = V(l);
 			string a = d.ActiveType;
-			if (d.isConst || (a == "temp" && !Temp) || a == "const" || (a == "static" && VarType.StoreTypeisVcode(d.Type)) || d.RealRefType == "code") {
+			if (!Writable(l) && !(a == "temp" && Temp)) {
 				ET.WriteParseError(Pos, "赋值运算的左边应为RAM中的变量");
 				return -1;
 			}
-			if (d.Type.StartsWith("[")) {
-				ET.WriteParseError(Pos, "数组不能整体赋值");
+			if (d.Type.StartsWith("[") || d.Type.StartsWith("struct ")) {
+				ET.WriteParseError(Pos, (d.Type.StartsWith("[") ? "数组" : "结构体") + "不能整体赋值");
 				return -1;
 			}
 			r = Convert(VT(l), 读取方法(r), false, Pos);
@@ -615,10 +760,19 @@ namespace n_Expression
 			return VarIndex;
 		}
 
-		//读取变量的值: 位引用读出到临时变量中
+		//读取表达式的值: 方法调用它的函数, 引用得到它指向的变量, 位引用读出到临时变量中
 		public static int 读取方法(int VarIndex)
 		{
-			if (VarIndex == -1 || V(VarIndex).ActiveType != "bitref") {
+			if (VarIndex == -1) {
+				return -1;
+			}
+			if (V(VarIndex).ActiveType == "method") {
+				VarIndex = CallFunction(int.Parse(V(VarIndex).Value), V(VarIndex).Location);
+			}
+			if (VT(VarIndex).StartsWith("->")) {
+				VarIndex = Deref(VarIndex);
+			}
+			if (V(VarIndex).ActiveType != "bitref") {
 				return VarIndex;
 			}
 			string[] b = V(VarIndex).Value.Split(' ');

@@ -7,6 +7,7 @@ namespace n_FunctionAndVar
 	using n_Interrupt;
 	using n_Parse;
 	using n_ParseNet;
+	using n_StructList;
 	using n_VarList;
 	using n_VarNode;
 	using n_VarType;
@@ -66,15 +67,19 @@ namespace n_FunctionAndVar
 				v.Name = WordList.GetWord(int.Parse(u[2]));
 				v.ActiveType = "local";
 				v.FunctionIndex = FunctionIndex;
-				if (VarType.GetBaseSize(v.Type) == -1) {
-					ET.WriteParseError(v.Location, "形参只能是基本数据类型: " + v.Type);
+				if (VarType.GetBaseSize(v.Type) == -1 && !v.Type.StartsWith("->")) {
+					ET.WriteParseError(v.Location, "形参只能是基本数据类型或引用: " + v.Type);
 					continue;
 				}
 				Size += VarType.GetSize(v.Type);
 				int vi = VarList.Add(v);
 				VarIndexList = VarIndexList == null ? vi.ToString() : VarIndexList + " " + vi;
 			}
-			FunctionNode fn = new FunctionNode(Visit, "real", Kind, Parse.GetType(UnitName, int.Parse(n[2])), Name, VarIndexList, w, null);
+			string ReturnType = Parse.GetType(UnitName, int.Parse(n[2]));
+			if (ReturnType != "void" && VarType.GetBaseSize(ReturnType) == -1 && !ReturnType.StartsWith("->")) {
+				ET.WriteParseError(w, "函数的返回值只能是基本数据类型或引用: " + ReturnType);
+			}
+			FunctionNode fn = new FunctionNode(Visit, "real", Kind, ReturnType, Name, VarIndexList, w, null);
 			fn.VarSize = Size;
 			if (Kind == "interface") {
 				string t = Mod[3] == "-1" ? WordList.GetWord(w) : WordList.GetWord(int.Parse(Mod[3]));
@@ -128,7 +133,11 @@ namespace n_FunctionAndVar
 				ET.WriteParseError(w, "数组的长度未确定: " + Name);
 				Type = "[1" + Type.Remove(0, 2);
 			}
-			if (VarType.GetSize(Type) <= 0) {
+			int k = Type.IndexOf("struct ");
+			if (k != -1 && StructList.GetIndex(Type.Substring(k + 7)) == -1) {
+				ET.WriteParseError(w, "未定义的结构体类型: " + Type.Substring(k + 7));
+			}
+			else if (VarType.GetSize(Type) <= 0) {
 				ET.WriteParseError(w, "数组的长度应大于0: " + Name);
 			}
 			VarNode v = new VarNode();

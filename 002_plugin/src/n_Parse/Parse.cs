@@ -53,12 +53,21 @@ namespace n_Parse
 			}
 		}
 
-		//类型节点的类型字符串, 例如 uint8, #.code uint8, [10 #.base int16 (数组个数为?时是 [? ...)
+		//类型节点的类型字符串, 例如 uint8, #.code uint8, [10 #.base int16 (数组个数为?时是 [? ...), struct #.u.T, ->uint8
 		public static string GetType(string UnitName, int Index)
 		{
 			string[] Node = ParseNet.NodeSet[Index];
 			if (Node[0] == "@终结词") {
 				return WordList.GetWord(Index);
+			}
+			if (Node[0] == "@结构体类型") {
+				string v = null;
+				int p = 0;
+				GetMemberNames(UnitName, int.Parse(Node[2]), ref v, ref p);
+				return "struct " + v;
+			}
+			if (Node[0] == "@引用类型") {
+				return "->" + GetType(UnitName, int.Parse(Node[2]));
 			}
 			if (Node[0] == "@存储类型") {
 				string v = null;

@@ -15,6 +15,12 @@ namespace n_ParseNet
 	//  @函数 @函数修饰(访问 类型 中断地址或接口名称) 返回类型 名称 ( 形参列表 ) { 语句列表 }   (接口函数: ... ) ; 空语句列表 -1)
 	//  @形参列表 形参单元 , 形参单元 ...      @形参单元 类型 名称
 	//  类型: 类型词 | @存储类型 虚拟数据名 类型 | @数组类型 [ 元素类型 * 个数或? ]   ([] 虚拟数据名 元素类型 时个数为-1)
+	//        | @结构体类型 struct 名称 | @引用类型 -> 类型
+	//  @结构体定义 访问 struct 名称 @结构体成员表 @结构体投射或-1 ;或-1
+	//      @结构体成员表 { @结构体成员列表 }   @结构体成员 类型 名称 ;   @结构体投射 -> 目标名称
+	//  @反复执行语句 反复执行 @流程子句列表 语句   (子句之后是 { 开始的复合语句), 子句:
+	//      @流程初始化 初始化 表达式 | @流程条件判断 直到 表达式 | @流程附加操作 每次 表达式 | @流程次数判断 表达式 次
+	//  @用户流程语句 名称 { 语句列表 }   (执行语句列表之前调用 名称.enter(), 之后调用 名称.leave())
 	//  语句和表达式的格式见 n_Deploy, n_ControlSence, n_ConstString 和 n_Expression
 	public static class ParseNet
 	{
@@ -171,6 +177,10 @@ namespace n_ParseNet
 				}
 				return Node("@虚拟数据定义", Access, v, nm, eq, r, Take(";"));
 			}
+			//结构体定义
+			if (Is("struct") && isName(1) && W(2) == "{") {
+				return StructDefine(Access);
+			}
 			//连接器
 			if (Is("#.") || isName(0)) {
 				int Save = P;
@@ -225,6 +235,29 @@ namespace n_ParseNet
 			return VarDefine(Access, Ty, Nm);
 		}
 
+		static int StructDefine(int Access)
+		{
+			int k = P++;
+			int nm = Name();
+			int l = Take("{");
+			List<int> m = new List<int>();
+			while (!Is("}")) {
+				if (P >= N) {
+					Error("缺少 }");
+				}
+				int t = Type();
+				int mn = Name();
+				m.Add(Node("@结构体成员", t, mn, Take(";")));
+			}
+			int Body = Node("@结构体成员表", l, List("@结构体成员列表", m), P++);
+			int Project = -1;
+			if (Is("->")) {
+				int a = P++;
+				Project = Node("@结构体投射", a, MemberName());
+			}
+			return Node("@结构体定义", Access, k, nm, Body, Project, TakeIf(";"));
+		}
+
 		static int VarDefine(int Access, int Ty, int Nm)
 		{
 			int eq = TakeIf("=");
@@ -263,11 +296,19 @@ namespace n_ParseNet
 		static bool isType(int k)
 		{
 			string s = W(k);
-			return isBaseType(s) || s == "[" || (s == "#." && k == 0);
+			return isBaseType(s) || s == "[" || s == "struct" || s == "->" || (s == "#." && k == 0);
 		}
 
 		static int Type()
 		{
+			if (Is("struct")) {
+				int k = P++;
+				return Node("@结构体类型", k, MemberName());
+			}
+			if (Is("->")) {
+				int k = P++;
+				return Node("@引用类型", k, Type());
+			}
 			if (Is("[")) {
 				int l = P++;
 				if (Is("]")) {
@@ -413,10 +454,25 @@ namespace n_ParseNet
 						int k = P++;
 						return Node(w == "#param" ? "@设置编译参数" : "@系统标志", k, Name());
 					}
+				case "反复执行":
+					return Repeat();
 			}
 			if (isName(0) && W(1) == ":") {
 				int nm = P++;
 				return Node("@标号语句", nm, P++);
+			}
+			//用户流程: 名称 { 语句列表 }
+			if (isName(0) || (Is("#.") && isName(1))) {
+				int Save = P;
+				int Count = Nodes.Count;
+				int nm = MemberName();
+				if (Is("{")) {
+					int l = P++;
+					int list = StmtList();
+					return Node("@用户流程语句", nm, l, list, Take("}"));
+				}
+				P = Save;
+				Nodes.RemoveRange(Count, Nodes.Count - Count);
 			}
 			//局部变量定义
 			if (isType(0) && (W(0) != "#." ) && !(W(0) == "[" && !isType(1))) {
@@ -475,6 +531,29 @@ namespace n_ParseNet
 				elist = el != -1 ? List("@语句列表", new List<int> { Stmt() }) : List("@语句列表", new List<int>());
 			}
 			return Node("@多分支如果语句", k, l, e, r, b, cs, rb, el, elist);
+		}
+
+		//反复执行 子句... { 语句列表 }, 子句: 初始化 表达式 | 直到 表达式 | 每次 表达式 | 表达式 次
+		static int Repeat()
+		{
+			int k = P++;
+			List<int> c = new List<int>();
+			while (!Is("{")) {
+				if (P >= N) {
+					Error("缺少 {");
+				}
+				if (Is("初始化") || Is("直到") || Is("每次")) {
+					string w = W(0);
+					int p = P++;
+					c.Add(Node(w == "初始化" ? "@流程初始化" : (w == "直到" ? "@流程条件判断" : "@流程附加操作"), p, Exp()));
+				}
+				else {
+					int e = Exp();
+					c.Add(Node("@流程次数判断", e, Take("次")));
+				}
+			}
+			int list = List("@流程子句列表", c);
+			return Node("@反复执行语句", k, list, Stmt());
 		}
 
 		static int CaseList()
@@ -601,7 +680,7 @@ namespace n_ParseNet
 		static readonly string[] KeyWords = {
 			"if", "else", "for", "while", "do", "loop", "forever", "switch", "case", "default", "break", "continue",
 			"start", "return", "goto", "once", "const", "public", "private", "link", "interrupt", "callback",
-			"interface", "task", "vdata", "void", "true", "false", "bit", "bool", "uint8", "int8", "uint16",
+			"interface", "task", "vdata", "struct", "反复执行", "void", "true", "false", "bit", "bool", "uint8", "int8", "uint16",
 			"int16", "uint24", "int24", "uint32", "int32", "fix" };
 
 		static bool isKeyWord(string s)

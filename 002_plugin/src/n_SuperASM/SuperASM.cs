@@ -143,9 +143,11 @@ namespace n_SuperASM
 		}
 
 		//----------------------------------------------------------------------
+		//基本类型或引用(地址)的字节数
 		static int Size(VarNode n)
 		{
-			return VarType.GetBaseSize(VarType.GetElementType(n.Type));
+			string e = VarType.GetElementType(n.Type);
+			return e.StartsWith("->") ? VarType.GetSize(e) : VarType.GetBaseSize(e);
 		}
 
 		static string Signed(int v)
