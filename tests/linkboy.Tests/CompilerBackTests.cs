@@ -21,7 +21,7 @@ namespace linkboy.Tests
 		//avr-objdump 反汇编 HEX
 		static string Dump(string Hex)
 		{
-			string f = Path.Combine(Path.GetTempPath(), "lb-front", "t.hex");
+			string f = Path.Combine(CompilerFrontTests.Dir, "t.hex");
 			File.WriteAllText(f, Hex);
 			ProcessStartInfo p = new ProcessStartInfo("avr-objdump", "-m avr5 -D " + f);
 			p.RedirectStandardOutput = true;

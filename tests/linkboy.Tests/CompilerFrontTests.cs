@@ -29,10 +29,13 @@ namespace linkboy.Tests
 			"}\n" +
 			"#._start_ = main0;\n";
 
+		//每个测试进程自己的临时目录 (同一台机器上可能同时运行几个测试进程)
+		public static readonly string Dir = Path.Combine(Path.GetTempPath(), "lb-front-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+
 		//把源程序写到临时目录中, led.txt 在 sub 目录里
 		public static string Write(string Source, string Name = "t.txt")
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "lb-front");
+			string dir = Dir;
 			Directory.CreateDirectory(Path.Combine(dir, "sub"));
 			File.WriteAllText(Path.Combine(dir, "sub", "led.txt"), "{\n\tpublic uint8 time;\n\tpublic void On() { time += 1; }\n}\n");
 			File.WriteAllText(Path.Combine(dir, Name), Source);
@@ -70,7 +73,7 @@ namespace linkboy.Tests
 		[Fact]
 		public void CheckReportsErrorsAtTheirWord()
 		{
-			Assert.Equal("词 0 4 1 5 ,第4行有错: break语句不能独立出现 (" + Path.Combine(Path.GetTempPath(), "lb-front", "t.txt") + ")",
+			Assert.Equal("词 0 4 1 5 ,第4行有错: break语句不能独立出现 (" + Path.Combine(Dir, "t.txt") + ")",
 				Check("#setcpu MEGA328\nvoid main0()\n{\n\tbreak;\n}\n#._start_ = main0;\n"));
 			Assert.Contains("应定义一个连接器指向起始函数", Check("#setcpu MEGA328\nvoid main0() { }\n"));
 			Assert.StartsWith("词 0 2 11 4 ,第2行有错: 字符串缺少结束的双引号", Check("#setcpu MEGA328\nvoid f() { \"abc\n"));
