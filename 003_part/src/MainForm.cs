@@ -9,6 +9,9 @@ namespace n_App
 	using n_ImagePanel;
 	using n_Head;
 	using n_ModuleLibPanel;
+	using n_ControlCenter;
+	using n_ControlCenter.n_CThread;
+	using n_Debug;
 
 	//linkboy 主窗体, 各部分依次在这里创建和连接
 	public class MainForm : Form
@@ -39,12 +42,43 @@ namespace n_App
 			Controls.Add(p);
 			MyModuleLibPanel.Init();
 			n_CCEngine.CCEngine.Init();
+			InitControlCenter(p);
 			Text = "linkboy";
 
 			FormClosed += delegate {
+				ControlCenter.Close();
 				G.Close();
 				SystemData.Save();
 			};
+		}
+
+		//控制中心: 检查, 编译, 仿真, 下载; 编译错误和下载结果显示在画布上
+		void InitControlCenter(ImagePanel p)
+		{
+			A.isGForm = true;
+			ControlCenter.Init();
+			ControlCenter.D_StartCompile = delegate(bool ShowForm) {
+				Warning.WarningMessage = null;
+				ImagePanel.ShowMessage = false;
+			};
+			ControlCenter.DealEnd = delegate {
+				if (ImagePanel.ShowMessage) {
+					ImagePanel.ShowMessage = false;
+					Warning.WarningMessage = n_AVRdude.AVRdude.ErrorMes == null ? "下载完成" : n_AVRdude.AVRdude.ErrorMes + n_AVRdude.AVRdude.ErrorMes1;
+				}
+			};
+			ControlCenter.deleUseSerialPort = delegate { n_RemoPad.RemoPad.StopDebug(); };
+			CThread.D_ShowError = delegate(bool isLinkboy) {
+				Warning.WarningMessage = "出现了语法错误:\n" + (isLinkboy ? n_ET.ET.Show() : n_PyET.ET.Show());
+				p.Invalidate();
+			};
+			CThread.D_HiddError = delegate {
+				if (Warning.WarningMessage != null && Warning.WarningMessage.StartsWith("出现了语法错误")) {
+					Warning.WarningMessage = null;
+				}
+				p.Invalidate();
+			};
+			p.GHead.DeleAuto = ControlCenter.Auto;
 		}
 	}
 }

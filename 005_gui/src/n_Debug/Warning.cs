@@ -16,6 +16,12 @@ namespace n_Debug
 			ClashMessage += Mes + "\n";
 		}
 
+		//编译错误 (无法对应到模块时), 在画布上提示
+		public static void AddErrMessage(string Mes)
+		{
+			WarningMessage += Mes + "\n";
+		}
+
 		//程序内部异常, 同时在画布上提示
 		public static void BUG(string Mes)
 		{

@@ -16,7 +16,6 @@ using n_Decode;
 using n_SimPanel;
 using n_Debug;
 using System.Windows.Forms;
-using n_OneModule ;
 
 namespace n_ControlCenter.n_CThread
 {

@@ -18,7 +18,6 @@ using n_Compiler;
 using n_HardModule;
 using n_Debug;
 using n_ET;
-using n_OneModule;
 using n_Language;
 using n_PyLoaderForm;
 

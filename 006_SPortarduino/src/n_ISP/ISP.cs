@@ -1,6 +1,13 @@
 namespace n_ISP
 {
-	//ISP下载的进度通知 (标题栏显示); 下载本身由控制中心加入
+	using System;
+	using System.Diagnostics;
+	using System.IO;
+	using n_Config;
+	using n_Debug;
+	using n_OS;
+
+	//ISP下载: 独立的AVR芯片板通过ISP下载器 (usbasp) 下载; 进度通知在标题栏显示
 	public static class ISP
 	{
 		public delegate void deleISPStep(string Mes);
@@ -8,5 +15,37 @@ namespace n_ISP
 
 		public static deleISPStep ISPStep;
 		public static deleProgressStep ProgressStep;
+
+		//下载HEX文本, 成功时返回true
+		public static bool DownLoad(string HEX)
+		{
+			if (HEX == null) {
+				return false;
+			}
+			string Chip = "m328p";
+			if (Config.GetCPU() == "MEGA644") Chip = "m644p";
+			if (Config.GetCPU() == "MEGA2560") Chip = "m2560";
+
+			string Path = System.IO.Path.GetTempPath() + "linkboy-isp-" + Process.GetCurrentProcess().Id + ".hex";
+			VIO.SaveTextFile(Path, HEX);
+
+			Process p = new Process();
+			p.StartInfo.UseShellExecute = false;
+			p.StartInfo.CreateNoWindow = true;
+			p.StartInfo.RedirectStandardError = true;
+			p.StartInfo.FileName = AppDomain.CurrentDomain.BaseDirectory + "Resource" + OS.PATH_S + "tools" + OS.PATH_S + "AVRdude" + OS.PATH_S + "avrdude.exe";
+			p.StartInfo.Arguments = "-p" + Chip + " -cusbasp -Uflash:w:\"" + Path + "\":i";
+			if (ISPStep != null) ISPStep("ISP下载程序...");
+			p.Start();
+			string Out = p.StandardError.ReadToEnd();
+			p.WaitForExit();
+			File.Delete(Path);
+			if (ProgressStep != null) ProgressStep(10, 10);
+			if (p.ExitCode != 0) {
+				Warning.WarningMessage = "ISP下载失败, 请检查下载器的连接:\n" + Out.Trim();
+				return false;
+			}
+			return true;
+		}
 	}
 }
