@@ -34,6 +34,7 @@ namespace n_App
 
 			n_GUIcoder.ResourceList.Init();
 			n_AVRdude.AVRdude.Init();
+			n_Compiler.Compiler.FileLoadInit();
 			n_PyCompiler.Compiler.FileLoadInit();
 			G.Init();
 
@@ -56,6 +57,8 @@ namespace n_App
 		void InitControlCenter(ImagePanel p)
 		{
 			A.isGForm = true;
+			//控制中心只有一个: 先结束之前的窗口启动的工作线程
+			ControlCenter.Close();
 			ControlCenter.Init();
 			ControlCenter.D_StartCompile = delegate(bool ShowForm) {
 				Warning.WarningMessage = null;

@@ -35,7 +35,7 @@ namespace linkboy.Tests
 		}
 
 		//HEX 的每条记录的校验和正确; 启动跳转之后的代码中没有非法指令
-		static void CheckHex(string Hex)
+		internal static void CheckHex(string Hex)
 		{
 			foreach (string r in Hex.Trim().Split('\n')) {
 				int Sum = 0;
@@ -47,7 +47,7 @@ namespace linkboy.Tests
 			int s = d.IndexOf("   0:\t0c 94 ");
 			Assert.True(s != -1, d);
 			string Start = d.Substring(d.IndexOf("jmp\t0x", s) + 4).Split('\t', ' ')[0];
-			int Code = d.IndexOf("\n" + Convert.ToInt32(Start, 16).ToString("x").PadLeft(4) + ":");
+			int Code = d.IndexOf(" " + Convert.ToInt32(Start, 16).ToString("x") + ":\t");
 			Assert.True(Code != -1, Start);
 			Assert.DoesNotContain("????", d.Substring(Code));
 		}

@@ -52,7 +52,7 @@ namespace linkboy.Tests
 		};
 
 		//vstest on Mono gives the test domain a base directory without the trailing '/' that linkboy.exe has
-		static void BaseDirectoryEndsWithSlash()
+		internal static void BaseDirectoryEndsWithSlash()
 		{
 			var setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy",
 				BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
@@ -65,7 +65,7 @@ namespace linkboy.Tests
 		{
 			//a fake avrdude first in PATH: the shipped Resource/tools/AVRdude/avrdude.exe runs it
 			BaseDirectoryEndsWithSlash();
-			string dir = Path.Combine(Path.GetTempPath(), "linkboy-fake-avrdude");
+			string dir = Path.Combine(Path.GetTempPath(), "linkboy-fake-avrdude-" + Process.GetCurrentProcess().Id);
 			Directory.CreateDirectory(dir);
 			string fake = Path.Combine(dir, "avrdude");
 			string args = Path.Combine(dir, "args");

@@ -45,6 +45,7 @@
  * 41 接收 C                 A=通道 C 收到的下一个字节, 没有时 A=-1
  * 42 bind NAME              调用宿主服务 NAME (接口函数的 RefValue, 到行尾); 参数在当前帧 FP+偏移处,
  *                            返回值放在 A (AVM.Bind)
+ * 43 syscmd                 让出本毫秒剩余的执行时间 (仿真时界面程序的调度循环每圈执行一次, 空闲时不占满处理器)
  * 伪指令: 标号 L | CODE v1,v2,... (字节 -128..255, 或 &L标号 &H标号 &E标号 = 标号地址的第0/1/2字节)
  *         指令对齐 (补0到4字节边界) | 结束 (其后的文本被忽略)
  * 编码: 操作码1字节; L/N/C 为4字节小端; T 为1字节(类型序号); 读/写/取址 为 操作码,R(0=A,1=B),T,方式,4字节值
@@ -73,7 +74,7 @@ namespace n_Decode
 			"读", "写", "取址", "交换",
 			"加", "减", "乘", "除", "余", "负", "与", "或", "异或", "非", "左移", "右移",
 			"等于", "不等于", "小于", "小于等于", "大于", "大于等于",
-			"发送", "接收", "bind" };
+			"发送", "接收", "bind", "syscmd" };
 
 		//指令格式: 0 无操作数, 1 一个数值, 2 类型, 3 寄存器+类型+操作数, 4 寄存器+操作数, 5 bind, 6 中断未用跳转
 		const int K_NONE = 0, K_VALUE = 1, K_TYPE = 2, K_MEM = 3, K_ADDR = 4, K_BIND = 5, K_BLANK = 6;
@@ -83,7 +84,7 @@ namespace n_Decode
 			K_MEM, K_MEM, K_ADDR, K_NONE,
 			K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE,
 			K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE, K_TYPE,
-			K_VALUE, K_VALUE, K_BIND };
+			K_VALUE, K_VALUE, K_BIND, K_NONE };
 
 		//数据类型, 序号就是指令中的类型码
 		public static readonly string[] TypeName = {

@@ -34,6 +34,7 @@ namespace n_Interface
 		public static int A, B, FP, PC;
 		public static volatile bool isRunning;
 
+		static bool Idle;
 		static int[] RStack;
 		static int RSP;
 		static bool IntEnable;
@@ -127,7 +128,8 @@ namespace n_Interface
 			long Tick = 0;
 			try {
 				while (isRunning) {
-					for (int n = 0; n < InsPerTick && isRunning; n++) {
+					Idle = false;
+					for (int n = 0; n < InsPerTick && isRunning && !Idle; n++) {
 						if (Pending != 0 && IntEnable && !InInt) {
 							EnterInterrupt();
 						}
@@ -271,6 +273,10 @@ namespace n_Interface
 					break;
 				case 17: //关中断
 					IntEnable = false;
+					PC = pc + 1;
+					break;
+				case 43: //syscmd
+					Idle = true;
 					PC = pc + 1;
 					break;
 				case 18: //读

@@ -8,7 +8,7 @@ namespace n_ParseNet
 	//NodeSet[i][0] 为 "@节点类型", 后面是子节点的索引(十进制字符串)或 -1, 位置与文法中的符号位置相同(包括标点);
 	//第 i 个单词就是第 i 个节点 (@终结词), 非终结节点排在所有单词之后. 节点格式:
 	//  @成员列表 成员...                                    @语句列表 语句...
-	//  @元件 访问 名称 = { 成员列表 }                       @连接器 左 =或-> 右 ;
+	//  @元件 访问 名称 = { 成员列表 } (或 unit 名称 { 成员列表 })   @连接器 左 =或-> 右 ;
 	//  @设置芯片 #setcpu CPU    @设置当前包 #resetcompiler   @设置编译参数 #param 词    @系统标志 #flag 词
 	//  @常量定义 访问 const 类型 名称 = 表达式 ;           @变量定义 访问 类型 名称 = 初值 ;
 	//  @虚拟数据定义 访问 vdata 名称 = (@地址范围 ( 起始 , 结束 ) 或 目标名称) ;
@@ -151,6 +151,14 @@ namespace n_ParseNet
 				int l = Take("{");
 				int list = MemberList(true);
 				return Node("@元件", Access, nm, eq, l, list, Take("}"));
+			}
+			//元件的另一种写法: unit 名称 { 成员列表 } (unit 在 = 的位置)
+			if (Is("unit") && isName(1) && W(2) == "{") {
+				int u = P++;
+				int nm = P++;
+				int l = P++;
+				int list = MemberList(true);
+				return Node("@元件", Access, nm, u, l, list, Take("}"));
 			}
 			if (Is("const")) {
 				int c = P++;

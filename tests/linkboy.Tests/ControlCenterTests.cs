@@ -1,0 +1,133 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using n_AVRdude;
+using n_CCode;
+using n_ControlCenter;
+using n_ControlCenter.n_CThread;
+using n_GUIcoder;
+using n_HardModule;
+using n_ImagePanel;
+using n_Interface;
+using n_VM;
+using Xunit;
+
+namespace linkboy.Tests
+{
+	//控制中心: 检查, 编译, 仿真, 下载 (画布 data/hub.linkb: 主控板, D13 上的LED, D2 上的按键, 按下时点亮LED)
+	public class ControlCenterTests
+	{
+		static readonly string Dir = Path.Combine(Path.GetTempPath(), "lb-hub-" + Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
+
+		//打开工程 (复制到临时目录)
+		static ImagePanel Open()
+		{
+			ImagePanel p = CanvasTests.Canvas();
+			Directory.CreateDirectory(Dir);
+			Directory.CreateDirectory(CompilerFrontTests.Dir);
+			File.Copy("data/hub.linkb", Dir + "hub.linkb", true);
+			G.ccode = new CCode(Dir + "hub.linkb");
+			n_Compiler.Compiler.SimTempSource = null;
+			return p;
+		}
+
+		//处理界面消息, 直到条件成立 (最多约5秒)
+		static bool Wait(Func<bool> c)
+		{
+			for (int i = 0; i < 250 && !c(); i++) {
+				Application.DoEvents();
+				Thread.Sleep(20);
+			}
+			return c();
+		}
+
+		//界面生成的程序用到的写法: unit 名称 { } (电路部分), 仿真的调度循环中的 #asm "syscmd" (让出本毫秒剩余的时间)
+		[Fact]
+		public void UnitKeywordAndSyscmdRunOnTheVm()
+		{
+			n_Compiler.Compiler.Compile(CompilerFrontTests.Write("#setcpu VM\nunit U { public uint32 n; }\nuint32 t;\n" +
+				"interrupt[1] void tick() { t += 1; }\nvoid main0() { loop { U.n += 1; #asm \"syscmd\" } }\n#._start_ = main0;\n"), false);
+			Assert.False(n_ET.ET.isErrors(), n_ET.ET.Show());
+			AVM.Init();
+			VM.Init();
+			AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
+			Thread.Sleep(100);
+			AVM.Close();
+			int n = BitConverter.ToInt32(VM.BASE, int.Parse(n_VarList.VarList.Get(n_VarList.VarList.GetStaticIndex("#.U.n")).Address));
+			int t = BitConverter.ToInt32(VM.BASE, int.Parse(n_VarList.VarList.Get(n_VarList.VarList.GetStaticIndex("#.t")).Address));
+			Assert.True(n > 10 && n <= t + 2, n + " " + t);
+		}
+
+		[Fact]
+		public void CheckShowsSyntaxErrorsAndHidesThemWhenCorrect()
+		{
+			Open();
+			CThread.deleShowError show = CThread.D_ShowError;
+			CThread.deleHiddError hide = CThread.D_HiddError;
+			string r = null;
+			CThread.D_ShowError = b => r = "show " + n_ET.ET.Show();
+			CThread.D_HiddError = () => r = "hide";
+			try {
+				G.ccode.UserText = "#setcpu VM\nvoid main0()\n{\n\tbreak;\n}\n#._start_ = main0;\n";
+				G.ccode.Save();
+				ControlCenter.Check(false, false);
+				Assert.True(Wait(() => r != null));
+				Assert.Contains("第4行有错: break语句不能独立出现", r);
+
+				r = null;
+				G.ccode.UserText = G.ccode.UserText.Replace("break;", "");
+				G.ccode.Save();
+				ControlCenter.Check(false, true);
+				Assert.True(Wait(() => r != null));
+				Assert.Equal("hide", r);
+			}
+			finally {
+				CThread.D_ShowError = show;
+				CThread.D_HiddError = hide;
+			}
+		}
+
+		[Fact]
+		public void CompileWritesTheHexOfACanvasProject()
+		{
+			Open();
+			//保存时把界面生成的程序也写入工程文件, 编译的是这个文件
+			GUIcoder.SaveProgram = true;
+			G.ccode.Save();
+			GUIcoder.SaveProgram = false;
+			File.Delete(Dir + "hub.linkb.hex");
+			ControlCenter.Compile(false, false);
+			Assert.False(n_ET.ET.isErrors(), n_ET.ET.Show());
+			CompilerBackTests.CheckHex(File.ReadAllText(Dir + "hub.linkb.hex"));
+		}
+
+		[Fact]
+		public void DownloadCompilesAndStartsAvrdude()
+		{
+			//假的 avrdude 放在 PATH 的最前面, 记录参数和下载的文件
+			DownloadTests.BaseDirectoryEndsWithSlash();
+			string bin = Dir + "bin";
+			Directory.CreateDirectory(bin);
+			string fake = Path.Combine(bin, "avrdude");
+			File.WriteAllText(fake, "#!/bin/sh\necho \"$@\" > '" + Dir + "args'\nf=${7#-Uflash:w:}\ncp \"${f%:i}\" '" + Dir + "flash.hex'\n");
+			Process.Start("chmod", "+x " + fake).WaitForExit();
+			string path = Environment.GetEnvironmentVariable("PATH");
+			Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+			try {
+				Open();
+				AVRdude.myAVRdudeSetForm.comboBoxPort.Items.Add("/dev/ttyUSB9");
+				AVRdude.myAVRdudeSetForm.comboBoxPort.SelectedIndex = 0;
+				ControlCenter.Auto(false, false);
+				Assert.Equal("-v -pm328p -carduino -P/dev/ttyUSB9 -b115200 -D -Uflash:w:" + Dir + "hub.linkb.hex:i\n", File.ReadAllText(Dir + "args"));
+				CompilerBackTests.CheckHex(File.ReadAllText(Dir + "flash.hex"));
+				Assert.Equal("下载完成", n_Debug.Warning.WarningMessage);
+			}
+			finally {
+				Environment.SetEnvironmentVariable("PATH", path);
+				Directory.Delete(bin, true);
+			}
+		}
+	}
+}
