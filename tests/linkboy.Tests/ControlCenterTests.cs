@@ -104,6 +104,29 @@ namespace linkboy.Tests
 		}
 
 		[Fact]
+		public void SimulationRunsTheCanvasOnTheVmAndLightsTheLed()
+		{
+			ImagePanel p = Open();
+			HardModule key = (HardModule)p.myModuleList.GetModuleFromName("按键");
+			HardModule led = (HardModule)p.myModuleList.GetModuleFromName("LED灯");
+			n_SimForm.SimForm.Simlate();
+			Assert.True(Wait(() => G.SimulateMode), n_Debug.Warning.WarningMessage);
+			n_VarNode.VarNode pin = n_VarList.VarList.Get(n_VarList.VarList.GetStaticIndex("#.主控板.D13.D0_OUT"));
+			Func<byte> Pin = () => VM.BASE[int.Parse(pin.Address)];
+			Assert.True(Wait(() => led.DataList[0] == 0 && Pin() == 0 && AVM.isRunning), "A " + led.DataList[0] + Pin() + AVM.isRunning + n_Debug.Warning.WarningMessage);
+
+			//仿真时按下画布上的按键, 事件中的指令点亮LED
+			p.LeftMouseDown(key.MidX, key.MidY);
+			Assert.True(Wait(() => Pin() == 1 && led.DataList[0] == 1), "B " + led.DataList[0] + Pin() + AVM.isRunning + n_Debug.Warning.WarningMessage);
+			p.LeftMouseUp(key.MidX, key.MidY);
+			Assert.Equal("停止仿真", p.GHead.SimButton.tempValue);
+
+			n_SimForm.SimForm.Simlate();
+			Assert.False(AVM.isRunning);
+			Assert.False(G.SimulateMode);
+		}
+
+		[Fact]
 		public void DownloadCompilesAndStartsAvrdude()
 		{
 			//假的 avrdude 放在 PATH 的最前面, 记录参数和下载的文件

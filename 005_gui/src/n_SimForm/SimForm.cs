@@ -4,6 +4,9 @@ namespace n_SimForm
 	using System.Drawing;
 	using System.Windows.Forms;
 	using n_SimPanel;
+	using n_Interface;
+	using n_Linker;
+	using n_VM;
 
 	//仿真场景窗口 (角色, 地图): 仿真开始时显示并按节拍推进场景, 结束时隐藏
 	public class SimForm : Form
@@ -39,14 +42,47 @@ namespace n_SimForm
 			};
 		}
 
-		//仿真开始: 场景中有物体时显示窗口
+		//仿真开始: 虚拟机的通道 (0 虚拟控件, 1 串口: 写入仿真的消息记录, 2 ESP8266) 和系统库的宿主服务连接到界面;
+		//场景中有物体时显示窗口
 		public void SimStart()
 		{
+			AVM.SendByte = delegate(int Channel, byte b) {
+				if (Channel == 0) Linker.AddByte(b);
+				if (Channel == 1) n_SYS.SYS.AddMessage(((char)b).ToString());
+				if (Channel == 2) n_ESP8266.ESP8266.AddByte(b);
+			};
+			Linker.d_SendByte = delegate(byte b) { AVM.Receive(0, b); };
+			n_ESP8266.ESP8266.d_SendByte = delegate(byte b) { AVM.Receive(2, b); };
+			AVM.Bind = SimBind;
+			AVM.ShowError = delegate(string Mes) { n_Debug.Warning.WarningMessage = Mes; };
 			n_SG.SG.Running = true;
+			Linker.Run();
 			RunTimer.Enabled = true;
 			if (SimPanel.O_Start.O_Next != SimPanel.O_End) {
 				Show();
 			}
+		}
+
+		//系统库 (Lib/system/os/remo_sim.txt) 的宿主服务: addr = 模块序号*65536+数据序号, 对应画布上模块的仿真数据
+		static bool SimBind(string Name)
+		{
+			if (Name != "REMO_ModuleWrite" && Name != "REMO_ModuleRead") {
+				return false;
+			}
+			int Addr = BitConverter.ToInt32(VM.BASE, AVM.FP);
+			int Index = Addr >> 16;
+			n_MyObject.MyObject mo = Index < G.CGPanel.myModuleList.MLength ? G.CGPanel.myModuleList.ModuleList[Index] : null;
+			if (mo == null) {
+				AVM.A = 0;
+				return true;
+			}
+			if (Name == "REMO_ModuleWrite") {
+				mo.DataList[Addr & 0xFFFF] = BitConverter.ToInt32(VM.BASE, AVM.FP + 4);
+			}
+			else {
+				AVM.A = mo.DataList[Addr & 0xFFFF];
+			}
+			return true;
 		}
 
 		public void SimEnd()
