@@ -10,23 +10,29 @@ namespace n_TextForm
 		TextBox ValueBox;
 		string Result;
 
-		public TextForm()
+		public TextForm() : this("输入数值", false)
 		{
-			Text = "输入数值";
-			ClientSize = new Size(420, 100);
+		}
+
+		//其他参数输入窗口共用这个窗体: 标题, 是否多行
+		protected TextForm(string Title, bool Multiline)
+		{
+			int h = Multiline ? 200 : 100;
+			Text = Title;
+			ClientSize = new Size(420, h);
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			StartPosition = FormStartPosition.CenterScreen;
 			ValueBox = new TextBox();
-			ValueBox.Multiline = false;
-			ValueBox.SetBounds(10, 10, 400, 100 - 60);
+			ValueBox.Multiline = Multiline;
+			ValueBox.SetBounds(10, 10, 400, h - 60);
 			Controls.Add(ValueBox);
 			Button ok = new Button();
 			ok.Text = "确定";
-			ok.SetBounds(240, 100 - 40, 80, 28);
+			ok.SetBounds(240, h - 40, 80, 28);
 			ok.Click += delegate { Result = ValueBox.Text.Replace("\r", ""); Visible = false; };
 			Button cancel = new Button();
 			cancel.Text = "取消";
-			cancel.SetBounds(330, 100 - 40, 80, 28);
+			cancel.SetBounds(330, h - 40, 80, 28);
 			cancel.Click += delegate { Visible = false; };
 			Controls.Add(ok);
 			Controls.Add(cancel);
