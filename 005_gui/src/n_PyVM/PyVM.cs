@@ -1,6 +1,8 @@
 namespace n_PyVM
 {
+	using System;
 	using System.Threading;
+	using n_Interface;
 	using n_PyVar;
 
 	//Python程序的单步调试: 界面允许执行一步 (isOk=true), 虚拟机执行到下一个停止点后清除isOk并等待
@@ -25,9 +27,20 @@ namespace n_PyVM
 				return;
 			}
 			isOk = false;
-			while (!isOk && Debug) {
+			while (!isOk && Debug && AVM.isRunning) {
 				Thread.Sleep(5);
 			}
+		}
+
+		//仿真虚拟机的宿主服务 (AVM.Bind): PYVM (Lib/system/pyvm/Pack.txt) 每条指令执行前调用 "PYVM.Step",
+		//参数 (int32, 在帧的开头) 为 NEW_INS 的行号或 -1; 其他名称返回 false
+		public static bool Bind(string Name)
+		{
+			if (Name != "PYVM.Step") {
+				return false;
+			}
+			Step(BitConverter.ToInt32(n_VM.VM.BASE, AVM.FP));
+			return true;
 		}
 	}
 }
