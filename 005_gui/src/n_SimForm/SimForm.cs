@@ -63,11 +63,12 @@ namespace n_SimForm
 			}
 		}
 
-		//系统库 (Lib/system/os/remo_sim.txt) 的宿主服务: addr = 模块序号*65536+数据序号, 对应画布上模块的仿真数据
+		//系统库 (Lib/system/os/remo_sim.txt) 的宿主服务: addr = 模块序号*65536+数据序号, 对应画布上模块的仿真数据;
+		//PYVM 的单步服务由 n_PyVM 回答
 		static bool SimBind(string Name)
 		{
 			if (Name != "REMO_ModuleWrite" && Name != "REMO_ModuleRead") {
-				return false;
+				return n_PyVM.PyVM.Bind(Name);
 			}
 			int Addr = BitConverter.ToInt32(VM.BASE, AVM.FP);
 			int Index = Addr >> 16;
