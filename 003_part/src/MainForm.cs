@@ -36,6 +36,9 @@ namespace n_App
 			n_AVRdude.AVRdude.Init();
 			n_Compiler.Compiler.FileLoadInit();
 			n_PyCompiler.Compiler.FileLoadInit();
+			//控制中心只有一个: 先结束之前的窗口启动的工作线程; 它建立仿真的存储器, G.Init 中的 Python 变量查看器 (PyVar.Init) 保存它的引用
+			ControlCenter.Close();
+			ControlCenter.Init();
 			G.Init();
 
 			R_HeadLabel.Init();
@@ -57,9 +60,6 @@ namespace n_App
 		void InitControlCenter(ImagePanel p)
 		{
 			A.isGForm = true;
-			//控制中心只有一个: 先结束之前的窗口启动的工作线程
-			ControlCenter.Close();
-			ControlCenter.Init();
 			ControlCenter.D_StartCompile = delegate(bool ShowForm) {
 				Warning.WarningMessage = null;
 				ImagePanel.ShowMessage = false;

@@ -11,6 +11,8 @@ using n_GUIcoder;
 using n_HardModule;
 using n_ImagePanel;
 using n_Interface;
+using n_PyVar;
+using n_PyVM;
 using n_VM;
 using Xunit;
 
@@ -150,6 +152,64 @@ namespace linkboy.Tests
 			finally {
 				Environment.SetEnvironmentVariable("PATH", path);
 				Directory.Delete(bin, true);
+			}
+		}
+
+		//工程的用户文本是 Python 程序: 仿真时 PYVM 执行它, Python 代码窗口显示程序, 变量查看器读出全局变量, 单步按钮让程序停在下一行
+		[Fact]
+		public void SimulationRunsThePythonUserTextAndTheCodeViewStepsIt()
+		{
+			Open();
+			G.ccode.UserText = "a = 7\nb = a * 3\nwhile True:\n    a = b + 1\n    b = a - 1\n";
+			//其他测试重建了虚拟机的存储器 (VM.Init), 查看器保存的是界面启动时的那个
+			PyVar.BASE = VM.BASE;
+			n_SimForm.SimForm.Simlate();
+			Func<string, int> Global = Name => {
+				int a = PyVar.FrameAddr + n_PyVarList.VarList.Get(n_PyVarList.VarList.GetStaticIndex(Name)).Addr * 2;
+				PyRAM o = new PyRAM();
+				o.Deal(PyVar.BASE[a] + PyVar.BASE[a + 1] * 256);
+				return (int)o.Value;
+			};
+			try {
+				Assert.True(Wait(() => G.SimulateMode), n_Debug.Warning.WarningMessage);
+				Assert.True(Wait(() => Global("a") == 22 && Global("b") == 21), n_Debug.Warning.WarningMessage);
+				Button Step = (Button)G.CodeViewBox.Controls.Find("buttonStep", true)[0];
+				Step.PerformClick();
+				int Line = PyVar.CLine;
+				Assert.True(Line >= 3 && Line <= 5 && !PyVM.isOk, Line + " " + PyVM.isOk);
+				Step.PerformClick();
+				Assert.Equal(Line == 5 ? 3 : Line + 1, PyVar.CLine);
+				//代码窗口选中这一行
+				Assert.Equal((PyVar.CLine - 1).ToString(), G.CodeViewBox.Text);
+			}
+			finally {
+				n_SimForm.SimForm.Simlate();
+				G.CodeViewBox.Close();
+			}
+			Assert.False(PyVM.Debug);
+		}
+
+		//画布上没有主控板 (目标为虚拟机), 只有 Python 程序: PyAuto 编译它并在虚拟机上运行, 不仿真画布
+		[Fact]
+		public void PyAutoRunsThePythonProgramOnTheVm()
+		{
+			CanvasTests.Canvas();
+			Directory.CreateDirectory(Dir);
+			File.WriteAllText(Dir + "py.linkb", "a = 6\nb = a * 7\n" + string.Join("\n", File.ReadAllLines("data/hub.linkb"), 0, 6));
+			G.ccode = new CCode(Dir + "py.linkb");
+			try {
+				ControlCenter.PyAuto(false, false, true);
+				Assert.True(G.SimulateMode, n_Debug.Warning.WarningMessage);
+				Func<string, int> Addr = Name => int.Parse(n_VarList.VarList.GetAddr(n_VarList.VarList.GetStaticIndex("#.PYVM." + Name)));
+				int Slot = Addr("Frame") + n_PyVarList.VarList.Get(n_PyVarList.VarList.GetStaticIndex("b")).Addr * 2;
+				Assert.True(Wait(() => BitConverter.ToInt32(VM.BASE, Addr("RAM") + BitConverter.ToUInt16(VM.BASE, Slot) + 6) == 42));
+				//再次 PyAuto 停止运行
+				ControlCenter.PyAuto(false, false, true);
+				Assert.False(AVM.isRunning);
+			}
+			finally {
+				ControlCenter.StopSim();
+				ControlCenter.linkboySim = true;
 			}
 		}
 	}

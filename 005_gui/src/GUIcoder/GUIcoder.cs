@@ -110,6 +110,7 @@ namespace n_GUIcoder
 					return null;
 				} else {
 					G.CodeBox.SetByteCode(ByteCode);
+					CxCode+="PYVM =\n#include <system"+n_OS.OS.PATH_S+"pyvm"+n_OS.OS.PATH_S+"Pack.txt>\n";
 					return CxCode+ByteCode;
 				}
 			} else {

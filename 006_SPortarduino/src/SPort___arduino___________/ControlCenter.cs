@@ -321,6 +321,13 @@ namespace n_ControlCenter
                     D_StartCompile(isShowForm);
                 }
 
+                n_Compiler.Compiler.SimTempSource = GUIcoder.SysCode + "\n" + GUIcoder.GetUserProgram();
+                if (n_PyET.ET.isErrors())
+                {
+                    CThread.Command = 3;
+                    GUIcoder.isAuto = false;
+                    return;
+                }
                 //执行下载
                 if (isThread)
                 {
@@ -583,6 +590,8 @@ namespace n_ControlCenter
 	                if (G.ccode.ExistPython())
 	                {
 	                    G.CodeViewBox.ResetSim();
+	                    G.CodeViewBox.SetUserText(G.ccode.UserText);
+	                    G.CodeViewBox.Run();
 	  
 	                }
 	                G.CGPanel.GHead.SimButton.tempValue = "停止仿真" ;  

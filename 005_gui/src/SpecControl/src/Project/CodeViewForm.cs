@@ -45,6 +45,8 @@ namespace n_CodeViewForm
 		public void ResetSim()
 		{
 			GPanel.ResetSim();
+			PyVM.Debug = false;
+			PyVM.isOk = false;
 		}
 
 		public void Run()
@@ -95,6 +97,7 @@ namespace n_CodeViewForm
 
 			//设置对话框不会被销毁
 			e.Cancel = true;
+			PyVM.Debug = false;
 		}
 
 		private void ButtonResultClick(object sender, System.EventArgs e)
@@ -172,6 +175,7 @@ namespace n_CodeViewForm
 			}
 
 			PyVM.PCStep = false;
+			PyVM.Debug = true;
 			PyVM.isOk = true;
 			for (int i = 0; ( PyVM.isOk ) && (i < 10); i++)
 			{
@@ -192,6 +196,7 @@ namespace n_CodeViewForm
 			}
 
 			PyVM.PCStep = true;
+			PyVM.Debug = true;
 			PyVM.isOk = true;
 			for (int i = 0; ( PyVM.isOk ) && (i < 10); i++)
 			{
