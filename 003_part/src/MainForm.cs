@@ -35,6 +35,7 @@ namespace n_App
 			n_GUIcoder.ResourceList.Init();
 			n_AVRdude.AVRdude.Init();
 			n_Compiler.Compiler.FileLoadInit();
+			i_Compiler.Compiler.deleShow = n_Debug.Warning.AddErrMessage;
 			n_PyCompiler.Compiler.FileLoadInit();
 			//控制中心只有一个: 先结束之前的窗口启动的工作线程; 它建立仿真的存储器, G.Init 中的 Python 变量查看器 (PyVar.Init) 保存它的引用
 			ControlCenter.Close();

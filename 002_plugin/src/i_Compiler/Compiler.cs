@@ -11,6 +11,10 @@ namespace i_Compiler
 		//编译器内部显示过的信息
 		public static string Message = "";
 
+		//IDE 显示信息的方法, 由界面设置
+		public delegate void D_Show(string Mes);
+		public static D_Show deleShow;
+
 		//读取编译器的数据文件, 文件不存在时报错并返回空的内容
 		public static string OpenCompileFile(string FilePath)
 		{
@@ -26,6 +30,9 @@ namespace i_Compiler
 		{
 			Message += Mes + "\n";
 			Console.Error.WriteLine(Mes);
+			if (deleShow != null) {
+				deleShow(Mes);
+			}
 		}
 	}
 }
