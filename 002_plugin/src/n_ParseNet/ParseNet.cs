@@ -91,7 +91,8 @@ namespace n_ParseNet
 		static bool isName(int k)
 		{
 			string s = W(k);
-			return s != "" && n_CharType.CharType.isLetter(s[0]) && !isKeyWord(s);
+			int Color = 0;
+			return s != "" && n_CharType.CharType.isLetter(s[0]) && !n_KeyWord.KeyWord.isKeyWord(s, ref Color);
 		}
 
 		static int Name()
@@ -685,17 +686,6 @@ namespace n_ParseNet
 		}
 
 		//---------------------------------------------------------------
-		static readonly string[] KeyWords = {
-			"if", "else", "for", "while", "do", "loop", "forever", "switch", "case", "default", "break", "continue",
-			"start", "return", "goto", "once", "const", "public", "private", "link", "interrupt", "callback",
-			"interface", "task", "vdata", "struct", "反复执行", "void", "true", "false", "bit", "bool", "uint8", "int8", "uint16",
-			"int16", "uint24", "int24", "uint32", "int32", "fix" };
-
-		static bool isKeyWord(string s)
-		{
-			return System.Array.IndexOf(KeyWords, s) != -1;
-		}
-
 		static bool isBaseType(string s)
 		{
 			return n_VarType.VarType.GetBaseSize(s) != -1;
