@@ -1,7 +1,6 @@
 namespace n_FunctionList
 {
 	using System.Collections.Generic;
-	using System.Text;
 	using n_FunctionNode;
 
 	//函数列表, 函数按语法树中的顺序编号
@@ -56,15 +55,6 @@ namespace n_FunctionList
 				return -1;
 			}
 			return GetDirectIndex(n_Link.Link.Resolve(Name));
-		}
-
-		public static string Show()
-		{
-			StringBuilder s = new StringBuilder("");
-			for (int i = 0; i < length; i++) {
-				s.Append(i + "\t" + NodeSet[i] + "\n");
-			}
-			return s.ToString();
 		}
 	}
 }

@@ -34,10 +34,5 @@ namespace n_FunctionNode
 			ChipIndex = n_Deploy.Deploy.ChipIndex;
 			InterruptSpaceNumber = -1;
 		}
-
-		public override string ToString()
-		{
-			return InterType + " " + ReturnType + " " + FunctionName + "(" + VarIndexList + ")" + (isUsed ? " used" : "");
-		}
 	}
 }

@@ -6,12 +6,10 @@ namespace n_UnitList
 	public static class UnitList
 	{
 		public static int length;
-		static string[] NameList;
 		static Dictionary<string, int> NameDic;
 
 		public static void Init()
 		{
-			NameList = new string[1000];
 			NameDic = new Dictionary<string, int>();
 			length = 0;
 		}
@@ -24,10 +22,6 @@ namespace n_UnitList
 
 		public static int Add(string Name)
 		{
-			if (length == NameList.Length) {
-				System.Array.Resize(ref NameList, length * 2);
-			}
-			NameList[length] = Name;
 			NameDic[Name] = length;
 			length++;
 			return length - 1;
@@ -41,11 +35,6 @@ namespace n_UnitList
 				return Index;
 			}
 			return -1;
-		}
-
-		public static string GetName(int Index)
-		{
-			return NameList[Index];
 		}
 	}
 }

@@ -1,7 +1,6 @@
 namespace n_VarList
 {
 	using System.Collections.Generic;
-	using System.Text;
 	using n_Config;
 	using n_VarNode;
 
@@ -102,15 +101,6 @@ namespace n_VarList
 					v.Useless = true;
 				}
 			}
-		}
-
-		public static string Show()
-		{
-			StringBuilder s = new StringBuilder("");
-			for (int i = 0; i < length; i++) {
-				s.Append(i + "\t" + NodeSet[i] + "\n");
-			}
-			return s.ToString();
 		}
 	}
 }

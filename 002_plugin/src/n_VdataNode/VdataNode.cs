@@ -31,10 +31,5 @@ namespace n_VdataNode
 			EndAddress = vEndAddress;
 			UnitName = vUnitName;
 		}
-
-		public override string ToString()
-		{
-			return Name + " " + DataType + " " + AddrType + " " + StartAddressConst + "-" + EndAddress + (AutoAllot ? " auto" : "");
-		}
 	}
 }

@@ -1,7 +1,6 @@
 namespace n_WordList
 {
 	using System;
-	using System.Text;
 
 	//单词列表: 词法分析的结果, 每个单词记录所在的文件, 行和列
 	public static class WordList
@@ -66,15 +65,6 @@ namespace n_WordList
 		public static int GetFileIndex(int Index)
 		{
 			return FileIndex[Index];
-		}
-
-		public static string Show()
-		{
-			StringBuilder s = new StringBuilder("");
-			for (int i = 0; i < length; i++) {
-				s.Append(i + "\t" + FileIndex[i] + " " + (Line[i] + 1) + " " + Column[i] + "\t" + Word[i] + "\n");
-			}
-			return s.ToString();
 		}
 	}
 }
