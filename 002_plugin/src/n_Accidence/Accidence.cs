@@ -10,16 +10,8 @@ namespace n_Accidence
 	//单词: 名称(可以是汉字), #名称, #. , 数值, 'c', "字符串" (可带 (unicode) 后缀, @"..." 不转义), oper.lst 中的运算符
 	public static class Accidence
 	{
-		public static string Source;
-
-		public static void Init()
+		public static void CutSource(string Source)
 		{
-			Source = null;
-		}
-
-		public static void CutSource(string vSource)
-		{
-			Source = vSource;
 			WordList.Clear();
 			if (Source == null) {
 				return;

@@ -37,10 +37,6 @@ namespace n_Compiler
 
 		//界面生成的程序, 不为null时代替源文件的内容
 		public static string SimTempSource;
-		//预处理之后的源程序
-		public static string Source;
-		//各个芯片封装后的汇编程序
-		public static string[] ASMList;
 
 		public static string GetDescribe(int StepIndex)
 		{
@@ -71,10 +67,8 @@ namespace n_Compiler
 			Config.Init();
 			n_KeyWord.KeyWord.Init();
 			n_COper.COper.LoadFile();
-			n_Operation.Operation.LoadFile();
 			Include.Init();
 			WordList.Init();
-			Accidence.Init();
 			ParseNet.Init();
 			VarList.Init();
 			n_UnitList.UnitList.Init();
@@ -94,11 +88,6 @@ namespace n_Compiler
 			SimTempSource = null;
 		}
 
-		public static void Close()
-		{
-			Include.Close();
-		}
-
 		static void Reset()
 		{
 			ET.Clear();
@@ -116,7 +105,6 @@ namespace n_Compiler
 			n_Interrupt.Interrupt.Reset();
 			n_Link.Link.Clear();
 			n_Deploy.Deploy.ChipIndex = 0;
-			ASMList = null;
 		}
 
 		//检查语法: 读取, 词法, 语法, 扫描成员, 展开语法树, 错误记录在ET中
@@ -142,7 +130,7 @@ namespace n_Compiler
 			}
 			CompilingStep(STEP_ApplyAddress);
 			Config.SetChipIndex(0);
-			string[] Code = Config.GetCPU().StartsWith("MCS") ? n_Malloc.MallocMcs51.ApplyAddress() : n_Malloc.MallocAvr.ApplyAddress();
+			string[] Code = n_Malloc.MallocAvr.ApplyAddress();
 			if (ET.isErrors()) {
 				return null;
 			}
@@ -152,7 +140,7 @@ namespace n_Compiler
 				return null;
 			}
 			CompilingStep(STEP_ASMPack);
-			ASMList = Box.Pack(Code);
+			string[] ASMList = Box.Pack(Code);
 			if (ET.isErrors()) {
 				return null;
 			}
@@ -171,25 +159,21 @@ namespace n_Compiler
 			return Target;
 		}
 
-		//当前芯片的汇编程序转换为目标文件: AVR 为 Intel HEX 文本; VM 的字节码在 n_Decode.Decode 中, 返回null; 其他芯片为汇编程序
+		//当前芯片的汇编程序转换为目标文件: AVR 为 Intel HEX 文本; VM 的字节码在 n_Decode.Decode 中, 返回null
 		static string Assemble(string ASM)
 		{
-			string CPU = Config.GetCPU();
-			if (CPU.StartsWith("MEGA")) {
+			if (Config.GetCPU().StartsWith("MEGA")) {
 				return n_ATMEGA_Assembler.ATMEGA_Assembler.Assemble(ASM);
 			}
-			if (CPU == "VM") {
-				n_Decode.Decode.Assemble(ASM);
-				return null;
-			}
-			return ASM;
+			n_Decode.Decode.Assemble(ASM);
+			return null;
 		}
 
 		static bool Front(string Path, bool isCheck)
 		{
 			Reset();
 			Step(isCheck, STEP_LoadingFile);
-			Source = Include.IncludeAllFile(Path);
+			string Source = Include.IncludeAllFile(Path);
 			if (ET.isErrors()) {
 				return false;
 			}

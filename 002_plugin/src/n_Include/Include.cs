@@ -29,10 +29,6 @@ namespace n_Include
 			LineLength = 0;
 		}
 
-		public static void Close()
-		{
-		}
-
 		//读取源文件和它包含的所有文件, 出错时返回null
 		public static string IncludeAllFile(string Path)
 		{

@@ -5,10 +5,6 @@ namespace n_Operation
 	//运算的类型规则: 有符号类型, 整数类型, 隐式转换, 重载类型的选择
 	public static class Operation
 	{
-		public static void LoadFile()
-		{
-		}
-
 		//从重载类型列表(例如 uint8,int8,bit)中选出最适合目标类型的类型
 		public static string GetDoubleVarType(string Types, string Target)
 		{
