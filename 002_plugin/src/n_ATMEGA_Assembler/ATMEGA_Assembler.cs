@@ -5,7 +5,6 @@ namespace n_ATMEGA_Assembler
 {
 	using n_ASMLabel;
 	using n_ET;
-	using n_HEXToDEC;
 
 	//AVR单片机(ATMEGA系列)汇编器: 把汇编程序文本转换为 Intel HEX 文本
 	//标号的值为字地址; .org 的参数为字地址; 扫描两遍, 第一遍记录标号, 第二遍生成代码
@@ -765,10 +764,6 @@ namespace n_ATMEGA_Assembler
 			{
 				Error("数值格式错误: " + s);
 				return 0;
-			}
-			if (Base == 16)
-			{
-				return (uint)HEXToDEC.GetDecValue(t);
 			}
 			return v;
 		}
