@@ -1,6 +1,5 @@
 namespace i_Compiler
 {
-	using System;
 	using System.IO;
 	using n_ET;
 	using n_OS;
@@ -29,7 +28,6 @@ namespace i_Compiler
 		public static void Show(string Mes)
 		{
 			Message += Mes + "\n";
-			Console.Error.WriteLine(Mes);
 			if (deleShow != null) {
 				deleShow(Mes);
 			}
