@@ -16,10 +16,6 @@ namespace n_PyByteCode
 		static string[] NameList = new string[256];
 		public static int length;
 
-		static PyInnerFunc()
-		{
-			Clear();
-		}
 		//回到只有内置函数的状态
 		public static void Clear()
 		{
@@ -48,10 +44,6 @@ namespace n_PyByteCode
 				if (NameList[i] == Name) return i;
 			}
 			return -1;
-		}
-		public static string GetName(int Index)
-		{
-			return NameList[Index];
 		}
 	}
 }

@@ -39,12 +39,10 @@ namespace n_PyWordList
 		}
 		public static int GetLine(int Index)
 		{
-			if (Index < 0 || Index >= length) throw new System.IndexOutOfRangeException("词序号超出范围: " + Index);
 			return Lines[Index];
 		}
 		public static int GetColumn(int Index)
 		{
-			if (Index < 0 || Index >= length) throw new System.IndexOutOfRangeException("词序号超出范围: " + Index);
 			return Columns[Index];
 		}
 		//Python程序只有一个源文件
