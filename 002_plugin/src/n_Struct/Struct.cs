@@ -15,7 +15,6 @@ namespace n_Struct
 
 		public static void Record()
 		{
-			StructList.Clear();
 			Parse.DealWith(ref UnitName, 成员列表);
 		}
 
