@@ -1,44 +1,20 @@
 namespace n_SG_MySprite
 {
-	using System;
-	using System.Drawing;
 	using n_SG_MyControl;
 	using n_SG;
 
-	//角色控件: 显示图片列表中的一张图片
-	//寄存器 32 写入当前图片序号; 指令 16 设置图片列表 (GBK字符串, 以|分隔的图片路径)
+	//角色控件: 界面控件模块 Sprite 的虚拟控件 (UIModule.myControl). 程序中还没有创建它的地方,
+	//Sprite 的图片设置窗口 (SpriteSetForm) 只用到这个类型; 这里是一个只有通用属性和边框的控件
 	public class MySprite : MyControl
 	{
-		public const int CMD_SetImageList = 16;
-		public const int Reg_ImageIndex = 32;
-
-		public Bitmap[] ImageList;
-		public int ImageIndex;
-
 		public MySprite(int x, int y, int w, int h) : base(x, y, w, h)
 		{
-			ImageList = new Bitmap[0];
-		}
-
-		public void SetImageList(string List)
-		{
-			string[] s = List.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-			ImageList = new Bitmap[s.Length];
-			for (int i = 0; i < s.Length; i++) {
-				ImageList[i] = new Bitmap(n_CommonData.CommonData.Flag_GetRealPath(s[i]));
-			}
-			ImageIndex = 0;
 		}
 
 		public override void Draw()
 		{
 			if (!Visible) return;
-			if (ImageIndex >= 0 && ImageIndex < ImageList.Length) {
-				SG.MBitmap.Draw(ImageList[ImageIndex], GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
-			}
-			else {
-				SG.MRectangle.Draw(FrameColor, 1, GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
-			}
+			SG.MRectangle.Draw(FrameColor, 1, GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
 		}
 
 		public override bool TouchDown(int x, int y)
@@ -59,24 +35,7 @@ namespace n_SG_MySprite
 
 		public override void Decode(int Command, byte[] Buffer)
 		{
-			if (Command == CMD_SetImageList) {
-				SetImageList(DecodeGBK(Buffer));
-			}
-			else {
-				V_Decode(Command, Buffer);
-			}
-		}
-
-		protected override int ExRead(int Addr)
-		{
-			if (Addr == Reg_ImageIndex) return ImageIndex;
-			return base.ExRead(Addr);
-		}
-
-		protected override void ExWrite(int Addr, int Data)
-		{
-			if (Addr == Reg_ImageIndex) ImageIndex = Data;
-			else base.ExWrite(Addr, Data);
+			V_Decode(Command, Buffer);
 		}
 	}
 }
