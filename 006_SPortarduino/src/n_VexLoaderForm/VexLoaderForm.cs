@@ -42,10 +42,10 @@ namespace n_VexLoaderForm
 			Controls.Add(ok);
 		}
 
-		//下载文件, 为null时下载最近编译的目标文件
+		//下载最近编译的目标文件 (控制中心调用时 Path 为 null)
 		public void Run(string Path)
 		{
-			FilePath = Path != null ? Path : TargetFile.GetTargetFilePath();
+			FilePath = TargetFile.GetTargetFilePath();
 			MesLabel.Text = FilePath;
 			PortBox.Items.Clear();
 			string[] list = MySerialPort.GetFullNameList();
