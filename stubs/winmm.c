@@ -2,7 +2,7 @@
  * midiOutShortMsg, midiOutClose; c_PlaySound.PlaySound: mciSendString). Nothing is played; each call is
  * recorded as one line in the file named by the environment variable WINMM_RECORD (if set), e.g.
  *   midiOutShortMsg 00643C91
- * Built by .ci/run into stubs/libwinmm.so (gcc -shared -fPIC); the project copies it next to linkboy.exe,
+ * Built by 003_part/linkboy.csproj into stubs/libwinmm.so (gcc -shared -fPIC) and copied next to linkboy.exe,
  * where Mono finds it for [DllImport("winmm.dll")]. */
 #include <stdio.h>
 #include <stdlib.h>

@@ -4,7 +4,7 @@ namespace n_timeEXPForm
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	//时间的输入窗口: 表达式中返回 @WORD {时:分秒00} (十六进制, 打包为一个32位数), 其他情况返回 "年-月-日 时:分:秒"
+	//时间的输入窗口: 表达式中返回 @WORD {时:分秒00} (十六进制, 打包为一个32位数), 其他情况返回 "年-月-日_时:分:秒"
 	public class timeEXPForm : Form
 	{
 		DateTimePicker Picker;
