@@ -94,10 +94,13 @@ namespace linkboy.Tests
 			var img = new Bitmap(8, 8);
 			Graphics.FromImage(img).Clear(Color.Lime);
 			img.Save(Path.Combine(dir, "bg.png"), System.Drawing.Imaging.ImageFormat.Png);
-			n_CommonData.CommonData.ProjectPath = dir;
+			var code = G.ccode;
+			G.ccode = new n_CCode.CCode();
+			G.ccode.FilePath = dir + Path.DirectorySeparatorChar;	//背景图片相对当前工程的目录
 			var panel = Add(new n_SG_MyPanel.MyPanel(0, 0, 200, 100), 5);
 			Send(16, 5, Gbk("标题"));
 			Send(48, 5, Gbk("bg.png"));
+			G.ccode = code;
 			panel.TouchDown(30, 40);
 			panel.SetMouseLocation(30, 40);
 			Send(160, 5);

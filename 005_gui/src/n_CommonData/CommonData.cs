@@ -6,32 +6,10 @@ namespace n_CommonData
 	//当前工程的公共数据: 工程目录和保存在工程里的文件路径的还原
 	public static class CommonData
 	{
-		//当前打开的工程所在的目录, 打开工程时设置
-		public static string ProjectPath;
-
-		static CommonData()
-		{
-			Init();
-		}
-
-		public static void Init()
-		{
-			ProjectPath = "";
-		}
-
-		//工程目录, 以分隔符结尾; 没有打开工程时为空
+		//当前打开的工程所在的目录, 以分隔符结尾; 没有打开工程时为空
 		public static string GetBasePath()
 		{
-			if (ProjectPath == null || ProjectPath == "")
-			{
-				return "";
-			}
-			string p = ProjectPath.Replace("\\", OS.PATH_S);
-			if (!p.EndsWith(OS.PATH_S))
-			{
-				p += OS.PATH_S;
-			}
-			return p;
+			return G.ccode == null ? "" : G.ccode.FilePath;
 		}
 
 		//把工程里保存的路径还原为实际路径:
