@@ -11,8 +11,6 @@ namespace n_MidPortList
 
 		MidPort[][] List;
 		int[] Length;
-		Port[] FromPort;
-		Port[] ToPort;
 
 		//正在拖动的折点
 		public MidPort MouseOnPort;
@@ -22,8 +20,6 @@ namespace n_MidPortList
 		{
 			List = new MidPort[100][];
 			Length = new int[100];
-			FromPort = new Port[100];
-			ToPort = new Port[100];
 		}
 
 		public void Clear()
@@ -42,8 +38,6 @@ namespace n_MidPortList
 				int n = Math.Max(l + 1, List.Length * 2);
 				Array.Resize(ref List, n);
 				Array.Resize(ref Length, n);
-				Array.Resize(ref FromPort, n);
-				Array.Resize(ref ToPort, n);
 			}
 		}
 
@@ -99,8 +93,6 @@ namespace n_MidPortList
 			}
 			List[l] = null;
 			Length[l] = 0;
-			FromPort[l] = null;
-			ToPort[l] = null;
 		}
 
 		//导线反向时折点的顺序也反向
@@ -113,11 +105,9 @@ namespace n_MidPortList
 			}
 		}
 
-		//记录折点表所属导线的两端针脚
+		//绘制导线时告知折点表两端的针脚; 折点表只按序号使用, 没有读取针脚的地方, 所以不记录
 		public void SetPort(int l, Port From, Port To)
 		{
-			FromPort[l] = From;
-			ToPort[l] = To;
 		}
 
 		public int GetLength(int l)
