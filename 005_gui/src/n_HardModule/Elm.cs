@@ -19,11 +19,9 @@ namespace n_HardModule
 		//仿真时电路引擎的内存
 		public static byte[] BASE;
 
-		static Pen ElmPen;
-
+		//元件的图片来自模块文件, 没有公共资源需要创建
 		public static void Init()
 		{
-			ElmPen = new Pen(Color.SlateGray, 1);
 		}
 
 		//元件的类型由模块的基本名称决定: 名称为类型名, 可以带 C_ 前缀
