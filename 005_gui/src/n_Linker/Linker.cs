@@ -55,15 +55,6 @@ namespace n_Linker
 			ControlList[c.ID] = c;
 		}
 
-		//清除所有登记的控件
-		public static void Clear()
-		{
-			for (int i = 0; i < MaxID; i++)
-			{
-				ControlList[i] = null;
-			}
-		}
-
 		//仿真开始, 清空接收缓冲并通知各个控件
 		public static void Run()
 		{
