@@ -8,7 +8,6 @@ namespace n_CodeOutForm
 	public class CodeForm : Form
 	{
 		RichTextBox ResultBox;
-		public string ByteCode;
 
 		public CodeForm()
 		{
@@ -27,7 +26,6 @@ namespace n_CodeOutForm
 
 		public void SetByteCode(string Code)
 		{
-			ByteCode = Code;
 			ResultBox.Text = Code;
 		}
 
