@@ -248,41 +248,7 @@ namespace n_GUIcoder
 			}
 		}
 
-		static int EventInsConfig(MyObjectList ml, string[][] ConfigList, int i)
-		{
-			string Name = null, Group = null, Par = null;
-			int x = 0, y = 0, Angle = 0;
-			bool isNote = false, ShowFollow = true;
-			for (i++; i < ConfigList.Length && ConfigList[i][0] != "[/EventIns]"; i++) {
-				if (!InsItem(ConfigList[i], ref Name, ref Group, ref isNote, ref Par, ref x, ref y, ref Angle, ref ShowFollow)) {
-					ConfigError("<EventInsConfig> 未知的配置项: " + ConfigList[i][0]);
-				}
-			}
-			EventIns ins = new EventIns();
-			ins.SetUserValue(Name, Group, Par, x, y, Angle, ShowFollow);
-			ins.isNote = isNote;
-			ml.Add(ins);
-			return i;
-		}
-
-		static int ForeverInsConfig(MyObjectList ml, string[][] ConfigList, int i)
-		{
-			string Name = null, Group = null, Par = null;
-			int x = 0, y = 0, Angle = 0;
-			bool isNote = false, ShowFollow = true;
-			for (i++; i < ConfigList.Length && ConfigList[i][0] != "[/ForeverIns]"; i++) {
-				if (!InsItem(ConfigList[i], ref Name, ref Group, ref isNote, ref Par, ref x, ref y, ref Angle, ref ShowFollow)) {
-					ConfigError("<ForeverInsConfig> 未知的配置项: " + ConfigList[i][0]);
-				}
-			}
-			ForeverIns ins = new ForeverIns();
-			ins.SetUserValue(Name, Group, x, y, Angle);
-			ins.isNote = isNote;
-			ml.Add(ins);
-			return i;
-		}
-
-		//带一个表达式参数的指令: 循环, 等待, 功能
+		//事件, 反复执行, 以及带一个表达式参数的指令: 循环, 等待, 功能
 		static int ParInsConfig(MyObjectList ml, string[][] ConfigList, int i, MyIns ins, string End)
 		{
 			string Name = null, Group = null, Par = null;
@@ -293,12 +259,24 @@ namespace n_GUIcoder
 					ConfigError("<" + End + "> 未知的配置项: " + ConfigList[i][0]);
 				}
 			}
+			if (ins is EventIns) ((EventIns)ins).SetUserValue(Name, Group, Par, x, y, Angle, ShowFollow);
+			if (ins is ForeverIns) ((ForeverIns)ins).SetUserValue(Name, Group, x, y, Angle);
 			if (ins is LoopIns) ((LoopIns)ins).SetUserValue(Name, Group, Par, x, y, Angle);
 			if (ins is WaitIns) ((WaitIns)ins).SetUserValue(Name, Group, Par, x, y, Angle);
 			if (ins is FuncIns) ((FuncIns)ins).SetUserValue(Name, Group, Par, x, y, Angle);
 			ins.isNote = isNote;
 			ml.Add(ins);
 			return i;
+		}
+
+		static int EventInsConfig(MyObjectList ml, string[][] ConfigList, int i)
+		{
+			return ParInsConfig(ml, ConfigList, i, new EventIns(), "[/EventIns]");
+		}
+
+		static int ForeverInsConfig(MyObjectList ml, string[][] ConfigList, int i)
+		{
+			return ParInsConfig(ml, ConfigList, i, new ForeverIns(), "[/ForeverIns]");
 		}
 
 		static int LoopInsConfig(MyObjectList ml, string[][] ConfigList, int i)
