@@ -147,25 +147,12 @@ namespace n_SG_MyBle20
 
         protected override int ExRead(int Addr)
         {
-            if (Addr == v_Data)
+            if (Addr == v_Data || Addr == v_Number || Addr == v_CData)
             {
-                return DL[v_Data];
+                return DL[Addr];
             }
-            else
-                if (Addr == v_Number)
-                {
-                    return DL[v_Number];
-                }
-                else
-                    if (Addr == v_CData)
-                    {
-                        return DL[v_CData];
-                    }
-                    else
-                    {
-                        VCodeReadError(Addr);
-                        return 0;
-                    }
+            VCodeReadError(Addr);
+            return 0;
         }
 
         private void DataReceived(byte b)
