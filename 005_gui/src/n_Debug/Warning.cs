@@ -1,7 +1,5 @@
 namespace n_Debug
 {
-	using System;
-
 	//提示信息: 画布上显示的警告, 生成代码时的冲突信息, 程序内部异常
 	public static class Warning
 	{
@@ -22,10 +20,9 @@ namespace n_Debug
 			WarningMessage += Mes + "\n";
 		}
 
-		//程序内部异常, 同时在画布上提示
+		//程序内部异常, 在画布上提示
 		public static void BUG(string Mes)
 		{
-			Console.Error.WriteLine("BUG: " + Mes);
 			WarningMessage += "\n程序内部异常: " + Mes;
 		}
 	}
