@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -13,6 +14,7 @@ using n_ImagePanel;
 using n_Interface;
 using n_PyVar;
 using n_PyVM;
+using n_UIModule;
 using n_VM;
 using Xunit;
 
@@ -126,6 +128,53 @@ namespace linkboy.Tests
 			n_SimForm.SimForm.Simlate();
 			Assert.False(AVM.isRunning);
 			Assert.False(G.SimulateMode);
+		}
+
+		//画布上的界面控件模块 (标签, 按驱动文件保存): 仿真开始时得到ID为1的虚拟标签, 按键事件中的指令经过通道0 让它显示数值,
+		//画布上显示出来; 画布上的鼠标按下交给虚拟标签
+		[Fact]
+		public void SimulationGivesTheLabelModuleItsVirtualControl()
+		{
+			ImagePanel p = Open();
+			File.WriteAllText(Dir + "label.linkb", File.ReadAllText("data/hub.linkb").Replace("?void @MFUNC LED灯 点亮", "?void @MFUNC 标签 显示数值 ( ?int32 @WORD -123 )")
+				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib common/label/Pack.B,\n//[名称] 标签,\n//[语言] chinese,\n//[坐标] X = 300,\n//[坐标] Y = 450,\n//[组件结束],\n//[EventIns],"));
+			G.ccode = new CCode(Dir + "label.linkb");
+			UIModule label = (UIModule)p.myModuleList.GetModuleFromName("标签");
+			HardModule key = (HardModule)p.myModuleList.GetModuleFromName("按键");
+			//标签中间的区域 (屏幕坐标) 里深色的像素数
+			Func<int> Dark = () => {
+				int n = 0;
+				using (Bitmap b = new Bitmap(p.Width, p.Height)) {
+					p.DrawToBitmap(b, new Rectangle(0, 0, p.Width, p.Height));
+					for (int x = label.SX + 3; x < label.SX + label.Width - 3; x++) {
+						for (int y = label.SY + 3; y < label.SY + label.Height - 3; y++) {
+							n += b.GetPixel((x + p.StartX) * ImagePanel.AScale / 1024, (y + p.StartY) * ImagePanel.AScale / 1024).GetBrightness() < 0.3 ? 1 : 0;
+						}
+					}
+				}
+				return n;
+			};
+			n_SimForm.SimForm.Simlate();
+			try {
+				Assert.True(Wait(() => G.SimulateMode && AVM.isRunning), n_Debug.Warning.WarningMessage);
+				n_SG_MyLabel.MyLabel c = (n_SG_MyLabel.MyLabel)label.myControl;
+				Assert.Same(c, n_Linker.Linker.ControlList[1]);
+				Assert.Equal(new[] { 1, label.SX, label.SY }, new[] { c.ID, c.V_StaX, c.V_StaY });
+				Assert.Equal(0, Dark());
+
+				p.LeftMouseDown(key.MidX, key.MidY);
+				Assert.True(Wait(() => c.Text == "-123"), c.Text + n_Debug.Warning.WarningMessage);
+				p.LeftMouseUp(key.MidX, key.MidY);
+				Assert.True(Dark() > 20);
+
+				p.LeftMouseDown(label.MidX, label.MidY);
+				Assert.True(c.isTouchDown);
+				p.LeftMouseUp(label.MidX, label.MidY);
+				Assert.False(c.isTouchDown);
+			}
+			finally {
+				n_SimForm.SimForm.Simlate();
+			}
 		}
 
 		[Fact]

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
 using n_Linker;
 using n_SG;
 using n_SYS;
@@ -157,22 +159,25 @@ namespace linkboy.Tests
 				"midiOutShortMsg 00003E81" }, File.ReadAllLines(rec));
 		}
 
+		//仿真窗口上按下和松开按键 (和画布上一样交给 n_KeyBoard), 键盘控件报告事件
 		[Fact]
 		public void KeyboardControlReportsKeyEvents()
 		{
+			CanvasTests.Canvas();
 			Reset();
 			n_KeyBoard.KeyBoard.Init();
+			Action<string> Key = On => typeof(Control).GetMethod(On, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(G.SimBox, new object[] { new KeyEventArgs(Keys.A) });
 			Add(new n_SG_MyKeyBoard.MyKeyBoard(), 7);
 			Send(16, 7, Gbk("0 A"));
 			Send(34, 7);
 			Send(32, 7, Int(3));
-			n_KeyBoard.KeyBoard.KeyDown(65);
-			n_KeyBoard.KeyBoard.KeyDown(65);	//按住时系统重复的按下不报告
+			Key("OnKeyDown");
+			Key("OnKeyDown");	//按住时系统重复的按下不报告
 			for (int i = 0; i < 3; i++) n_KeyBoard.KeyBoard.Tick();
-			n_KeyBoard.KeyBoard.KeyUp(65);
+			Key("OnKeyUp");
 			Assert.Equal("55-06-01-07-01-00-00-00-00-55-06-01-07-04-00-00-00-00-55-06-01-07-02-00-00-00-00", Sent());
 			Send(35, 7);
-			n_KeyBoard.KeyBoard.KeyDown(65);
+			Key("OnKeyDown");
 			Assert.Equal("", Sent());
 		}
 	}

@@ -60,12 +60,16 @@ namespace n_GUIcoder
 			ControlNumber = MaxChip + 1;
 		}
 
-		//电脑端控件的通信通道: 芯片上的通道模块名称
+		//电脑端控件: 通信通道为芯片上的通道模块; 每个界面控件模块的驱动得到它的控件ID (driver.ID, 见 UIModule.GetID)
 		static string ConvertClientGUI(int ChipIndex, MyObjectList ml, ref string TopCode, ref string ClientChannelName)
 		{
 			foreach (MyObject mo in ml) {
 				if (mo.ChipIndex == ChipIndex && mo is HardModule && ((HardModule)mo).isClientChannel) {
 					ClientChannelName = mo.Name;
+				}
+				if (mo.ChipIndex == ChipIndex && mo is UIModule) {
+					TopCode += "const uint8 " + mo.Name + "_control_ID = " + ((UIModule)mo).GetID() + ";\n";
+					TopCode += mo.Name + ".driver.ID = " + mo.Name + "_control_ID;\n";
 				}
 			}
 			return null;

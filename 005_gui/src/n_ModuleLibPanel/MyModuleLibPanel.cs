@@ -108,9 +108,11 @@ namespace n_ModuleLibPanel
 				Name = Base + i;
 			}
 			m.SetUserValue(Name, null, m.LanguageList[li], m.Width / 2, m.Height / 2, 0, false);
-			m.isNewTick = 3;
-			m.ignoreHit = true;
-			G.CGPanel.myModuleList.Add(m);
+			//电脑端的界面控件模块放到画布上的是 UIModule (和读取工程时一样)
+			n_MyFileObject.MyFileObject mo = m.isClientModule ? (n_MyFileObject.MyFileObject)new n_UIModule.UIModule(m) : m;
+			mo.isNewTick = 3;
+			mo.ignoreHit = true;
+			G.CGPanel.myModuleList.Add(mo);
 			if (G.ccode != null) G.ccode.isChanged = true;
 			return m;
 		}

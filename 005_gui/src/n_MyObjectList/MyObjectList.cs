@@ -319,9 +319,10 @@ namespace n_MyObjectList
 			}
 		}
 
-		//仿真时的按键
+		//仿真时的按键: 模块绑定的按键, 电脑键盘监听 (n_KeyBoard)
 		public void MyKeyDown(System.Windows.Forms.Keys k)
 		{
+			n_KeyBoard.KeyBoard.KeyDown((int)k);
 			foreach (MyObject mo in this) {
 				if (mo is HardModule) ((HardModule)mo).MyKeyDown(k);
 			}
@@ -329,6 +330,7 @@ namespace n_MyObjectList
 
 		public void MyKeyUp(System.Windows.Forms.Keys k)
 		{
+			n_KeyBoard.KeyBoard.KeyUp((int)k);
 			foreach (MyObject mo in this) {
 				if (mo is HardModule) ((HardModule)mo).MyKeyUp(k);
 			}

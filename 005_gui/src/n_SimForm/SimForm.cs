@@ -34,8 +34,13 @@ namespace n_SimForm
 			RunTimer.Interval = 40;
 			RunTimer.Tick += delegate {
 				SimPanel.RunStep();
+				n_KeyBoard.KeyBoard.Tick();
 				SPanel.Invalidate();
 			};
+			//仿真时的按键和画布上的一样处理 (模块绑定的按键, 电脑键盘监听)
+			KeyPreview = true;
+			KeyDown += delegate(object s, KeyEventArgs e) { G.CGPanel.myModuleList.MyKeyDown(e.KeyCode); };
+			KeyUp += delegate(object s, KeyEventArgs e) { G.CGPanel.myModuleList.MyKeyUp(e.KeyCode); };
 			FormClosing += delegate(object s, FormClosingEventArgs e) {
 				e.Cancel = true;
 				Visible = false;
@@ -43,7 +48,7 @@ namespace n_SimForm
 		}
 
 		//仿真开始: 虚拟机的通道 (0 虚拟控件, 1 串口: 写入仿真的消息记录, 2 ESP8266) 和系统库的宿主服务连接到界面;
-		//场景中有物体时显示窗口
+		//画布上的界面控件模块创建各自的虚拟控件 (之后 Linker.Run 通知各个控件); 场景中有物体时显示窗口
 		public void SimStart()
 		{
 			AVM.SendByte = delegate(int Channel, byte b) {
@@ -56,6 +61,11 @@ namespace n_SimForm
 			AVM.Bind = SimBind;
 			AVM.ShowError = delegate(string Mes) { n_Debug.Warning.WarningMessage = Mes; };
 			n_SG.SG.Running = true;
+			Linker.Init();
+			n_KeyBoard.KeyBoard.Init();
+			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
+				if (mo is n_UIModule.UIModule) ((n_UIModule.UIModule)mo).CreateControl();
+			}
 			Linker.Run();
 			RunTimer.Enabled = true;
 			if (SimPanel.O_Start.O_Next != SimPanel.O_End) {

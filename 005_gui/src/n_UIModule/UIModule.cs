@@ -80,6 +80,37 @@ namespace n_UIModule
 			return ImageName;
 		}
 
+		//控件的ID: 画布上的第几个界面控件模块 (从1开始), 芯片端的驱动用它 (driver.ID) 访问仿真界面上的虚拟控件
+		public int GetID()
+		{
+			int n = 0;
+			foreach (MyObject mo in myObjectList) {
+				if (mo is UIModule) n++;
+				if (mo == this) break;
+			}
+			return n;
+		}
+
+		//仿真开始: 按控件类型创建虚拟控件, 放在模块的位置, 按ID登记到 Linker; 没有对应的虚拟控件时为 null
+		public void CreateControl()
+		{
+			switch (GetControlType()) {
+				case "Label": myControl = new n_SG_MyLabel.MyLabel(BackColor, Text, (int)TextFont.Size, ForeColor, SX, SY, Width, Height); break;
+				case "SYS_Keyboard": myControl = new n_SG_MyKeyBoard.MyKeyBoard(); break;
+				case "MIDI": myControl = new n_SG_MyMIDI.MyMIDI(); break;
+				case "OpenCV": myControl = new n_SG_MyOpenCV.MyOpenCV(BackColor, TextFont.Size, ForeColor, SX, SY, Width, Height); break;
+				case "Sprite": myControl = new n_SG_MySprite.MySprite(SX, SY, Width, Height); break;
+				default: myControl = null; return;
+			}
+			myControl.V_StaX = SX;
+			myControl.V_StaY = SY;
+			myControl.DL_Width = Width;
+			myControl.DL_Height = Height;
+			myControl.FrameColor = FrameColor;
+			myControl.ID = GetID();
+			n_Linker.Linker.AddControl(myControl);
+		}
+
 		public override void Remove()
 		{
 			CommonRemove();
@@ -112,6 +143,10 @@ namespace n_UIModule
 
 		public override void DrawSim(Graphics g)
 		{
+			if (myControl == null) return;
+			n_SG.SG.SetObject(g);
+			myControl.Draw();
+			n_SG.SG.SetPreObject();
 		}
 
 		public override void DrawHighLight(Graphics g)
@@ -122,6 +157,7 @@ namespace n_UIModule
 
 		public override bool MouseDown1(int mX, int mY)
 		{
+			if (G.SimulateMode && myControl != null) return myControl.TouchDown(mX, mY);
 			if (!MouseIsInside(mX, mY)) {
 				isHighLight = false;
 				return false;
@@ -139,6 +175,7 @@ namespace n_UIModule
 
 		public override void MouseUp1(int mX, int mY)
 		{
+			if (G.SimulateMode && myControl != null) myControl.TouchUp(mX, mY);
 			if (isNewTick == 0) {
 				isMousePress = false;
 				ignoreHit = false;
@@ -160,6 +197,7 @@ namespace n_UIModule
 				return 2;
 			}
 			if (isNewTick > 0) isNewTick--;
+			if (G.SimulateMode && myControl != null) myControl.TouchMove(mX, mY);
 			if (!MouseIsInside(mX, mY) && !isMousePress) return 0;
 			for (int i = 0; i < IPortList.Length; i++) {
 				if (IPortList[i].isMouseInPort(mX, mY)) myObjectList.MouseOnIPort = IPortList[i];
