@@ -41,5 +41,5 @@
 	}
 	public 点亮 = light;
 	public 熄灭 = close;
-	public 设置亮度为 = set;
+	public 设置亮度为_ = set;
 }
