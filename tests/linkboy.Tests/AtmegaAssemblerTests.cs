@@ -54,7 +54,7 @@ namespace linkboy.Tests
 			Assert.Contains(":020000021000EC\n", hex);
 			Assert.EndsWith(":00000001FF\n", hex);
 
-			string dir = Path.Combine(Path.GetTempPath(), "avrasm_test");
+			string dir = CompilerFrontTests.Dir;
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(Path.Combine(dir, "t.hex"), hex);
 			Run("avr-objcopy", "-I ihex -O binary t.hex t.bin", dir);

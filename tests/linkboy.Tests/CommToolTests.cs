@@ -25,7 +25,7 @@ namespace linkboy.Tests
 			CanvasTests.Canvas();
 			//LED 模块的副本, 配置文件加上组件文件一项以便单独读取
 			string led = OS.ModuleLibPath + "common" + OS.PATH_S + "led" + OS.PATH_S;
-			string dir = OS.ModuleLibPath + "commtool" + OS.PATH_S;
+			string dir = OS.ModuleLibPath + "commtool" + System.Diagnostics.Process.GetCurrentProcess().Id + OS.PATH_S;
 			string path = dir + "Pack.B";
 			Directory.CreateDirectory(dir + "Pack");
 			foreach (string f in Directory.GetFiles(led + "Pack"))

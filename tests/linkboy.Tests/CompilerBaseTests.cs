@@ -103,7 +103,7 @@ namespace linkboy.Tests
 		public void MacroExpandsRulesWithParametersAndLabels()
 		{
 			ResetTables("x");
-			string dir = Path.Combine(Path.GetTempPath(), "lb-macro");
+			string dir = CompilerFrontTests.Dir;
 			foreach (string cpu in new[] { "MCS51", "ATMEGA", "SPCE061A", "CORTEX M0", "VM" }) {
 				Directory.CreateDirectory(Path.Combine(dir, "CPU", cpu));
 				File.WriteAllText(Path.Combine(dir, "CPU", cpu, "asmoper.lst"),

@@ -89,7 +89,7 @@ namespace linkboy.Tests
 			}
 			Assert.True(blue);	//第2通道的数据线 (蓝色) 画在零线上方20处
 
-			string dir = Path.Combine(Path.GetTempPath(), "lbsim");
+			string dir = CompilerFrontTests.Dir;
 			Directory.CreateDirectory(dir);
 			var img = new Bitmap(8, 8);
 			Graphics.FromImage(img).Clear(Color.Lime);
