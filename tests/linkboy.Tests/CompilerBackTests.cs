@@ -71,8 +71,8 @@ namespace linkboy.Tests
 			Assert.Contains("未知的汇编指令: bind", i_Compiler.Compiler.Message);
 		}
 
-		//在 VM 上运行, 等到主函数返回(或 Stop 为 true 时等到 ticks>=3 再关闭)
-		static byte[] RunVm(string Source, bool Stop = false)
+		//在 VM 上运行, 等到主函数返回(或 Stop 为 true 时等到 ticks>=20 再关闭, 关闭后程序不再运行)
+		static void RunVm(string Source, bool Stop = false)
 		{
 			string[] r = Compile(Source);
 			Assert.False(ET.isErrors(), ET.Show() + i_Compiler.Compiler.Message);
@@ -80,14 +80,16 @@ namespace linkboy.Tests
 			AVM.Init();
 			VM.Init();
 			AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
-			for (int i = 0; i < 500 && AVM.isRunning && !(Stop && Get("ticks") >= 3); i++)
+			for (int i = 0; i < 500 && AVM.isRunning && !(Stop && Get("ticks") >= 20); i++)
 				Thread.Sleep(10);
 			if (Stop) {
 				Assert.True(AVM.isRunning);
 				AVM.Close();
+				long t = Get("ticks");
+				Thread.Sleep(20);
+				Assert.Equal(t, Get("ticks"));
 			}
 			Assert.False(AVM.isRunning);
-			return VM.BASE;
 		}
 
 		//变量的值 (按类型的字节数, 有符号类型扩展符号)
@@ -102,30 +104,32 @@ namespace linkboy.Tests
 			return n_Operation.Operation.isSigned(v.Type) && x >= 1L << (8 * n - 1) ? x - (1L << (8 * n)) : x;
 		}
 
+		//界面生成的程序用到的写法: unit 名称 { } (电路部分), 仿真的调度循环中的 #asm "syscmd" (让出本毫秒剩余的时间)
 		[Fact]
 		public void VmRunsLoopsCallsAndTimerInterrupt()
 		{
 			AVM.Bind = n => n == "add" && (AVM.A = BitConverter.ToInt32(VM.BASE, AVM.FP) + BitConverter.ToInt32(VM.BASE, AVM.FP + 4)) != 0;
-			RunVm("#setcpu VM\nuint16 count;\nint32 sum;\nuint8 res;\nuint16 ticks;\nint32 host;\n" +
+			RunVm("#setcpu VM\nuint16 count;\nint32 sum;\nuint8 res;\nuint16 ticks;\nint32 host;\nunit U { public uint32 n; }\n" +
 				"int16 twice(int16 x, int8 y) { return x * 2 + y; }\ninterface[\"add\"] int32 hostadd(int32 a, int32 b);\n" +
 				"interrupt[1] void tick() { ticks += 1; }\n" +
 				"void main0()\n{\n\tloop( 10 ) { count += 1; }\n\tif( count == 10 ) { res = 1; } else { res = 2; }\n" +
-				"\tsum = twice(1000, -7);\n\thost = hostadd(40, sum);\n\tloop { }\n}\n#._start_ = main0;\n", true);
+				"\tsum = twice(1000, -7);\n\thost = hostadd(40, sum);\n\tloop { U.n += 1; #asm \"syscmd\" }\n}\n#._start_ = main0;\n", true);
 			Assert.Equal(10, Get("count"));
 			Assert.Equal(1, Get("res"));
 			Assert.Equal(1993, Get("sum"));
 			Assert.Equal(2033, Get("host"));
 			Assert.True(Get("ticks") >= 3);
+			Assert.True(Get("U.n") > 10 && Get("U.n") <= Get("ticks") + 2, Get("U.n") + " " + Get("ticks"));
 		}
 
-		public const string Expressions = "uint8 u8;\nint8 i8;\nuint16 u16;\nint16 i16;\nuint24 u24;\nuint32 u32;\nint32 i32;\n" +
+		const string Expressions = "uint8 u8;\nint8 i8;\nuint16 u16;\nint16 i16;\nuint24 u24;\nuint32 u32;\nint32 i32;\n" +
 			"fix fm;\nfix fd;\nbool lt;\nbool ltu;\nint16 shr;\nuint16 shl;\nint32 chain;\nint32 asum;\nuint8 ledn;\nbool logic;\nuint8 bits;\n" +
-			"uint8 rem;\nbool bit5;\nint32 conv;\n[uint8*5] arr;\n[#.code int16*?] tab = [100, -200, 300];\n" +
+			"uint8 rem;\nbool bit5;\nint32 conv;\nint24 i24;\nint32 w24;\nuint32 ud;\n[uint8*5] arr;\n[#.code int16*?] tab = [100, -200, 300];\n" +
 			"public led = { public uint8 n; public void On(uint8 k) { n = n + k; } }\n" +
 			"int32 f3(int32 x) { return x + 1; }\nint32 f2(int32 x) { return f3(x) * 2; }\nint32 f1(int32 x) { return f2(x) - 3; }\n" +
 			"void main0()\n{\n" +
 			"\tu8 = 250; u8 = u8 + 10;\n\ti8 = 127; i8 += 1;\n\tu16 = 65535; u16 += 2;\n\ti16 = -32768; i16 -= 1;\n" +
-			"\tu24 = 0xFFFFFF; u24 += 1;\n\tu32 = 0xFFFFFFFF; u32 = u32 * 2;\n\ti32 = -7; i32 = i32 / 2;\n\trem = u8 + 13; rem %= 5;\n" +
+			"\tu24 = 0xFFFFFF; u24 += 1;\n\tu32 = 0xFFFFFFFF; u32 = u32 * 2;\n\tud = u32 / 3;\n\ti24 = -8388608; w24 = i24;\n\ti32 = -7; i32 = i32 / 2;\n\trem = u8 + 13; rem %= 5;\n" +
 			"\tfm = 1.5; fm = fm * -2.25;\n\tfd = 10.0; fd = fd / 4.0;\n\tconv = (int32)(fd * 3);\n" +
 			"\tlt = i8 < 0;\n\tltu = u32 < 5;\n\tshr = -256; shr = shr >> 4;\n\tshl = 3; shl = shl << 10;\n" +
 			"\tchain = f1(5);\n\tuint8 i;\n\tfor( i = 0; i < 5; i += 1 ) { arr[i] = i * 3; }\n" +
@@ -136,13 +140,8 @@ namespace linkboy.Tests
 		[Fact]
 		public void ExpressionsInEveryTypeRunOnVmAndCompileForAvr()
 		{
-			RunVm("#setcpu VM\n" + Expressions);
-			string[] Name = { "u8", "i8", "u16", "i16", "u24", "u32", "i32", "rem", "fm", "fd", "conv", "lt", "ltu", "shr", "shl", "chain", "asum", "ledn", "logic", "bits", "bit5" };
-			long[] Value = { 4, -128, 1, 32767, 0, 0xFFFFFFFE, -3, 2, -3456, 2560, 7, 1, 0, -16, 3072, 9, 2230, 12, 1, 33, 1 };
-			for (int i = 0; i < Name.Length; i++)
-				Assert.True(Value[i] == Get(Name[i]), Name[i] + " = " + Get(Name[i]));
-
-			CheckHex(Compile("#setcpu MEGA328\n" + Expressions)[0]);
+			RunBoth(Expressions, "u8 i8 u16 i16 u24 u32 i32 rem fm fd conv lt ltu shr shl chain asum ledn logic bits bit5 ud w24",
+				4, -128, 1, 32767, 0, 0xFFFFFFFE, -3, 2, -3456, 2560, 7, 1, 0, -16, 3072, 9, 2230, 12, 1, 33, 1, 1431655764, -8388608);
 		}
 
 		//VM 上运行, 读回变量的值; 同一个程序为 AVR 编译; 出错的程序报告在出错的行
@@ -157,9 +156,8 @@ namespace linkboy.Tests
 
 		static string CheckErrors(string Body)
 		{
-			n_Compiler.Compiler.Check(CompilerFrontTests.Write("#setcpu VM\nint32 a;\nuint8 x;\nint16 y;\nstruct S { uint8 a; }\nstruct S s1;\n->uint8 r;\n" +
-				"f0 = { public uint8 g() { return 1; } public void h(uint8 k) { } }\nvoid main0()\n{\n" + Body + "}\n#._start_ = main0;\n"));
-			return ET.Show();
+			return CompilerFrontTests.Check("#setcpu VM\nint32 a;\nuint8 x;\nint16 y;\nstruct S { uint8 a; }\nstruct S s1;\n->uint8 r;\n" +
+				"f0 = { public uint8 g() { return 1; } public void h(uint8 k) { } }\nvoid main0()\n{\n" + Body + "}\n#._start_ = main0;\n");
 		}
 
 		[Fact]
@@ -195,13 +193,7 @@ namespace linkboy.Tests
 			Assert.Contains("第13行有错: 引用类型不匹配: ->uint8 不能指向 int16", e);
 			Assert.Contains("第14行有错: 引用类型不匹配: ->uint8 不能指向表达式的值", e);
 			Assert.Contains("第15行有错: 结构体不能整体赋值", e);
-			Assert.Contains("第2行有错: 未定义的结构体类型: #.Q", Check("#setcpu VM\nstruct Q q1;\n"));
-		}
-
-		static string Check(string Source)
-		{
-			n_Compiler.Compiler.Check(CompilerFrontTests.Write(Source));
-			return ET.Show();
+			Assert.Contains("第2行有错: 未定义的结构体类型: #.Q", CompilerFrontTests.Check("#setcpu VM\nstruct Q q1;\n"));
 		}
 
 		[Fact]
@@ -219,8 +211,7 @@ namespace linkboy.Tests
 		[Fact]
 		public void TypeErrorsPointAtTheirLine()
 		{
-			n_Compiler.Compiler.Check(CompilerFrontTests.Write("#setcpu VM\nint32 x;\nbool b;\nvoid main0()\n{\n\tx = \"abc\";\n\tled.Off();\n\tb = x + 1;\n\tx = b;\n}\n#._start_ = main0;\n"));
-			string e = ET.Show();
+			string e = CompilerFrontTests.Check("#setcpu VM\nint32 x;\nbool b;\nvoid main0()\n{\n\tx = \"abc\";\n\tled.Off();\n\tb = x + 1;\n\tx = b;\n}\n#._start_ = main0;\n");
 			Assert.Contains("第6行有错: 类型不匹配: [4 #.code uint8 不能转换为 int32", e);
 			Assert.Contains("第7行有错: 未定义的函数: #.led.Off", e);
 			Assert.Contains("第8行有错: 类型不匹配: int32 不能转换为 bool", e);

@@ -43,7 +43,7 @@ namespace linkboy.Tests
 			return Path.Combine(dir, Name);
 		}
 
-		static string Check(string Source)
+		internal static string Check(string Source)
 		{
 			n_Compiler.Compiler.Check(Write(Source));
 			return ET.Show();

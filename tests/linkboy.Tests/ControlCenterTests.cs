@@ -45,23 +45,6 @@ namespace linkboy.Tests
 			return c();
 		}
 
-		//界面生成的程序用到的写法: unit 名称 { } (电路部分), 仿真的调度循环中的 #asm "syscmd" (让出本毫秒剩余的时间)
-		[Fact]
-		public void UnitKeywordAndSyscmdRunOnTheVm()
-		{
-			n_Compiler.Compiler.Compile(CompilerFrontTests.Write("#setcpu VM\nunit U { public uint32 n; }\nuint32 t;\n" +
-				"interrupt[1] void tick() { t += 1; }\nvoid main0() { loop { U.n += 1; #asm \"syscmd\" } }\n#._start_ = main0;\n"), false);
-			Assert.False(n_ET.ET.isErrors(), n_ET.ET.Show());
-			AVM.Init();
-			VM.Init();
-			AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
-			Thread.Sleep(100);
-			AVM.Close();
-			int n = BitConverter.ToInt32(VM.BASE, int.Parse(n_VarList.VarList.Get(n_VarList.VarList.GetStaticIndex("#.U.n")).Address));
-			int t = BitConverter.ToInt32(VM.BASE, int.Parse(n_VarList.VarList.Get(n_VarList.VarList.GetStaticIndex("#.t")).Address));
-			Assert.True(n > 10 && n <= t + 2, n + " " + t);
-		}
-
 		[Fact]
 		public void CheckShowsSyntaxErrorsAndHidesThemWhenCorrect()
 		{
