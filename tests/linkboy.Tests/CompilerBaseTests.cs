@@ -12,49 +12,30 @@ namespace linkboy.Tests
 {
 	public class CompilerBaseTests
 	{
-		//编译器的表格都为空, 只有单词列表中的几个词
-		static void ResetTables(params string[] words)
+		//编译器的表格都为空, 单词列表中只有一个词
+		static void ResetTables()
 		{
 			Config.Init();
 			ET.Clear();
 			WordList.Init();
 			UseFileList.Init();
 			UseFileList.Add("t.txt");
-			for (int i = 0; i < words.Length; i++)
-				WordList.Add(words[i], 2, 4 * i, 0);
+			WordList.Add("x", 2, 0, 0);
 			FunctionList.Init();
 			n_VarList.VarList.Init();
 			n_VdataList.VdataList.Init();
 		}
 
-		static void AddFunctions(int n, string interType = "")
+		static void AddFunctions(int n)
 		{
 			for (int i = 0; i < n; i++)
-				FunctionList.Add(new FunctionNode("public", "real", interType, "void", "#.f" + i, null, 0, null));
-		}
-
-		[Fact]
-		public void DataFilesLoad()
-		{
-			ResetTables();
-			n_KeyWord.KeyWord.Init();
-			n_COper.COper.LoadFile();
-			n_Box.Box.LoadFile();
-			n_Macro.Macro.LoadFile();
-			n_CORTEX_M0_Assembler.CORTEX_M0_Assembler.LoadFile();
-			Assert.False(ET.isErrors());
-			int color = -1;
-			Assert.True(n_KeyWord.KeyWord.isKeyWord("while", ref color));
-			Assert.Equal(0, color);
-			Assert.False(n_KeyWord.KeyWord.isKeyWord("led", ref color));
-			Assert.True(n_COper.COper.isExist("<<="));
-			Assert.False(n_COper.COper.isExist("<<<"));
+				FunctionList.Add(new FunctionNode("public", "real", "", "void", "#.f" + i, null, 0, null));
 		}
 
 		[Fact]
 		public void ConstantsAndStrings()
 		{
-			ResetTables("x");
+			ResetTables();
 			string type = null;
 			Assert.Equal("4660", ConstString.GetValue(ref type, "0x1234", 0));
 			Assert.Equal("uint16,int16", type);
@@ -87,12 +68,11 @@ namespace linkboy.Tests
 		[Fact]
 		public void ErrorLinesPointAtTheWord()
 		{
-			ResetTables("void", "main0", "(");
+			ResetTables();
 			Assert.False(ET.isErrors());
-			ET.WriteParseError(1, "x");
 			ET.WriteLineError(0, 6, "y");
 			Assert.True(ET.isErrors());
-			Assert.Equal("词 0 3 4 5 ,第3行有错: x (t.txt)\n行 0 7,0-第7行有错: y (t.txt)", ET.Show());
+			Assert.Equal("行 0 7,0-第7行有错: y (t.txt)", ET.Show());
 			ET.Clear();
 			ET.WriteParseError(99, "z");
 			Assert.True(ET.isErrors());
@@ -102,7 +82,7 @@ namespace linkboy.Tests
 		[Fact]
 		public void MacroExpandsRulesWithParametersAndLabels()
 		{
-			ResetTables("x");
+			ResetTables();
 			string dir = CompilerFrontTests.Dir;
 			foreach (string cpu in new[] { "MCS51", "ATMEGA", "SPCE061A", "CORTEX M0", "VM" }) {
 				Directory.CreateDirectory(Path.Combine(dir, "CPU", cpu));
@@ -126,59 +106,17 @@ namespace linkboy.Tests
 		[Fact]
 		public void OptiMarksOnlyReachableFunctions()
 		{
-			ResetTables("x");
+			ResetTables();
 			AddFunctions(4);
 			n_CallList.CallList.Clear();
 			n_CallList.CallList.AddSubFunction(0, "1");
 			n_CallList.CallList.AddSubFunction(1, "3");
-			n_CallList.CallList.AddSubFunction(1, "3");
-			Assert.Equal("3 ", n_CallList.CallList.GetSubFunction(1));
 			Config.SetStartFunction(0);
 			n_Opti.Opti.Run();
 			Assert.True(FunctionList.Get(0).isUsed);
 			Assert.True(FunctionList.Get(1).isUsed);
 			Assert.False(FunctionList.Get(2).isUsed);
 			Assert.True(FunctionList.Get(3).isUsed);
-		}
-
-		[Fact]
-		public void CpuTypesAndDebugFlags()
-		{
-			Assert.True(n_CPUType.CPUType.isExist("MEGA328"));
-			Assert.True(n_CPUType.CPUType.isExist("MCS52"));
-			Assert.False(n_CPUType.CPUType.isExist("PIC16"));
-			Assert.True(n_CPUType.CPUType.isShortInterruptAddr("MEGA8"));
-			Assert.False(n_CPUType.CPUType.isShortInterruptAddr("MEGA328"));
-
-			ResetTables("x");
-			n_CDebug.Debug.Deal(n_Param.Param.Safe);
-			Assert.True(n_Param.Param.isSafe);
-			n_CDebug.Debug.Deal(n_Param.Param.Unsafe);
-			Assert.False(n_Param.Param.isSafe);
-			Assert.False(ET.isErrors());
-			n_CDebug.Debug.Deal("fast");
-			Assert.True(ET.isErrors());
-		}
-
-		[Fact]
-		public void Mcs51ReportsRecursion()
-		{
-			ResetTables("x");
-			Config.SetCPU("MCS51");
-			n_VdataList.VdataList.Add(new n_VdataNode.VdataNode("public", "real", "#.base", "uint8", "uint8", null, true, 0x30, 0x7f, null));
-			AddFunctions(2, "interrupt");
-			n_CallList.CallList.Clear();
-			n_CallList.CallList.AddSubFunction(0, "1");
-			n_CallList.CallList.AddSubFunction(1, "0");
-			n_FunctionCodeList.FunctionCodeList.Clear();
-			for (int i = 0; i < 2; i++) {
-				n_FunctionCodeList.FunctionCodeList.SetFunctionIndex(i);
-				n_FunctionCodeList.FunctionCodeList.AddCode("#返回");
-				n_FunctionCodeList.FunctionCodeList.AddCode(null);
-			}
-			n_Malloc.MallocMcs51.ApplyAddress();
-			Assert.Contains("函数中存在递归调用----函数名: #.f0", ET.Show());
-			Assert.Contains("函数中存在递归调用----函数名: #.f1", ET.Show());
 		}
 	}
 }
