@@ -8,13 +8,6 @@ namespace linkboy.Tests
 {
 	public class CommandEngineTests
 	{
-		[Fact]
-		public void CreateDataFramesOneCommand()
-		{
-			var e = new WifiRobotCMDEngine();
-			Assert.Equal(new byte[] { 0xff, 1, 2, 3, 0x00, 0xff }, e.CreateData(1, 2, 3));
-		}
-
 		static byte[] Receive(System.Action<string, string> send)
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -41,7 +34,7 @@ namespace linkboy.Tests
 			var e = new WifiRobotCMDEngine();
 			Assert.Equal(new byte[] { 0xff, 0x01, 0xa0 }, Receive((ip, port) => e.SendDataInSocket("FF 01 a0", ip, port)));
 			byte[] frame = e.CreateData(2, 7, 9);
-			Assert.Equal(frame, Receive((ip, port) => e.SendDataInSocket(frame, ip, port)));
+			Assert.Equal(new byte[] { 0xff, 2, 7, 9, 0x00, 0xff }, Receive((ip, port) => e.SendDataInSocket(frame, ip, port)));
 		}
 	}
 }

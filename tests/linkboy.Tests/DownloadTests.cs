@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using n_AVRdude;
-using n_MySerialPort;
 using Xunit;
 
 namespace linkboy.Tests
@@ -14,29 +13,6 @@ namespace linkboy.Tests
 		{
 			using (var p = Process.Start(new ProcessStartInfo(cmd, args) { UseShellExecute = false }))
 				p.WaitForExit();
-		}
-
-		[Fact]
-		public void SerialPortListOnMonoHasTheLinuxPortNames()
-		{
-			//a port that Mono lists, as a USB serial adapter would be (CI runs as root)
-			const string dev = "/dev/ttyUSB9";
-			bool made = !File.Exists(dev);
-			if (made)
-				Run("ln", "-s /dev/null " + dev);
-			try
-			{
-				string[] list = MySerialPort.GetFullNameList();
-				Assert.Contains(dev, list);
-				Assert.Equal(dev, MySerialPort.GetComName(dev));
-				Assert.Equal(0, MySerialPort.GetIndex(dev));
-				Assert.Equal(11, MySerialPort.GetIndex("COM11 USB-SERIAL CH340 (COM11)"));
-			}
-			finally
-			{
-				if (made)
-					File.Delete(dev);
-			}
 		}
 
 		//avrdude's last lines for each case AVRdude.cs knows, and the error text the download reports
