@@ -94,6 +94,9 @@ namespace linkboy.Tests
 			AddFunctions(3);
 			n_Macro.Macro.LoadFile();
 			string[] asm = n_Macro.Macro.DeployMacro(new[] { "跳转 e_3\n加一 256 300\n内嵌汇编 nop\n函数调用 2\n加一 10 11\n" });
+			//界面只在启动时读取一次规则文件: 换回编译器自己的规则
+			Config.Init();
+			n_Macro.Macro.LoadFile();
 			Assert.Equal(
 				";------------------------- 跳转 e_3\n rjmp e_3 \n" +
 				";------------------------- 加一 256 300\nlds r16,257\ninc r16\nbrne l1_\nsts 300,r16\nl1_:\n" +
