@@ -67,6 +67,15 @@ namespace linkboy.Tests
 			ImagePanel p = Canvas();
 			HardModule led = Place(p, "led", 400, 300);
 			Assert.Equal(new int[] { 400, 300 }, new int[] { led.MidX, led.MidY });
+			//模块文件中的针脚, 参数, 组件, 驱动和帮助信息
+			Assert.Equal("LED", led.ImageName);
+			Assert.Equal(new string[] { "D", "GND" }, new string[] { led.PORTList[0].Name, led.PORTList[1].Name });
+			Assert.Equal(",IO,", led.PORTList[0].FuncName);
+			Assert.Equal("闪烁时间", led.VarList[0][4]);
+			Assert.Equal(5, led.ElementList.Length);
+			Assert.Equal("LED灯", led.mm[1].UserName);
+			Assert.Equal("点亮LED灯", led.mm[1].GetMemberMessageFromName("light").Mes);
+			Assert.Equal("ModuleLib common/led/Pack.B", led.IncPackFilePath);
 			Assert.False(led.isMousePress);
 
 			//拖动模块

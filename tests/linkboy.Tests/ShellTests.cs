@@ -1,15 +1,13 @@
 using System.IO;
 using System.Windows.Forms;
-using n_OS;
 using n_GUIcoder;
-using n_HardModule;
 using n_ImagePanel;
 using n_ModuleLibPanel;
 using Xunit;
 
 namespace linkboy.Tests
 {
-	//程序的启动, 模块文件的读取, 画布和文本的相互转换
+	//程序的启动, 画布和文本的相互转换
 	public class ShellTests
 	{
 		[Fact]
@@ -23,21 +21,6 @@ namespace linkboy.Tests
 			Assert.True(ModuleTree.CurrentLine >= 1);
 			Assert.NotNull(G.ccode);
 			f.Close();
-		}
-
-		[Fact]
-		public void ReadsModuleFileWithDriverAndHelp()
-		{
-			CanvasTests.Canvas();
-			HardModule m = GUIcoder.GetModuleFromMacroFile(OS.ModuleLibPath + "common" + OS.PATH_S + "led" + OS.PATH_S + "Module.M");
-			Assert.Equal("LED", m.ImageName);
-			Assert.Equal(new string[] { "D", "GND" }, new string[] { m.PORTList[0].Name, m.PORTList[1].Name });
-			Assert.Equal(",IO,", m.PORTList[0].FuncName);
-			Assert.Equal("闪烁时间", m.VarList[0][4]);
-			Assert.Equal(5, m.ElementList.Length);
-			Assert.Equal("LED灯", m.mm[1].UserName);
-			Assert.Equal("点亮LED灯", m.mm[1].GetMemberMessageFromName("light").Mes);
-			Assert.Equal("ModuleLib common/led/Pack.B", m.IncPackFilePath);
 		}
 
 		[Fact]
