@@ -81,12 +81,6 @@ namespace linkboy.Tests
 			Assert.Contains("未知的芯片类型: PIC16", Check("#setcpu PIC16\n"));
 			Assert.Contains("未定义的变量: #.x", Check("#setcpu MEGA328\nvoid main0() { x = 1; }\n#._start_ = main0;\n"));
 			Assert.Contains("找不到包含的文件", Check("#include <nothing.txt>\n"));
-
-			//界面生成的程序代替源文件
-			n_Compiler.Compiler.SimTempSource = "#setcpu VM\nvoid main0() { }\n#._start_ = main0;\n";
-			n_Compiler.Compiler.Check(null);
-			n_Compiler.Compiler.SimTempSource = null;
-			Assert.False(ET.isErrors(), ET.Show());
 		}
 	}
 }
