@@ -23,6 +23,28 @@ namespace linkboy.Tests
 			f.Close();
 		}
 
+		//对话框关闭后主窗口仍然接受输入 (Mono 下以 Visible = false 结束的模态对话框不会恢复主窗口)
+		[Fact]
+		public void DialogHandsInputBack()
+		{
+			var f = new n_App.MainForm();
+			f.Show();
+			var d = new n_TextForm.TextForm();
+			var t = new Timer();
+			t.Interval = 50;
+			t.Tick += delegate {
+				if (!d.Visible) return;
+				t.Stop();
+				foreach (Control c in d.Controls) {
+					if (c.Text == "确定") ((Button)c).PerformClick();
+				}
+			};
+			t.Start();
+			Assert.Equal("12", d.Run("12"));
+			Assert.True(f.Enabled);
+			f.Close();
+		}
+
 		[Fact]
 		public void CanvasTextRoundTrip()
 		{

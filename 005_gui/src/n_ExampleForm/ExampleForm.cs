@@ -22,7 +22,7 @@ namespace n_ExampleForm
 			FileList.SetBounds(10, 10, 340, 280);
 			FileList.DoubleClick += delegate {
 				if (FileList.SelectedItem == null || !n_CCode.CCode.AskSave()) return;
-				Visible = false;
+				DialogResult = DialogResult.OK;
 				G.ccode = new n_CCode.CCode(Folder + FileList.SelectedItem);
 			};
 			Controls.Add(FileList);

@@ -28,7 +28,7 @@ namespace n_FontForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(270, 75, 80, 28);
-			ok.Click += delegate { Ok = true; Visible = false; };
+			ok.Click += delegate { Ok = true; DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { TextBox1, SizeBox, ok });
 		}
 

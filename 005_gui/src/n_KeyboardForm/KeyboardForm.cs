@@ -34,7 +34,7 @@ namespace n_KeyboardForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(210, 75, 80, 28);
-			ok.Click += delegate { Result = KeyBox.Text + " " + (int)TickBox.Value; Visible = false; };
+			ok.Click += delegate { Result = KeyBox.Text + " " + (int)TickBox.Value; DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { KeyBox, TickBox, l1, l2, ok });
 		}
 

@@ -51,7 +51,7 @@ namespace n_LatticeForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(430, 420, 80, 28);
-			ok.Click += delegate { Ok = true; Visible = false; };
+			ok.Click += delegate { Ok = true; DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { WBox, HBox, MPanel, ok });
 			Dots = new bool[8, 8];
 		}

@@ -29,7 +29,7 @@ namespace n_ModMngForm
 				}
 				SystemData.LibOtherShow = s;
 				SystemData.isChanged = true;
-				Visible = false;
+				DialogResult = DialogResult.OK;
 				ModuleLibDecoder.Init();
 				ModuleTree.Reload(SystemData.StartMode);
 			};

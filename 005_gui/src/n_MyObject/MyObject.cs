@@ -99,10 +99,10 @@ namespace n_MyObject
 			return Visible && GroupVisible;
 		}
 
-		//鼠标是否在对象上 (包括扩展区域和打开的信息面板)
+		//鼠标是否在对象上 (包括扩展区域, 到信息面板的10像素间隔和打开的信息面板)
 		public bool MouseIsInside(int mX, int mY)
 		{
-			if (mX >= SX - ExXPadding && mX <= SX + Width + ExXPadding + WidthPadding &&
+			if (mX >= SX - ExXPadding && mX <= SX + Width + ExXPadding + WidthPadding + 10 &&
 			    mY >= SY - ExYHPadding && mY <= SY + Height + ExYLPadding) {
 				return true;
 			}

@@ -33,7 +33,7 @@ namespace n_SpriteSetForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(330, 120, 80, 28);
-			ok.Click += delegate { Result = ValueBox.Text.Replace("\r\n", "|"); Visible = false; };
+			ok.Click += delegate { Result = ValueBox.Text.Replace("\r\n", "|"); DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { ValueBox, add, ok });
 		}
 

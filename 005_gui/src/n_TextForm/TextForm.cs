@@ -29,11 +29,11 @@ namespace n_TextForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(240, h - 40, 80, 28);
-			ok.Click += delegate { Result = ValueBox.Text.Replace("\r", ""); Visible = false; };
+			ok.Click += delegate { Result = ValueBox.Text.Replace("\r", ""); DialogResult = DialogResult.OK; };
 			Button cancel = new Button();
 			cancel.Text = "取消";
 			cancel.SetBounds(330, h - 40, 80, 28);
-			cancel.Click += delegate { Visible = false; };
+			cancel.Click += delegate { DialogResult = DialogResult.Cancel; };
 			Controls.Add(ok);
 			Controls.Add(cancel);
 			AcceptButton = ok;

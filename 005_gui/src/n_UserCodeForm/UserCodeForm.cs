@@ -32,7 +32,7 @@ namespace n_UserCodeForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(510, 380, 80, 28);
-			ok.Click += delegate { Result = CodeBox.Text.Replace("\r", ""); Visible = false; };
+			ok.Click += delegate { Result = CodeBox.Text.Replace("\r", ""); DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { CodeBox, CXButton, PyButton, ok });
 		}
 

@@ -35,7 +35,7 @@ namespace n_UserFuncEXPForm
 			ok.SetBounds(330, 90, 80, 28);
 			ok.Click += delegate {
 				Result = (EventBox.Checked ? "*" : "") + TypeBox.Text + " " + NameBox.Text.Trim();
-				Visible = false;
+				DialogResult = DialogResult.OK;
 			};
 			Controls.AddRange(new Control[] { TypeBox, NameBox, l, EventBox, ok });
 		}

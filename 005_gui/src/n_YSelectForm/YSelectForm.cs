@@ -21,7 +21,7 @@ namespace n_YSelectForm
 			TimbreList.DoubleClick += delegate {
 				if (TimbreList.SelectedIndex != -1) {
 					Result = TimbreList.SelectedIndex.ToString();
-					Visible = false;
+					DialogResult = DialogResult.OK;
 				}
 			};
 			Controls.Add(TimbreList);

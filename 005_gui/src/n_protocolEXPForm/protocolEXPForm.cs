@@ -23,11 +23,11 @@ namespace n_protocolEXPForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(240, 200 - 40, 80, 28);
-			ok.Click += delegate { Result = "@WORD [" + ValueBox.Text.Replace("\r", "").Replace("\n", "").Replace(" ", "").Trim(',') + "]"; Visible = false; };
+			ok.Click += delegate { Result = "@WORD [" + ValueBox.Text.Replace("\r", "").Replace("\n", "").Replace(" ", "").Trim(',') + "]"; DialogResult = DialogResult.OK; };
 			Button cancel = new Button();
 			cancel.Text = "取消";
 			cancel.SetBounds(330, 200 - 40, 80, 28);
-			cancel.Click += delegate { Visible = false; };
+			cancel.Click += delegate { DialogResult = DialogResult.Cancel; };
 			Controls.Add(ok);
 			Controls.Add(cancel);
 			AcceptButton = ok;

@@ -48,7 +48,7 @@ namespace n_scommonEXPForm
 				string w = WordBox.Text.Trim();
 				if (w != "" && w.IndexOf(' ') == -1) {
 					Result = "@WORD " + w;
-					Visible = false;
+					DialogResult = DialogResult.OK;
 				}
 			};
 			Button ok = new Button();
@@ -58,11 +58,11 @@ namespace n_scommonEXPForm
 			Button clear = new Button();
 			clear.Text = "清空";
 			clear.SetBounds(370, 380, 80, 28);
-			clear.Click += delegate { Result = ""; Visible = false; };
+			clear.Click += delegate { Result = ""; DialogResult = DialogResult.OK; };
 			Button cancel = new Button();
 			cancel.Text = "取消";
 			cancel.SetBounds(460, 380, 80, 28);
-			cancel.Click += delegate { Visible = false; };
+			cancel.Click += delegate { DialogResult = DialogResult.Cancel; };
 			Controls.AddRange(new Control[] { GroupBox, ItemBox, WordBox, word, ok, clear, cancel });
 		}
 
@@ -146,7 +146,7 @@ namespace n_scommonEXPForm
 				return;
 			}
 			Result = TypeList[i] + " " + Items[i].Trim();
-			Visible = false;
+			DialogResult = DialogResult.OK;
 		}
 	}
 }

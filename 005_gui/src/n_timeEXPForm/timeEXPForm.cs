@@ -23,7 +23,7 @@ namespace n_timeEXPForm
 			Button ok = new Button();
 			ok.Text = "确定";
 			ok.SetBounds(170, 50, 80, 28);
-			ok.Click += delegate { Ok = true; Visible = false; };
+			ok.Click += delegate { Ok = true; DialogResult = DialogResult.OK; };
 			Controls.AddRange(new Control[] { Picker, ok });
 		}
 

@@ -380,7 +380,7 @@ namespace n_GUIcoder
 					res.SetUser(ress,me.Name, me.ImageName);
 				}
 			}
-			if(cputype1 == "VM")
+			if(cputype1 == "VM" && me.ResourceList != null)
 			{
 				for(i=0; i<me.ResourceList.Length; i++)
 				{

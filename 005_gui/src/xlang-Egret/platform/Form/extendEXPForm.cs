@@ -115,7 +115,7 @@ namespace n_extendEXPForm
 			}
 
 			isOK = true;
-			this.Visible = false;
+			this.DialogResult = DialogResult.OK;
 		}
 		void ExtendEXPFormFormClosing(object sender, FormClosingEventArgs e)
 		{
