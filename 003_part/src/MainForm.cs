@@ -73,7 +73,8 @@ namespace n_App
 			};
 			ControlCenter.deleUseSerialPort = delegate { n_RemoPad.RemoPad.StopDebug(); };
 			CThread.D_ShowError = delegate(bool isLinkboy) {
-				Warning.WarningMessage = "出现了语法错误:\n" + (isLinkboy ? n_ET.ET.Show() : n_PyET.ET.Show());
+				//编译器已经加到提示中的错误 (ET.ShowError) 留在语法错误的后面
+				Warning.WarningMessage = "出现了语法错误:\n" + (isLinkboy ? n_ET.ET.Show() : n_PyET.ET.Show()) + "\n" + Warning.WarningMessage;
 				p.Invalidate();
 			};
 			CThread.D_HiddError = delegate {

@@ -76,6 +76,18 @@ namespace linkboy.Tests
 			}
 		}
 
+		//编译器自己报告的错误 (ET.ShowError, 如存储空间不足) 和语法错误一起留在画布的提示中
+		[Fact]
+		public void CompilerErrorsStayInTheWarning()
+		{
+			Open();
+			G.ccode.UserText = "#setcpu MEGA328\n[uint8*3000] big;\nvoid main0() { big[1] = 2; }\n#._start_ = main0;\n";
+			G.ccode.Save();
+			ControlCenter.Compile(false, false);
+			Assert.True(Wait(() => n_Debug.Warning.WarningMessage != null && n_Debug.Warning.WarningMessage.StartsWith("出现了语法错误")));
+			Assert.Contains("存储空间不足: #.base 需要 3000 字节", n_Debug.Warning.WarningMessage);
+		}
+
 		[Fact]
 		public void CompileWritesTheHexOfACanvasProject()
 		{
