@@ -222,7 +222,7 @@ namespace n_LCC
 		            l = l.Remove(0, 9);
 		            string[] k = l.Split(' ');
 
-		            if (k.Length < 3)
+		            if (k.Length < 2)
 		                ret = "宏定义格式不正确, 需要为 #define name value  (" + l + ")";
 
 		            else
@@ -625,6 +625,9 @@ namespace n_LCC
 		            break;
 		        case '-':
 		            value = b - a;
+		            break;
+		        case '^':
+		            value = (int)Math.Pow(b, a);
 		            break;
 		    }
 		    return value;

@@ -90,6 +90,25 @@ namespace linkboy.Tests
 			f.Close();
 		}
 
+		//the dot list: a dot for each 10x10 cell whose middle is not the background, drawn scaled into the root map's rectangle
+		[Fact]
+		public void DotListDrawsTheCellsThatAreNotBackground()
+		{
+			var img = new Bitmap(40, 20);
+			using (Graphics g = Graphics.FromImage(img)) {
+				g.Clear(Color.White);
+				g.FillRectangle(Brushes.Black, 20, 10, 10, 10);
+			}
+			n_DotList.World.Init(img);
+			Assert.Equal(1, n_DotList.World.DotNumber);
+			var bmp = new Bitmap(80, 40);
+			using (Graphics g = Graphics.FromImage(bmp))
+				n_DotList.World.Draw(g, 0, 0, 80, 40);
+			Assert.NotEqual(0, bmp.GetPixel(50, 30).A);
+			Assert.Equal(0, bmp.GetPixel(10, 10).A);
+			Assert.Equal(1, n_DotList.World.Tick);
+		}
+
 		[Fact]
 		public void WheelZoomsAboutTheMousePoint()
 		{

@@ -24,7 +24,21 @@ namespace linkboy.Tests
 			LCC.Reset();
 			Assert.Null(LCC.M_ToHexFile("(0x10 - 6) * 2"));
 			Assert.Null(LCC.M_ToHexFile("0b101 + 20 / 4"));
-			Assert.Equal("14 0A ", LCC.HexResult);
+			Assert.Null(LCC.M_ToHexFile("2 ^ 3 * 2"));
+			Assert.Equal("14 0A 10 ", LCC.HexResult);
+		}
+
+		[Fact]
+		public void DefinedMacroReplacesItsName()
+		{
+			LCC.Init();
+			LCC.Reset();
+			string code = null;
+			Assert.Null(LCC.M_GetLabel("# define LIMIT 0x20\nstart:\nLIMIT + 1\n", ref code));
+			string line = code.Split('\n')[0];
+			LCC.M_RepLabel(ref line);
+			Assert.Null(LCC.M_ToHexFile(line));
+			Assert.Equal("21 ", LCC.HexResult);
 		}
 	}
 }

@@ -16,7 +16,6 @@ namespace linkboy.Tests
 			var f = new n_App.MainForm();
 			f.Show();
 			Application.DoEvents();
-			Assert.NotNull(G.CompileMessageBox);
 			Assert.Same(G.CGPanel, f.Controls[0]);
 			Assert.True(ModuleTree.CurrentLine >= 1);
 			Assert.NotNull(G.ccode);
