@@ -150,6 +150,28 @@ namespace linkboy.Tests
 			Assert.Same(e2, e2.NextIns.PreIns);
 		}
 
+		//框选画布上的全部对象, Ctrl+C, Ctrl+V: 粘贴的模块重名时取新名称, 粘贴的事件链接和指令使用新名称
+		[Fact]
+		public void PastedModulesGetFreeNames()
+		{
+			ImagePanel p = Canvas();
+			n_GUIcoder.GUIcoder.TextToVar(p, p.myModuleList, p.myMidPortList, System.IO.File.ReadAllText("data/hub.linkb").Replace("\r", ""));
+			p.RightMouseDown(0, 0);
+			Move(p, 1000, 600, 1);
+			p.SelPanel.RightMouseUp(1000, 600);
+			MethodInfo key = typeof(System.Windows.Forms.Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			key.Invoke(p, new object[] { new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.C) });
+			key.Invoke(p, new object[] { new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V) });
+			string t = n_GUIcoder.GUIcoder.VarToText(p);
+			Assert.Equal(t.IndexOf("//[名称] LED灯,"), t.LastIndexOf("//[名称] LED灯,"));
+			Assert.Contains("//[名称] LED灯1,", t);
+			Assert.Contains("//[名称] 主控板1,", t);
+			Assert.Contains("//[名称] 按键1,\n//[语言] chinese,\n//[事件] press_down -> 按键1_按下时,", t);
+			Assert.Contains("//[参数] 按键1_按下时,", t);
+			Assert.Contains("//[参数] ?void @MFUNC LED灯1 点亮,", t);
+			Assert.Contains("//[参数] ?void @MFUNC LED灯 点亮,", t);
+		}
+
 		[Fact]
 		public void DeleteWiredModuleAndMoveSelection()
 		{

@@ -323,6 +323,25 @@ namespace n_GUIcoder
 			return i;
 		}
 
+		//粘贴的模块重名时, 和从模块库放到画布上一样取新名称; 粘贴文本中后面用到它的名称的事件链接和指令随之改名
+		static string PasteName(ImagePanel p, MyObjectList ml, HardModule m, string[][] ConfigList, int i)
+		{
+			string Name = ConfigList[i][1];
+			if (!p.myModuleList.NameisUsed(Name) && !ml.NameisUsed(Name)) {
+				return Name;
+			}
+			int li = 0;
+			string New = n_ModuleLibPanel.MyModuleLibPanel.NewName(m, ml, ref li);
+			for (i++; i < ConfigList.Length; i++) {
+				for (int k = 1; k < ConfigList[i].Length; k++) {
+					if (ConfigList[i][k] == Name || ConfigList[i][k].StartsWith(Name + "_")) {
+						ConfigList[i][k] = New + ConfigList[i][k].Remove(0, Name.Length);
+					}
+				}
+			}
+			return New;
+		}
+
 		//指令的前后链接和结构链接
 		public static string SaveInsLink(MyIns m)
 		{

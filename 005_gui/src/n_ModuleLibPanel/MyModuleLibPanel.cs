@@ -89,7 +89,6 @@ namespace n_ModuleLibPanel
 			return false;
 		}
 
-		//新模块的名称为模块的用户名称, 重名时加序号
 		public static HardModule AddModule(string MacroFilePath)
 		{
 			HardModule m = GUIcoder.GetModuleFromMacroFile(MacroFilePath);
@@ -97,16 +96,7 @@ namespace n_ModuleLibPanel
 				return null;
 			}
 			int li = 0;
-			for (int j = 0; j < m.LanguageList.Length; j++) {
-				if (m.LanguageList[j] == SystemData.ModuleLanguage) {
-					li = j;
-				}
-			}
-			string Base = m.NameList[2 + li];
-			string Name = Base;
-			for (int i = 1; G.CGPanel.myModuleList.NameisUsed(Name); i++) {
-				Name = Base + i;
-			}
+			string Name = NewName(m, G.CGPanel.myModuleList, ref li);
 			m.SetUserValue(Name, null, m.LanguageList[li], m.Width / 2, m.Height / 2, 0, false);
 			//电脑端的界面控件模块放到画布上的是 UIModule (和读取工程时一样)
 			n_MyFileObject.MyFileObject mo = m.isClientModule ? (n_MyFileObject.MyFileObject)new n_UIModule.UIModule(m) : m;
@@ -115,6 +105,22 @@ namespace n_ModuleLibPanel
 			G.CGPanel.myModuleList.Add(mo);
 			if (G.ccode != null) G.ccode.isChanged = true;
 			return m;
+		}
+
+		//新模块的名称为模块的用户名称, 重名时加序号 (粘贴时也不和一起粘贴进来的对象重名); li: 用户语言的序号
+		public static string NewName(HardModule m, n_MyObjectList.MyObjectList ml, ref int li)
+		{
+			for (int j = 0; j < m.LanguageList.Length; j++) {
+				if (m.LanguageList[j] == SystemData.ModuleLanguage) {
+					li = j;
+				}
+			}
+			string Base = m.NameList[2 + li];
+			string Name = Base;
+			for (int i = 1; G.CGPanel.myModuleList.NameisUsed(Name) || ml.NameisUsed(Name); i++) {
+				Name = Base + i;
+			}
+			return Name;
 		}
 
 		public static bool Scroll(int mX, int mY, int Delta)

@@ -531,7 +531,7 @@ namespace n_GUIcoder
                 }
                 else if (Config[0] == "[名称]")
                 {
-                    UserName = Config[1];
+                    UserName = PasteMode ? PasteName(vGPanel, myModuleList, newModule, ConfigList, i) : Config[1];
                 }
                 else if (Config[0] == "[分组]")
                 {
