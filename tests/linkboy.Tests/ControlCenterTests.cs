@@ -113,6 +113,44 @@ namespace linkboy.Tests
 			Assert.False(G.SimulateMode);
 		}
 
+		//用户设置文件中 CreatTempSimFile=True: 仿真时询问是否停止生成, 回答否, 生成的程序写到工程文件旁边
+		[Fact]
+		public void SimulationWritesTheTempFileWhenTheSettingsAskForIt()
+		{
+			Open();
+			string pre = n_OS.OS.SystemPrePath;
+			n_OS.OS.SystemPrePath = Dir;
+			File.WriteAllText(Dir + "SystemData.txt", "CreatTempSimFile=True\n");
+			File.Delete(Dir + "hub.linkb.sim.txt");
+			string q = null;
+			var t = new System.Windows.Forms.Timer();
+			t.Interval = 50;
+			t.Tick += delegate {
+				foreach (Form f in Application.OpenForms) {
+					if (f.GetType().Name == "MessageBoxForm") {
+						t.Stop();
+						q = f.Text;
+						f.DialogResult = DialogResult.No;
+						break;
+					}
+				}
+			};
+			try {
+				n_MainSystemData.SystemData.Load();
+				t.Start();
+				n_SimForm.SimForm.Simlate();
+				Assert.Equal("是否停止后续仿真文件生成", q);
+				Assert.Contains("LED灯.driver.D = 主控板.D13;", File.ReadAllText(Dir + "hub.linkb.sim.txt"));
+				Assert.True(Wait(() => G.SimulateMode), n_Debug.Warning.WarningMessage);
+			}
+			finally {
+				t.Stop();
+				n_SimForm.SimForm.Simlate();
+				n_OS.OS.SystemPrePath = pre;
+				n_MainSystemData.SystemData.CreatTempSimFile = false;
+			}
+		}
+
 		//画布上的界面控件模块 (标签, 按驱动文件保存): 仿真开始时得到ID为1的虚拟标签, 按键事件中的指令经过通道0 让它显示数值,
 		//画布上显示出来; 画布上的鼠标按下交给虚拟标签
 		[Fact]

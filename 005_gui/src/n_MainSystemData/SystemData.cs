@@ -54,6 +54,7 @@ namespace n_MainSystemData
 					case "TreeExpandFlag": TreeExpandFlag = Value.Replace("\\n", "\n"); break;
 					case "LibOtherShow": LibOtherShow = Value; break;
 					case "ShowOldModule": ShowOldModule = Value == "True"; break;
+					case "CreatTempSimFile": CreatTempSimFile = Value == "True"; break;
 					case "LeftBarValue": LeftBarValue = int.Parse(Value); break;
 					case "RightBarValue": RightBarValue = int.Parse(Value); break;
 					case "CreateHEXFile": CreateHEXFile = Value == "True"; break;
@@ -71,6 +72,7 @@ namespace n_MainSystemData
 			string s = "isBlack=" + isBlack + "\nColorType=" + ColorType + "\nStartMode=" + StartMode +
 				"\nModuleLanguage=" + ModuleLanguage + "\nTreeExpandFlag=" + TreeExpandFlag.Replace("\n", "\\n") +
 				"\nLibOtherShow=" + LibOtherShow + "\nShowOldModule=" + ShowOldModule +
+				"\nCreatTempSimFile=" + CreatTempSimFile +
 				"\nLeftBarValue=" + LeftBarValue + "\nRightBarValue=" + RightBarValue +
 				"\nCreateHEXFile=" + CreateHEXFile + "\n";
 			Directory.CreateDirectory(OS.SystemPrePath);
