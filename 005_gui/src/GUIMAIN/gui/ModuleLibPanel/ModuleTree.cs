@@ -301,7 +301,7 @@ namespace n_ModuleLibPanel
             CurrentItemView = null;
             ItemViewChanged = null;
 
-            MyModuleLibPanel.ResetScroll();
+            RefreshLoc();
         }
 
         public static bool UserMouseDown(int mX, int mY)
