@@ -363,7 +363,9 @@ namespace n_Expression
 				ET.WriteParseError(Pos, "不是数组, 不能使用下标: " + Type);
 				return -1;
 			}
-			int Length = int.Parse(Type.Substring(1, Type.IndexOf(' ') - 1));
+			//个数为?的数组 (引用形参指向的字符串等) 不检查下标范围
+			string n = Type.Substring(1, Type.IndexOf(' ') - 1);
+			int Length = n == "?" ? int.MaxValue : int.Parse(n);
 			string Elem = Type.Substring(Type.IndexOf(' ') + 1);
 			int i = 读取方法(表达式(IndexNode));
 			if (i == -1) {
@@ -445,7 +447,9 @@ namespace n_Expression
 			}
 			string t = RefType.Remove(0, 2);
 			string a = V(v).ActiveType;
-			if (!Same(VT(v), t.StartsWith("[") ? t : VarType.GetElementType(t)) || isCode(v) != VarType.StoreTypeisVcode(t) ||
+			//个数为?的数组引用可以指向同样元素类型的任何数组
+			string vt = t.StartsWith("[?") && VT(v).StartsWith("[") ? "[?" + VT(v).Substring(VT(v).IndexOf(' ')) : VT(v);
+			if (!Same(vt, t.StartsWith("[") ? t : VarType.GetElementType(t)) || isCode(v) != VarType.StoreTypeisVcode(t) ||
 				(a != "static" && a != "local" && a != "ref") || V(v).isConst) {
 				ET.WriteParseError(Pos, "引用类型不匹配: " + RefType + " 不能指向" + (a == "static" || a == "local" || a == "ref" ? "" : "表达式的值") + " " + VT(v));
 				return -1;

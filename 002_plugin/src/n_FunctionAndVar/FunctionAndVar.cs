@@ -87,6 +87,8 @@ namespace n_FunctionAndVar
 			}
 			FunctionList.Add(fn);
 			if (Kind == "interrupt") {
+				//中断函数总会运行, 它调用的函数也要生成
+				fn.isUsed = true;
 				string Addr = Mod[3] == "-1" ? null : ConstExpression.GetExpressionValue(int.Parse(Mod[3]), UnitName);
 				if (Addr == null) {
 					ET.WriteParseError(w, "中断函数需要指定中断地址, 例如 interrupt[0x0020]");
