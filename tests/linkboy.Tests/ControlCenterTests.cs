@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using n_AVRdude;
@@ -11,6 +13,7 @@ using n_ControlCenter.n_CThread;
 using n_GUIcoder;
 using n_HardModule;
 using n_ImagePanel;
+using n_MainSystemData;
 using n_Interface;
 using n_PyVar;
 using n_PyVM;
@@ -157,6 +160,40 @@ namespace linkboy.Tests
 			}
 			finally {
 				n_SimForm.SimForm.Simlate();
+			}
+		}
+
+		//画布 data/wifi.linkb: 按键按下时 WiFi模块发送文字 "hello", 收到数据时点亮LED. 仿真的 ESP8266 连接设置中的服务器 (这里是本机的
+		//TcpListener): 驱动启动时的 AT+CIPSTART 建立连接, 按下按键时服务器收到这一行, 服务器发回的一行触发事件
+		[Fact]
+		public void SimulationConnectsTheWiFiModuleToTheServer()
+		{
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			SystemData.ESP8266Web = "127.0.0.1";
+			SystemData.ESP8266Port = ((IPEndPoint)server.LocalEndpoint).Port;
+			ImagePanel p = Open();
+			File.Copy("data/wifi.linkb", Dir + "wifi.linkb", true);
+			G.ccode = new CCode(Dir + "wifi.linkb");
+			HardModule key = (HardModule)p.myModuleList.GetModuleFromName("按键");
+			HardModule led = (HardModule)p.myModuleList.GetModuleFromName("LED灯");
+			n_SimForm.SimForm.Simlate();
+			try {
+				Assert.True(Wait(() => server.Pending()), n_Debug.Warning.WarningMessage);
+				using (TcpClient c = server.AcceptTcpClient()) {
+					c.ReceiveTimeout = 5000;
+					StreamReader r = new StreamReader(c.GetStream());
+					p.LeftMouseDown(key.MidX, key.MidY);
+					Assert.Equal("hello", r.ReadLine());
+					p.LeftMouseUp(key.MidX, key.MidY);
+					Assert.Equal(0, led.DataList[0]);
+					c.GetStream().Write(new byte[] { 0x31, 13, 10 }, 0, 3);
+					Assert.True(Wait(() => led.DataList[0] == 1), n_Debug.Warning.WarningMessage);
+				}
+			}
+			finally {
+				n_SimForm.SimForm.Simlate();
+				server.Stop();
 			}
 		}
 

@@ -28,6 +28,10 @@ namespace n_MainSystemData
 		public static bool CreatTempSimFile = false;
 		public static bool OptimizeFlag = true;
 
+		//仿真的 ESP8266 (n_ESP8266) 执行 AT+CIPSTART 时连接的服务器
+		public static string ESP8266Web = "www.bigiot.net";
+		public static int ESP8266Port = 8181;
+
 		static string FileName;
 
 		//读取设置文件, 文件不存在时使用默认值
@@ -47,6 +51,8 @@ namespace n_MainSystemData
 				string Key = Lines[i].Remove(k);
 				string Value = Lines[i].Substring(k + 1);
 				switch (Key) {
+					case "ESP8266Web": ESP8266Web = Value; break;
+					case "ESP8266Port": ESP8266Port = int.Parse(Value); break;
 					case "isBlack": isBlack = Value == "True"; break;
 					case "ColorType": ColorType = int.Parse(Value); break;
 					case "StartMode": StartMode = int.Parse(Value); break;
@@ -68,7 +74,7 @@ namespace n_MainSystemData
 			if (!isChanged || FileName == null) {
 				return;
 			}
-			string s = "isBlack=" + isBlack + "\nColorType=" + ColorType + "\nStartMode=" + StartMode +
+			string s = "ESP8266Web=" + ESP8266Web + "\nESP8266Port=" + ESP8266Port + "\nisBlack=" + isBlack + "\nColorType=" + ColorType + "\nStartMode=" + StartMode +
 				"\nModuleLanguage=" + ModuleLanguage + "\nTreeExpandFlag=" + TreeExpandFlag.Replace("\n", "\\n") +
 				"\nLibOtherShow=" + LibOtherShow + "\nShowOldModule=" + ShowOldModule +
 				"\nLeftBarValue=" + LeftBarValue + "\nRightBarValue=" + RightBarValue +

@@ -140,7 +140,7 @@ namespace n_ESP8266
 						{
 						if(s.StartsWith("AT+CIPSTART="))
 							{
-							CreatTCP("www.bigiot.net", 8181);
+							CreatTCP(n_MainSystemData.SystemData.ESP8266Web, n_MainSystemData.SystemData.ESP8266Port);
 							}
 						}
 					else if(NetBuffer[0]== '+' && NetBuffer[1] == '+' && NetBuffer[2] == '+')
