@@ -113,6 +113,62 @@ namespace linkboy.Tests
 			Assert.False(G.SimulateMode);
 		}
 
+		//电路: 电源, 开关, 电阻 (1千欧) 和发光二极管从模块库放到画布上, 用导线连成一圈; 仿真时电路引擎计算元件的电流,
+		//发光二极管不亮, 按下开关后有电流流过, 它点亮
+		[Fact]
+		public void SimulationRunsTheCircuitAndTheKeyLightsTheLed()
+		{
+			ImagePanel p = CanvasTests.Canvas();
+			Directory.CreateDirectory(Dir);
+			File.WriteAllText(Dir + "cc.linkb", string.Join("\n", File.ReadAllLines("data/hub.linkb"), 0, 6));
+			G.ccode = new CCode(Dir + "cc.linkb");
+			Action<int, int> Click = (x, y) => { p.LeftMouseMove(x, y); p.LeftMouseDown(x, y); p.LeftMouseUp(x, y); };
+			Func<string, int, int, HardModule> Place = (Name, x, y) => {
+				HardModule m = n_ModuleLibPanel.MyModuleLibPanel.AddModule(n_OS.OS.ModuleLibPath + "circuit/" + Name + "/Module.M");
+				p.LeftMouseMove(x, y);
+				p.LeftMouseUp(x, y);
+				return m;
+			};
+			HardModule power = Place("power", 380, 320);
+			HardModule key = Place("key", 200, 200);
+			HardModule res = Place("resistor", 380, 200);
+			HardModule led = Place("led", 560, 200);
+			//导线: 点击一个端口, 再点击另一个端口 (从这里开始的下一段导线跟随鼠标, 在空白处右击取消它)
+			Action<Port, Port> Wire = (a, b) => {
+				Click(a.Owner.MidX + (int)a.X, a.Owner.MidY + (int)a.Y);
+				Click(b.Owner.MidX + (int)b.X, b.Owner.MidY + (int)b.Y);
+				p.LeftMouseMove(700, 500);
+				p.RightMouseDown(700, 500);
+			};
+			Wire(power.GetPort("1"), key.GetPort("1"));
+			Wire(key.GetPort("2"), res.GetPort("1"));
+			Wire(res.GetPort("2"), led.GetPort("1"));
+			Wire(led.GetPort("2"), power.GetPort("2"));
+			Assert.Equal("1", res.VarList[0][0]);
+
+			//其他测试重建了虚拟机的存储器 (VM.Init), 电路引擎保存的是界面启动时的那个
+			n_CCEngine.CCEngine.BASE = VM.BASE;
+			n_CCEngine.CCEngine.ByteCodeList = VM.ByteCodeList;
+			n_SimForm.SimForm.Simlate();
+			try {
+				//引擎算出了电源的电压
+				Assert.True(Wait(() => G.SimulateMode && AVM.isRunning && n_CCEngine.CCEngine.ElmList[power.CC_ID][6] > 4900), n_Debug.Warning.WarningMessage);
+				Thread.Sleep(300);
+				Assert.Equal(0, led.DataList[0]);
+
+				p.LeftMouseDown(key.MidX, key.MidY);
+				Assert.True(Wait(() => led.DataList[0] == 1), n_Debug.Warning.WarningMessage);
+				//(5伏 - 0.5伏) / 1千欧: 约4.5毫安
+				double I = n_CCEngine.CCEngine.ElmList[led.CC_ID][7];
+				Assert.True(I > 4 && I < 5, I.ToString());
+				p.LeftMouseUp(key.MidX, key.MidY);
+				Assert.True(Wait(() => led.DataList[0] == 0), n_Debug.Warning.WarningMessage);
+			}
+			finally {
+				n_SimForm.SimForm.Simlate();
+			}
+		}
+
 		//画布上的界面控件模块 (标签, 按驱动文件保存): 仿真开始时得到ID为1的虚拟标签, 按键事件中的指令经过通道0 让它显示数值,
 		//画布上显示出来; 画布上的鼠标按下交给虚拟标签
 		[Fact]

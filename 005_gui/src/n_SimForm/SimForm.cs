@@ -77,6 +77,15 @@ namespace n_SimForm
 		//PYVM 的单步服务由 n_PyVM 回答
 		static bool SimBind(string Name)
 		{
+			//电路仿真 (Lib/circuit/COM.txt): 元件数据区, 节点表, 元件个数, ROM 交给电路引擎; 之后每次计算一步
+			if (Name == "SYS_CTCOM.DLL_Reset") {
+				n_CCEngine.CCEngine.DLL_Reset(BitConverter.ToUInt32(VM.BASE, AVM.FP), BitConverter.ToUInt32(VM.BASE, AVM.FP + 4), BitConverter.ToUInt16(VM.BASE, AVM.FP + 8), BitConverter.ToUInt32(VM.BASE, AVM.FP + 12));
+				return true;
+			}
+			if (Name == "SYS_CTCOM.DLL_Run") {
+				n_CCEngine.CCEngine.DLL_Run();
+				return true;
+			}
 			if (Name != "REMO_ModuleWrite" && Name != "REMO_ModuleRead") {
 				return n_PyVM.PyVM.Bind(Name);
 			}
