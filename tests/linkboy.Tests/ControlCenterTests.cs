@@ -160,6 +160,38 @@ namespace linkboy.Tests
 			}
 		}
 
+		//精灵模块 (有仿真数据的模块): 仿真开始时它的物体的副本放进场景, 场景窗口显示出来; 按键事件中的指令经过
+		//REMO_ModuleWrite 让场景中的精灵前进; 停止后场景清空, 保存的工程中还是开始时的位置
+		[Fact]
+		public void SimulationShowsTheSpriteInTheSceneAndItsDriverMovesIt()
+		{
+			ImagePanel p = Open();
+			File.WriteAllText(Dir + "sprite.linkb", File.ReadAllText("data/hub.linkb").Replace("?void @MFUNC LED灯 点亮", "?void @MFUNC 精灵 前进 ( ?int32 @WORD 50 )")
+				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib sim/sprite/Module.M,\n//[名称] 精灵,\n//[语言] chinese,\n//[坐标] X = 300,\n//[坐标] Y = 450,\n//[仿真] 100,50,0,True,120,120,\n//[组件结束],\n//[EventIns],"));
+			G.ccode = new CCode(Dir + "sprite.linkb");
+			HardModule sprite = (HardModule)p.myModuleList.GetModuleFromName("精灵");
+			HardModule key = (HardModule)p.myModuleList.GetModuleFromName("按键");
+			n_SimForm.SimForm.Simlate();
+			try {
+				Assert.True(Wait(() => G.SimulateMode && AVM.isRunning), n_Debug.Warning.WarningMessage);
+				n_SOblect.SObject o = n_SimPanel.SimPanel.O_Start.O_Next;
+				Assert.Same(sprite.TargetSObject, o);
+				Assert.Same(n_SimPanel.SimPanel.O_End, o.O_Next);
+				Assert.True(G.SimBox.Visible);
+				Assert.Equal(new float[] { 100, 50, 120 }, new[] { o.MidX, o.MidY, o.Width });
+
+				p.LeftMouseDown(key.MidX, key.MidY);
+				Assert.True(Wait(() => o.MidX == 150), o.MidX + n_Debug.Warning.WarningMessage);
+				p.LeftMouseUp(key.MidX, key.MidY);
+			}
+			finally {
+				n_SimForm.SimForm.Simlate();
+			}
+			Assert.Same(n_SimPanel.SimPanel.O_End, n_SimPanel.SimPanel.O_Start.O_Next);
+			G.ccode.Save();
+			Assert.Contains("//[仿真] 100,50,0,True,120,120,\n//[S_Image] ModuleLib sim/sprite/sprite.png,", File.ReadAllText(Dir + "sprite.linkb"));
+		}
+
 		[Fact]
 		public void DownloadCompilesAndStartsAvrdude()
 		{

@@ -124,6 +124,8 @@ public static class G{
 			Blt.Init();
 			GUIcoder.Init();
 			VersionSwitch.Init();
+			n_SOblect.SObject.SOblectInit();
+			n_Sprite.Sprite.SpriteInit();
 			SimBox=new n_SimForm.SimForm();
 			if( AutoRunMode ){
 				return;

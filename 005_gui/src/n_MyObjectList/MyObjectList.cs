@@ -84,6 +84,10 @@ namespace n_MyObjectList
 			m.myObjectList = this;
 			MLength++;
 			NeedDrawLineMap = true;
+			//有仿真数据的模块 (角色, 电机) 得到它在仿真场景中的物体
+			if (m is HardModule && ((HardModule)m).ExistSimValue) {
+				((HardModule)m).CreateSObject();
+			}
 		}
 
 		//加到最底层 (主板, 描述框), 其他对象的序号依次加一

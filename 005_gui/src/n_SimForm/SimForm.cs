@@ -67,6 +67,12 @@ namespace n_SimForm
 				if (mo is n_UIModule.UIModule) ((n_UIModule.UIModule)mo).CreateControl();
 			}
 			Linker.Run();
+			//有仿真数据的模块的物体 (的副本) 放入场景
+			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
+				if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).InitTargetSObject != null) {
+					SimPanel.Add(((n_HardModule.HardModule)mo).CopySObject());
+				}
+			}
 			RunTimer.Enabled = true;
 			if (SimPanel.O_Start.O_Next != SimPanel.O_End) {
 				Show();
@@ -83,6 +89,13 @@ namespace n_SimForm
 			int Addr = BitConverter.ToInt32(VM.BASE, AVM.FP);
 			int Index = Addr >> 16;
 			n_MyObject.MyObject mo = Index < G.CGPanel.myModuleList.MLength ? G.CGPanel.myModuleList.ModuleList[Index] : null;
+			//场景中的物体 (角色, 电机) 的寄存器
+			if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).TargetSObject is n_Sprite.Sprite) {
+				n_Sprite.Sprite s = (n_Sprite.Sprite)((n_HardModule.HardModule)mo).TargetSObject;
+				if (Name == "REMO_ModuleWrite") s.DataReceiveError(Addr & 0xFFFF, BitConverter.ToInt32(VM.BASE, AVM.FP + 4));
+				else AVM.A = s.DataRead(Addr & 0xFFFF);
+				return true;
+			}
 			if (mo == null) {
 				AVM.A = 0;
 				return true;
@@ -101,6 +114,10 @@ namespace n_SimForm
 			n_SG.SG.Running = false;
 			RunTimer.Enabled = false;
 			SPanel.StartRun = false;
+			//场景中的物体去掉
+			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
+				if (mo is n_HardModule.HardModule) SPanel.Remove((n_HardModule.HardModule)mo);
+			}
 			Visible = false;
 		}
 	}

@@ -970,6 +970,10 @@ namespace n_GUIcoder
                     case "[仿真类型]":
                         simType = int.Parse(ConfigList[i][1]);
                         break;
+                    case "[S_Image]":	//仿真场景中的角色图片 (和工程的 [S_Image] 一样)
+                        cModule.ExistSimValue = true;
+                        cModule.SpriteFilePath = string.Join(" ", ConfigList[i], 1, ConfigList[i].Length - 1);
+                        break;
                     case "[语言列表]":	//解析后立即Load先前的MM然后存放起来
                         string origPath = FilePath.Remove(FilePath.LastIndexOf("."));
                         mm = LoadExtendFile(origPath, ConfigList[i]);
