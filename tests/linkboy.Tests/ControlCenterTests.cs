@@ -160,30 +160,30 @@ namespace linkboy.Tests
 			}
 		}
 
+		//下载: 画布程序编译后经过 Debian 的 avrdude 写入电路板的替身 (stubs/uno-board, 伪终端上的 UNO 引导程序), 它的 flash 就是 hex 文件的内容
 		[Fact]
-		public void DownloadCompilesAndStartsAvrdude()
+		public void DownloadWritesTheHexIntoTheBoard()
 		{
-			//假的 avrdude 放在 PATH 的最前面, 记录参数和下载的文件
 			DownloadTests.BaseDirectoryEndsWithSlash();
-			string bin = Dir + "bin";
-			Directory.CreateDirectory(bin);
-			string fake = Path.Combine(bin, "avrdude");
-			File.WriteAllText(fake, "#!/bin/sh\necho \"$@\" > '" + Dir + "args'\nf=${7#-Uflash:w:}\ncp \"${f%:i}\" '" + Dir + "flash.hex'\n");
-			Process.Start("chmod", "+x " + fake).WaitForExit();
-			string path = Environment.GetEnvironmentVariable("PATH");
-			Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+			Directory.CreateDirectory(Dir);
+			var board = Process.Start(new ProcessStartInfo(AppDomain.CurrentDomain.BaseDirectory + "uno-board", Dir + "ttyACM0 " + Dir + "flash.bin") { UseShellExecute = false, RedirectStandardOutput = true });
 			try {
+				board.StandardOutput.ReadLine();
 				Open();
-				AVRdude.myAVRdudeSetForm.comboBoxPort.Items.Add("/dev/ttyUSB9");
-				AVRdude.myAVRdudeSetForm.comboBoxPort.SelectedIndex = 0;
+				AVRdude.myAVRdudeSetForm.comboBoxPort.SelectedIndex = AVRdude.myAVRdudeSetForm.comboBoxPort.Items.Add(Dir + "ttyACM0");
 				ControlCenter.Auto(false, false);
-				Assert.Equal("-v -pm328p -carduino -P/dev/ttyUSB9 -b115200 -D -Uflash:w:" + Dir + "hub.linkb.hex:i\n", File.ReadAllText(Dir + "args"));
-				CompilerBackTests.CheckHex(File.ReadAllText(Dir + "flash.hex"));
-				Assert.Equal("下载完成", n_Debug.Warning.WarningMessage);
+				Assert.True("下载完成" == n_Debug.Warning.WarningMessage, AVRdude.OutputResult);
+				byte[] flash = new byte[32768];
+				for (int i = 0; i < flash.Length; i++)
+					flash[i] = 0xFF;
+				//下载后 hex 文件已删除, 它的内容还在 TargetFile 中
+				foreach (string r in n_TargetFile.TargetFile.TargetHEXFileList[0].Trim().Split('\n'))
+					for (int i = 0; r.Substring(7, 2) == "00" && i < Convert.ToInt32(r.Substring(1, 2), 16); i++)
+						flash[Convert.ToInt32(r.Substring(3, 4), 16) + i] = Convert.ToByte(r.Substring(9 + i * 2, 2), 16);
+				Assert.Equal(flash, File.ReadAllBytes(Dir + "flash.bin"));
 			}
 			finally {
-				Environment.SetEnvironmentVariable("PATH", path);
-				Directory.Delete(bin, true);
+				board.Kill();
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace linkboy.Tests
 
 		//avrdude's last lines for each case AVRdude.cs knows, and the error text the download reports
 		static readonly string[][] Messages = {
-			new[] { "avrdude: 32768 bytes of flash verified", null, "False" },
+			new[] { "avrdude: 32768 bytes of flash verified", null, "True" },
 			new[] { "avrdude main() error: unable to open programmer", "串口无回应数据, 请确保:\n", "False" },
 			new[] { "avrdude: write to file 'x.hex' failed", "可能是路径异常:\n", "False" },
 			new[] { "avrdude: stk500_getsync() attempt 1 of 10: not in sync: resp=0x00", "串口返回协议错误, 请确保:\n", "False" },

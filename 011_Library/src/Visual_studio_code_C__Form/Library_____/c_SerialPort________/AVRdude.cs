@@ -229,7 +229,7 @@ namespace n_AVRdude
                 if(tempShowError)
                 {
                 }
-                return false;
+                return ErrorMes == null;
             }
         }
 
