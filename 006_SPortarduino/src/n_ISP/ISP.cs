@@ -19,6 +19,8 @@ namespace n_ISP
 		//下载HEX文本, 成功时返回true
 		public static bool DownLoad(string HEX)
 		{
+			//结果由下面的 Warning 显示: 之前串口下载留下的 AVRdude.OK 会让 ControlCenter 显示 AVRdude 的结果
+			n_AVRdude.AVRdude.OK = false;
 			if (HEX == null) {
 				return false;
 			}
