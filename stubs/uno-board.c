@@ -6,7 +6,8 @@
  * program page, read page, leave program mode. The flash (32 KiB, erased = FF) keeps what it is sent and
  * read page gives it back; when programming ends (leave program mode) the whole flash is written to the
  * flash file as binary. EEPROM is not kept.
- *   stubs/uno-board [link [flashfile]]    (defaults: /dev/ttyACM0 uno-flash.bin; ends on Ctrl-C)
+ *   stubs/uno-board [link [flashfile]]    (defaults: /dev/ttyACM0 uno-flash.bin; the link name must be free;
+ *   ends on Ctrl-C, which removes the link)
  * Built by 003_part/linkboy.csproj with gcc into stubs/uno-board. */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -56,7 +57,6 @@ int main(int argc, char **argv)
 	tcgetattr(i, &t);
 	cfmakeraw(&t);
 	tcsetattr(i, TCSANOW, &t);
-	unlink(link_name);
 	if (symlink(ptsname(fd), link_name) != 0) { perror(link_name); return 1; }
 	signal(SIGINT, end);
 	signal(SIGTERM, end);
