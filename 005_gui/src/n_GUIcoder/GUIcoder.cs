@@ -60,7 +60,8 @@ namespace n_GUIcoder
 			ControlNumber = MaxChip + 1;
 		}
 
-		//电脑端控件: 通信通道为芯片上的通道模块; 每个界面控件模块的驱动得到它的控件ID (driver.ID, 见 UIModule.GetID)
+		//电脑端控件: 通信通道为芯片上的通道模块; 每个界面控件模块的驱动得到它的控件ID (driver.ID, 见 UIModule.GetID),
+		//模块的文字和扩展参数 (以0结尾的字符串 driver.Text, driver.Extend, 如串口名称, 键盘设置的按键)
 		static string ConvertClientGUI(int ChipIndex, MyObjectList ml, ref string TopCode, ref string ClientChannelName)
 		{
 			foreach (MyObject mo in ml) {
@@ -70,6 +71,8 @@ namespace n_GUIcoder
 				if (mo.ChipIndex == ChipIndex && mo is UIModule) {
 					TopCode += "const uint8 " + mo.Name + "_control_ID = " + ((UIModule)mo).GetID() + ";\n";
 					TopCode += mo.Name + ".driver.ID = " + mo.Name + "_control_ID;\n";
+					TopCode += "[#.code uint8*?] " + mo.Name + "_text = @\"" + ((UIModule)mo).Text + "\";\n" + mo.Name + ".driver.Text = " + mo.Name + "_text;\n";
+					TopCode += "[#.code uint8*?] " + mo.Name + "_extend = @\"" + ((UIModule)mo).ExtendValue + "\";\n" + mo.Name + ".driver.Extend = " + mo.Name + "_extend;\n";
 				}
 			}
 			return null;

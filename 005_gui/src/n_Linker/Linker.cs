@@ -41,8 +41,10 @@ namespace n_Linker
 			Init();
 		}
 
+		//仿真开始时重新登记控件 (之前的控件不再通知)
 		public static void Init()
 		{
+			StartRun = null;
 			ControlList = new MyControl[MaxID];
 			Buffer = new byte[MaxLength];
 			Length = 0;

@@ -100,6 +100,11 @@ namespace n_UIModule
 				case "MIDI": myControl = new n_SG_MyMIDI.MyMIDI(); break;
 				case "OpenCV": myControl = new n_SG_MyOpenCV.MyOpenCV(BackColor, TextFont.Size, ForeColor, SX, SY, Width, Height); break;
 				case "Sprite": myControl = new n_SG_MySprite.MySprite(SX, SY, Width, Height); break;
+				case "WaveBox": myControl = new n_SG_MyWaveBox.MyWaveBox(BackColor, (int)TextFont.Size, ForeColor, SX, SY, Width, Height); break;
+				case "Panel": myControl = new n_SG_MyPanel.MyPanel(SX, SY, Width, Height); break;
+				case "BitmapBox": myControl = new n_SG_MyBitmapBox.MyBitmapBox(BackColor, ForeColor, SX, SY, Width, Height); break;
+				case "Ble20": myControl = new n_SG_MyBle20.MyBle20(BackColor, TextFont.Size, ForeColor, SX, SY, Width, Height); break;
+				case "SerialPort": myControl = new n_SG_MySerialPort.MySerialPort(BackColor, TextFont.Size, ForeColor, SX, SY, Width, Height); break;
 				default: myControl = null; return;
 			}
 			myControl.V_StaX = SX;
@@ -109,6 +114,12 @@ namespace n_UIModule
 			myControl.FrameColor = FrameColor;
 			myControl.ID = GetID();
 			n_Linker.Linker.AddControl(myControl);
+		}
+
+		//仿真时面板控件记下鼠标在面板中的位置和按下的状态 (它的寄存器, 见 n_SG_MyPanel)
+		void SetMouse(int mX, int mY)
+		{
+			if (myControl is n_SG_MyPanel.MyPanel) ((n_SG_MyPanel.MyPanel)myControl).SetMouseLocation(mX - SX, mY - SY);
 		}
 
 		public override void Remove()
@@ -157,7 +168,11 @@ namespace n_UIModule
 
 		public override bool MouseDown1(int mX, int mY)
 		{
-			if (G.SimulateMode && myControl != null) return myControl.TouchDown(mX, mY);
+			if (G.SimulateMode && myControl != null) {
+				bool Down = myControl.TouchDown(mX, mY);
+				SetMouse(mX, mY);
+				return Down;
+			}
 			if (!MouseIsInside(mX, mY)) {
 				isHighLight = false;
 				return false;
@@ -175,7 +190,10 @@ namespace n_UIModule
 
 		public override void MouseUp1(int mX, int mY)
 		{
-			if (G.SimulateMode && myControl != null) myControl.TouchUp(mX, mY);
+			if (G.SimulateMode && myControl != null) {
+				myControl.TouchUp(mX, mY);
+				SetMouse(mX, mY);
+			}
 			if (isNewTick == 0) {
 				isMousePress = false;
 				ignoreHit = false;
@@ -197,7 +215,10 @@ namespace n_UIModule
 				return 2;
 			}
 			if (isNewTick > 0) isNewTick--;
-			if (G.SimulateMode && myControl != null) myControl.TouchMove(mX, mY);
+			if (G.SimulateMode && myControl != null) {
+				myControl.TouchMove(mX, mY);
+				SetMouse(mX, mY);
+			}
 			if (!MouseIsInside(mX, mY) && !isMousePress) return 0;
 			for (int i = 0; i < IPortList.Length; i++) {
 				if (IPortList[i].isMouseInPort(mX, mY)) myObjectList.MouseOnIPort = IPortList[i];
