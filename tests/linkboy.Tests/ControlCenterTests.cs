@@ -23,10 +23,10 @@ namespace linkboy.Tests
 	//控制中心: 检查, 编译, 仿真, 下载 (画布 data/hub.linkb: 主控板, D13 上的LED, D2 上的按键, 按下时点亮LED)
 	public class ControlCenterTests
 	{
-		static readonly string Dir = Path.Combine(Path.GetTempPath(), "lb-hub-" + Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
+		internal static readonly string Dir = Path.Combine(Path.GetTempPath(), "lb-hub-" + Process.GetCurrentProcess().Id) + Path.DirectorySeparatorChar;
 
 		//打开工程 (复制到临时目录)
-		static ImagePanel Open()
+		internal static ImagePanel Open()
 		{
 			ImagePanel p = CanvasTests.Canvas();
 			Directory.CreateDirectory(Dir);
@@ -38,7 +38,7 @@ namespace linkboy.Tests
 		}
 
 		//处理界面消息, 直到条件成立 (最多约5秒)
-		static bool Wait(Func<bool> c)
+		internal static bool Wait(Func<bool> c)
 		{
 			for (int i = 0; i < 250 && !c(); i++) {
 				Application.DoEvents();

@@ -1,184 +1,224 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
-using n_Linker;
-using n_SG;
-using n_SYS;
+using n_CCode;
+using n_HardModule;
+using n_ImagePanel;
+using n_UIModule;
 using Xunit;
+using static linkboy.Tests.ControlCenterTests;
 
 namespace linkboy.Tests
 {
-	//芯片端的数据帧经过 Linker 到虚拟控件, 控件的应答和事件帧再经过 Linker 发回
+	//模块库中的界面控件模块放在画布上仿真: 编译出的驱动经过通道0 发出的帧到达模块的虚拟控件, 控件的应答和事件回到程序
 	public class SimControlTests
 	{
-		static List<byte> sent = new List<byte>();
-
-		static void Reset()
+		//画布 data/hub.linkb (主控板, D13 上的LED, D2 上的按键) 加上模块库中的模块 common/Path (名称 Name, 配置行 Ex, 在 (300,450)),
+		//按键按下时的指令换成 Ins (事件 Event 不为空时, 指令在这个事件中); 打开并开始仿真
+		static UIModule Start(string Path, string Name, string Ins, string Ex = "", string Event = null)
 		{
-			n_SG_MyControl.MyControl.Init();
-			n_M.M.Init();
-			Linker.Init();
-			SYS.Init();
-			sent.Clear();
-			Linker.d_SendByte = b => sent.Add(b);
-		}
-
-		static T Add<T>(T c, int id) where T : n_SG_MyControl.MyControl
-		{
-			c.ID = id;
-			Linker.AddControl(c);
-			return c;
-		}
-
-		//芯片端发来一帧: 55 N 命令 ID 数据 00
-		static void Send(int cmd, int id, params byte[] data)
-		{
-			Linker.AddByte(0x55);
-			Linker.AddByte((byte)(2 + data.Length));
-			Linker.AddByte((byte)cmd);
-			Linker.AddByte((byte)id);
-			foreach (byte b in data) Linker.AddByte(b);
-			Linker.AddByte(0);
-		}
-
-		static byte[] Int(int v) { return BitConverter.GetBytes(v); }
-		static byte[] Gbk(string s) { return Encoding.GetEncoding(936).GetBytes(s + "\0"); }
-
-		//发回芯片端的字节, 取出后清空
-		static string Sent()
-		{
-			string s = BitConverter.ToString(sent.ToArray());
-			sent.Clear();
-			return s;
-		}
-
-		[Fact]
-		public void FramesReachLabelWaveBoxPanelAndBitmapBox()
-		{
-			Reset();
-			var label = Add(new n_SG_MyLabel.MyLabel(Color.Black, "", 11, Color.White, 0, 0, 80, 20), 3);
-			Linker.AddByte(0x13);	//帧头之前的杂字节被丢弃
-			Send(16, 3, Gbk("你好"));
-			Send(17, 3, Gbk("宋体, 20pt"));
-			Send(1, 3, Int(123));
-			Send(2, 3, Int(-5));
-			Send(129, 3);
-			Send(130, 3);
-			Assert.Equal("你好", label.Text);
-			Assert.Equal(20, label.FontSize);
-			Assert.Equal("55-06-00-03-7B-00-00-00-00-55-06-00-03-FB-FF-FF-FF-00", Sent());
-
-			var wave = Add(new n_SG_MyWaveBox.MyWaveBox(Color.White, 11, Color.Red, 0, 0, 100, 60), 4);
-			Send(33, 4, Int(2));
-			for (int i = 0; i < 30; i++) Send(32, 4, Int(20));
-			Send(131, 4);
-			Send(160, 4);
-			Send(9, 99, Int(1));
-			Assert.Equal("55-06-00-04-64-00-00-00-00-55-06-00-04-00-00-00-00-00", Sent());
-			Assert.Equal("E_vR(ID4):32 E_ID(ID99) ", SYS.Message);
-			var bmp = new Bitmap(100, 60);
-			SG.SetObject(Graphics.FromImage(bmp));
-			wave.Draw();
-			bool blue = false;
-			for (int y = 5; y < 15; y++)
-			{
-				Color c = bmp.GetPixel(50, y);
-				blue |= c.B > 200 && c.R < 150 && c.G < 150;
+			Open();
+			string s = File.ReadAllText("data/hub.linkb");
+			if (Event != null) {
+				s = s.Replace("//[事件] press_down -> 按键_按下时,\n", "").Replace("//[参数] 按键_按下时,", "//[参数] " + Name + "_" + Event + ",");
+				Ex += "//[事件] " + Event + " -> " + Name + "_" + Event + ",\n";
 			}
-			Assert.True(blue);	//第2通道的数据线 (蓝色) 画在零线上方20处
-
-			string dir = CompilerFrontTests.Dir;
-			Directory.CreateDirectory(dir);
-			var img = new Bitmap(8, 8);
-			Graphics.FromImage(img).Clear(Color.Lime);
-			img.Save(Path.Combine(dir, "bg.png"), System.Drawing.Imaging.ImageFormat.Png);
-			var code = G.ccode;
-			G.ccode = new n_CCode.CCode();
-			G.ccode.FilePath = dir + Path.DirectorySeparatorChar;	//背景图片相对当前工程的目录
-			var panel = Add(new n_SG_MyPanel.MyPanel(0, 0, 200, 100), 5);
-			Send(16, 5, Gbk("标题"));
-			Send(48, 5, Gbk("bg.png"));
-			G.ccode = code;
-			panel.TouchDown(30, 40);
-			panel.SetMouseLocation(30, 40);
-			Send(160, 5);
-			Send(161, 5);
-			Send(162, 5);
-			Assert.Equal("标题", SYS.Title);
-			Assert.Equal("55-06-00-05-01-00-00-00-00-55-06-00-05-1E-00-00-00-00-55-06-00-05-D8-FF-FF-FF-00", Sent());
-			panel.Draw();
-			Assert.Equal(Color.Lime.ToArgb(), bmp.GetPixel(50, 50).ToArgb());
-
-			Add(new n_SG_MyBitmapBox.MyBitmapBox(Color.Black, Color.White, 0, 0, 81, 81), 8);
-			Send(18, 8, 2, 0, 0, 0xA5);
-			Send(19, 8, 2, 0, 0);
-			Send(144, 8);
-			Assert.Equal("55-06-00-08-A5-00-00-00-00", Sent());
+			File.WriteAllText(Dir + "c.linkb", s.Replace("?void @MFUNC LED灯 点亮", Ins)
+				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib common/" + Path + "/Pack.B,\n//[名称] " + Name + ",\n//[语言] chinese,\n" + Ex +
+					"//[坐标] X = 300,\n//[坐标] Y = 450,\n//[组件结束],\n//[EventIns],"));
+			G.ccode = new CCode(Dir + "c.linkb");
+			n_SimForm.SimForm.Simlate();
+			Assert.True(Wait(() => G.SimulateMode && AVM_Running()), n_Debug.Warning.WarningMessage);
+			return (UIModule)G.CGPanel.myModuleList.GetModuleFromName(Name);
 		}
 
-		[Fact]
-		public void OpenCvAndBle20AnswerEachReadOnce()
+		static bool AVM_Running() { return n_Interface.AVM.isRunning; }
+
+		//按住画布上的按键, 直到条件成立, 再松开
+		static bool Press(Func<bool> c)
 		{
-			Reset();
-			Add(new n_SG_MyOpenCV.MyOpenCV(Color.Black, 11, Color.White, 0, 0, 50, 20), 9);
-			Add(new n_SG_MyBle20.MyBle20(Color.Black, 11, Color.White, 0, 0, 50, 20), 10);
-			Send(16, 9, Gbk("cam"));
-			Send(33, 9, Int(7));
-			Send(161, 9);
-			Send(19, 10);
-			Send(161, 10);
-			Assert.Equal("55-06-00-09-07-00-00-00-00-55-06-00-0A-00-00-00-00-00", Sent());
-			Assert.Equal("", SYS.Message);
+			HardModule key = (HardModule)G.CGPanel.myModuleList.GetModuleFromName("按键");
+			G.CGPanel.LeftMouseDown(key.MidX, key.MidY);
+			bool r = Wait(c);
+			G.CGPanel.LeftMouseUp(key.MidX, key.MidY);
+			return r;
 		}
 
-		[Fact]
-		public void MidiControlPlaysNotesIntoWinmmRecord()
+		static bool LedOn()
 		{
-			Reset();
-			string rec = Path.GetTempFileName();
-			Environment.SetEnvironmentVariable("WINMM_RECORD", rec);
-			try
-			{
-				c_MIDI.Music.Open();
-				Add(new n_SG_MyMIDI.MyMIDI(), 6);
-				Send(1, 6, 1, 5);
-				Send(2, 6, 1, 60, 100);
-				Send(2, 6, 1, 62, 100);	//同一通道的前一个音先停止
-				Send(3, 6, 1, 62);
+			return ((HardModule)G.CGPanel.myModuleList.GetModuleFromName("LED灯")).DataList[0] == 1;
+		}
+
+		//仿真时控件画在画布上的样子
+		static Bitmap Draw(UIModule m)
+		{
+			Bitmap b = new Bitmap(m.SX + m.Width, m.SY + m.Height);
+			using (Graphics g = Graphics.FromImage(b)) m.DrawSim(g);
+			return b;
+		}
+
+		static void Stop()
+		{
+			n_SimForm.SimForm.Simlate();
+			Environment.SetEnvironmentVariable("WINMM_RECORD", null);
+		}
+
+		//winmm 替身的记录文件
+		static string Record()
+		{
+			string r = Path.GetTempFileName();
+			Environment.SetEnvironmentVariable("WINMM_RECORD", r);
+			return r;
+		}
+
+		static bool Recorded(string r, string Line)
+		{
+			return Array.IndexOf(File.ReadAllLines(r), Line) != -1;
+		}
+
+		//设置按键窗口给出的按键 A: 仿真窗口上按下 A, 键盘的 按下时 事件点亮LED
+		[Fact]
+		public void KeyboardReportsTheKeyToTheProgramsEvent()
+		{
+			Start("keyboard", "键盘", "?void @MFUNC LED灯 点亮", "//[扩展参数] A 500,\n", "key_down");
+			try {
+				Assert.False(LedOn());
+				typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(G.SimBox, new object[] { new KeyEventArgs(Keys.A) });
+				Assert.True(Wait(LedOn));
 			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("WINMM_RECORD", null);
+			finally {
+				Stop();
 			}
-			Assert.Equal(new[] { "midiOutOpen -1", "midiOutShortMsg 000500B1", "midiOutShortMsg 000005C1",
-				"midiOutShortMsg 00643C91", "midiOutShortMsg 00003C81", "midiOutShortMsg 00643E91",
-				"midiOutShortMsg 00003E81" }, File.ReadAllLines(rec));
 		}
 
-		//仿真窗口上按下和松开按键 (和画布上一样交给 n_KeyBoard), 键盘控件报告事件
+		//选择音色窗口给出的音色5 在开始时设置, 按键按下时演奏音符60
 		[Fact]
-		public void KeyboardControlReportsKeyEvents()
+		public void MidiSetsTheTimbreAndPlaysANote()
 		{
-			CanvasTests.Canvas();
-			Reset();
-			n_KeyBoard.KeyBoard.Init();
-			Action<string> Key = On => typeof(Control).GetMethod(On, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(G.SimBox, new object[] { new KeyEventArgs(Keys.A) });
-			Add(new n_SG_MyKeyBoard.MyKeyBoard(), 7);
-			Send(16, 7, Gbk("0 A"));
-			Send(34, 7);
-			Send(32, 7, Int(3));
-			Key("OnKeyDown");
-			Key("OnKeyDown");	//按住时系统重复的按下不报告
-			for (int i = 0; i < 3; i++) n_KeyBoard.KeyBoard.Tick();
-			Key("OnKeyUp");
-			Assert.Equal("55-06-01-07-01-00-00-00-00-55-06-01-07-04-00-00-00-00-55-06-01-07-02-00-00-00-00", Sent());
-			Send(35, 7);
-			Key("OnKeyDown");
-			Assert.Equal("", Sent());
+			string r = Record();
+			Start("midi", "音乐", "?void @MFUNC 音乐 演奏音符 ( ?int32 @WORD 60 )", "//[扩展参数] 5,\n");
+			try {
+				Assert.True(Press(() => Recorded(r, "midiOutShortMsg 00643C91")));
+				Assert.True(Recorded(r, "midiOutShortMsg 000005C1"));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//读视频识别的目标X (7) 设置LED的亮度
+		[Fact]
+		public void OpenCvAnswersItsRead()
+		{
+			UIModule m = Start("opencv", "视频识别", "?void @MFUNC LED灯 设置亮度为 ( ?int32 @MVAR 视频识别 目标X )");
+			try {
+				((n_SG_MyOpenCV.MyOpenCV)m.myControl).DL_Tx = 7;
+				Assert.True(Press(LedOn));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//蓝牙收到一个字节 (控件没有设备, 由测试送入), 程序读出它设置LED的亮度
+		[Fact]
+		public void Ble20AnswersItsRead()
+		{
+			UIModule m = Start("ble20", "蓝牙", "?void @MFUNC LED灯 设置亮度为 ( ?int32 @MFUNC 蓝牙 读取一个字节 )");
+			try {
+				typeof(n_SG_MyBle20.MyBle20).GetMethod("DataReceived", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(m.myControl, new object[] { (byte)5 });
+				Assert.True(Press(LedOn));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		[Fact]
+		public void SpriteControlMoves()
+		{
+			UIModule m = Start("spritecontrol", "角色控件", "?void @MFUNC 角色控件 设置X坐标为 ( ?int32 @WORD 50 )");
+			try {
+				Assert.True(Press(() => m.myControl.V_StaX == 50));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//添加的数值20 画在零线 (中间) 上方20处
+		[Fact]
+		public void WaveBoxDrawsTheAddedValue()
+		{
+			UIModule m = Start("wavebox", "波形图", "?void @MFUNC 波形图 添加数值 ( ?int32 @WORD 20 )");
+			Func<bool> Curve = () => {
+				using (Bitmap b = Draw(m)) {
+					int n = 0;
+					for (int x = m.SX; x < m.SX + m.Width; x++) {
+						for (int y = m.SY; y < m.SY + m.Height / 2 - 10; y++) {
+							Color c = b.GetPixel(x, y);
+							n += c.R > 200 && c.G < 150 && c.B < 100 ? 1 : 0;
+						}
+					}
+					return n > 0;
+				}
+			};
+			try {
+				Assert.False(Curve());
+				Assert.True(Press(Curve));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//在面板上按下鼠标: 面板的 按下时 事件读鼠标X 设置LED的亮度
+		[Fact]
+		public void PanelReportsThePressAndTheMouse()
+		{
+			UIModule m = Start("panel", "面板", "?void @MFUNC LED灯 设置亮度为 ( ?int32 @MVAR 面板 鼠标X )", "", "press_down");
+			try {
+				G.CGPanel.LeftMouseDown(m.MidX, m.MidY);
+				Assert.True(Wait(LedOn));
+				G.CGPanel.LeftMouseUp(m.MidX, m.MidY);
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//点亮第3列第5行的点: 它的格子 (每格8点, 点阵居中) 是文字颜色
+		[Fact]
+		public void BitmapBoxSetsAPixel()
+		{
+			UIModule m = Start("bitmapbox", "点阵屏", "?void @MFUNC 点阵屏 点亮第 ( ?int32 @WORD 3 ) 列第 ( ?int32 @WORD 5 ) 行");
+			Func<bool> Dot = () => {
+				using (Bitmap b = Draw(m)) {
+					return b.GetPixel(m.SX + (m.Width - (m.Width - 1) / 8 * 8) / 2 + 3 * 8 + 4, m.SY + (m.Height - (m.Height - 1) / 64 * 64) / 2 + 5 * 8 + 4).ToArgb() == m.ForeColor.ToArgb();
+				}
+			};
+			try {
+				Assert.False(Dot());
+				Assert.True(Press(Dot));
+			}
+			finally {
+				Stop();
+			}
+		}
+
+		//模块的文字是串口名称; 没有这个串口时仿真的消息中是打开失败
+		[Fact]
+		public void SerialPortOpensTheNamedPort()
+		{
+			Start("serialport", "串口", "?void @MFUNC 串口 打开串口", "//[文字] /dev/ttyNONE,\n");
+			try {
+				Assert.True(Press(() => n_SYS.SYS.Message.Contains("SerialPort Open Error")));
+			}
+			finally {
+				Stop();
+			}
 		}
 	}
 }

@@ -115,7 +115,7 @@ namespace n_MyFileObject
 			{
 				v_ExtendValue = value;
 				//键盘
-				if (ImageName == "SYS_Keyboard")
+				if (ImageName == "SYS_Keyboard" && v_ExtendValue != "")
 				{
 					//将原先的所有按键矩阵都关闭, 否则可能发生不可预知的按键历史
 					if (myKeyNote != null)

@@ -4,7 +4,7 @@ namespace n_KeyboardForm
 	using System.Drawing;
 	using System.Windows.Forms;
 
-	//键盘模块监控的按键和触发间隔: 返回 "按键 间隔毫秒"
+	//键盘模块监控的按键和触发间隔: 返回 "按键 间隔毫秒"; 按键的名称是键盘控件认识的 (n_SG_MyKeyBoard.SetKeyValue)
 	public class KeyboardForm : Form
 	{
 		ComboBox KeyBox;
@@ -21,7 +21,7 @@ namespace n_KeyboardForm
 			KeyBox.SetBounds(100, 10, 190, 24);
 			for (char c = 'A'; c <= 'Z'; c++) KeyBox.Items.Add(c.ToString());
 			for (char c = '0'; c <= '9'; c++) KeyBox.Items.Add(c.ToString());
-			KeyBox.Items.AddRange(new object[] { "Space", "Enter", "Up", "Down", "Left", "Right" });
+			KeyBox.Items.AddRange(new object[] { "空格", "ENTER", "Ctrl", "Alt", "↑", "↓", "←", "→" });
 			TickBox = new NumericUpDown();
 			TickBox.SetBounds(100, 40, 190, 24);
 			TickBox.Maximum = 100000;
