@@ -108,6 +108,21 @@ namespace linkboy.Tests
 			}
 		}
 
+		//添加声音文件 选择的第2个文件 (工程目录中的): 按键按下时经过宿主服务播放
+		[Fact]
+		public void SoundPlaysTheChosenFile()
+		{
+			string r = Record();
+			Start("sound", "声音", "?void @MFUNC 声音 播放第 ( ?int32 @WORD 2 ) 个声音", "//[扩展参数] a.wav*b.wav*,\n");
+			try {
+				Assert.True(Press(() => Recorded(r, "mciSendString play calneno1")));
+				Assert.True(Recorded(r, "mciSendString open \"" + Dir + "b.wav\" alias calneno1"));
+			}
+			finally {
+				Stop();
+			}
+		}
+
 		//读视频识别的目标X (7) 设置LED的亮度
 		[Fact]
 		public void OpenCvAnswersItsRead()

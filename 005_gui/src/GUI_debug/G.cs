@@ -163,6 +163,7 @@ public static class G{
 			LAPI.Init();
 			
 			c_MIDI.Music.Open();
+			c_PlaySound.PlaySound.Init();
 			c_MIDI.Music.SetTimbre(5, 113);
 			c_MIDI.Music.SetTimbre(6, 121);
 			

@@ -77,6 +77,7 @@ namespace n_SimForm
 		//PYVM 的单步服务由 n_PyVM 回答
 		static bool SimBind(string Name)
 		{
+			if (Name.StartsWith("REMO_Sound")) return SoundBind(Name);
 			if (Name != "REMO_ModuleWrite" && Name != "REMO_ModuleRead") {
 				return n_PyVM.PyVM.Bind(Name);
 			}
@@ -92,6 +93,25 @@ namespace n_SimForm
 			}
 			else {
 				AVM.A = mo.DataList[Addr & 0xFFFF];
+			}
+			return true;
+		}
+
+		//声音模块 (Lib/common/sound) 的宿主服务: 参数为模块的控件ID (UIModule.GetID) 和 n;
+		//播放模块的扩展参数中的第 n 个声音文件 (相对路径在工程目录中), 或者停止
+		static bool SoundBind(string Name)
+		{
+			int ID = BitConverter.ToInt32(VM.BASE, AVM.FP);
+			int n = BitConverter.ToInt32(VM.BASE, AVM.FP + 4);
+			if (Name == "REMO_SoundStop") {
+				c_PlaySound.PlaySound.Stop(ID);
+				return true;
+			}
+			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
+				if (mo is n_UIModule.UIModule && ((n_UIModule.UIModule)mo).GetID() == ID) {
+					n_ValueSet.ValueSet.SetValue(((n_UIModule.UIModule)mo).ExtendValue);
+					if (n >= 1 && n <= n_ValueSet.ValueSet.FileList.Length) c_PlaySound.PlaySound.Play(ID, n_CommonData.CommonData.Flag_GetRealPath(n_ValueSet.ValueSet.FileList[n - 1]));
+				}
 			}
 			return true;
 		}
