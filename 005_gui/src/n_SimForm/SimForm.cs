@@ -63,16 +63,14 @@ namespace n_SimForm
 			n_SG.SG.Running = true;
 			Linker.Init();
 			n_KeyBoard.KeyBoard.Init();
+			//界面控件模块得到它的控件; 有仿真数据的模块的物体 (的副本) 放入场景
 			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
 				if (mo is n_UIModule.UIModule) ((n_UIModule.UIModule)mo).CreateControl();
-			}
-			Linker.Run();
-			//有仿真数据的模块的物体 (的副本) 放入场景
-			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
 				if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).InitTargetSObject != null) {
 					SimPanel.Add(((n_HardModule.HardModule)mo).CopySObject());
 				}
 			}
+			Linker.Run();
 			RunTimer.Enabled = true;
 			if (SimPanel.O_Start.O_Next != SimPanel.O_End) {
 				Show();
