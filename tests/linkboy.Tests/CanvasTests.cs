@@ -32,17 +32,17 @@ namespace linkboy.Tests
 			for (int i = 0; i < n; i++) p.LeftMouseMove(x, y);
 		}
 
-		static void Click(ImagePanel p, int x, int y)
+		internal static void Click(ImagePanel p, int x, int y)
 		{
 			Move(p, x, y, 1);
 			p.LeftMouseDown(x, y);
 			p.LeftMouseUp(x, y);
 		}
 
-		//从模块库拿出一个模块, 跟随鼠标放到 (x,y)
-		static HardModule Place(ImagePanel p, string Module, int x, int y)
+		//从模块库拿出一个模块 (Lib 中的文件夹), 跟随鼠标放到 (x,y)
+		internal static HardModule Place(ImagePanel p, string Module, int x, int y)
 		{
-			HardModule m = MyModuleLibPanel.AddModule(OS.ModuleLibPath + "common/" + Module + "/Module.M");
+			HardModule m = MyModuleLibPanel.AddModule(OS.ModuleLibPath + Module + "/Module.M");
 			Move(p, x, y);
 			p.LeftMouseUp(x, y);
 			return m;
@@ -65,7 +65,7 @@ namespace linkboy.Tests
 		public void PlaceMoveAndWireModules()
 		{
 			ImagePanel p = Canvas();
-			HardModule led = Place(p, "led", 400, 300);
+			HardModule led = Place(p, "common/led", 400, 300);
 			Assert.Equal(new int[] { 400, 300 }, new int[] { led.MidX, led.MidY });
 			//模块文件中的针脚, 参数, 组件, 驱动和帮助信息
 			Assert.Equal("LED", led.ImageName);
@@ -85,7 +85,7 @@ namespace linkboy.Tests
 			Assert.Equal(new int[] { 450, 340 }, new int[] { led.MidX, led.MidY });
 
 			//LED的D针脚连接到主控板的D13
-			HardModule uno = Place(p, "uno", 150, 150);
+			HardModule uno = Place(p, "common/uno", 150, 150);
 			ClickPort(p, led.GetPort("D"));
 			Assert.Same(led.GetPort("D"), p.myModuleList.SelectPort);
 			ClickPort(p, uno.GetPort("D13"));
@@ -103,7 +103,7 @@ namespace linkboy.Tests
 		public void EventBlockWithTwoChainedBlocks()
 		{
 			ImagePanel p = Canvas();
-			HardModule key = Place(p, "button", 200, 200);
+			HardModule key = Place(p, "common/button", 200, 200);
 
 			//鼠标在模块上时显示信息面板, 点击面板上的事件按钮, 新的事件框跟随鼠标
 			Move(p, 200, 200, 1);
@@ -176,9 +176,9 @@ namespace linkboy.Tests
 		public void DeleteWiredModuleAndMoveSelection()
 		{
 			ImagePanel p = Canvas();
-			HardModule uno = Place(p, "uno", 150, 150);
-			HardModule led = Place(p, "led", 450, 150);
-			HardModule key = Place(p, "button", 450, 300);
+			HardModule uno = Place(p, "common/uno", 150, 150);
+			HardModule led = Place(p, "common/led", 450, 150);
+			HardModule key = Place(p, "common/button", 450, 300);
 			ClickPort(p, led.GetPort("D"));
 			ClickPort(p, uno.GetPort("D13"));
 

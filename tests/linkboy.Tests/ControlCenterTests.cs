@@ -175,21 +175,14 @@ namespace linkboy.Tests
 			Directory.CreateDirectory(Dir);
 			File.WriteAllText(Dir + "cc.linkb", string.Join("\n", File.ReadAllLines("data/hub.linkb"), 0, 6));
 			G.ccode = new CCode(Dir + "cc.linkb");
-			Action<int, int> Click = (x, y) => { p.LeftMouseMove(x, y); p.LeftMouseDown(x, y); p.LeftMouseUp(x, y); };
-			Func<string, int, int, HardModule> Place = (Name, x, y) => {
-				HardModule m = n_ModuleLibPanel.MyModuleLibPanel.AddModule(n_OS.OS.ModuleLibPath + "circuit/" + Name + "/Module.M");
-				p.LeftMouseMove(x, y);
-				p.LeftMouseUp(x, y);
-				return m;
-			};
-			HardModule power = Place("power", 380, 320);
-			HardModule key = Place("key", 200, 200);
-			HardModule res = Place("resistor", 380, 200);
-			HardModule led = Place("led", 560, 200);
+			HardModule power = CanvasTests.Place(p, "circuit/power", 380, 320);
+			HardModule key = CanvasTests.Place(p, "circuit/key", 200, 200);
+			HardModule res = CanvasTests.Place(p, "circuit/resistor", 380, 200);
+			HardModule led = CanvasTests.Place(p, "circuit/led", 560, 200);
 			//导线: 点击一个端口, 再点击另一个端口 (从这里开始的下一段导线跟随鼠标, 在空白处右击取消它)
 			Action<Port, Port> Wire = (a, b) => {
-				Click(a.Owner.MidX + (int)a.X, a.Owner.MidY + (int)a.Y);
-				Click(b.Owner.MidX + (int)b.X, b.Owner.MidY + (int)b.Y);
+				CanvasTests.Click(p, a.Owner.MidX + (int)a.X, a.Owner.MidY + (int)a.Y);
+				CanvasTests.Click(p, b.Owner.MidX + (int)b.X, b.Owner.MidY + (int)b.Y);
 				p.LeftMouseMove(700, 500);
 				p.RightMouseDown(700, 500);
 			};
@@ -308,31 +301,23 @@ namespace linkboy.Tests
 		[Fact]
 		public void SimulationShowsTheSpriteInTheSceneAndItsDriverMovesIt()
 		{
-			ImagePanel p = Open();
-			File.WriteAllText(Dir + "sprite.linkb", File.ReadAllText("data/hub.linkb").Replace("?void @MFUNC LED灯 点亮", "?void @MFUNC 精灵 前进 ( ?int32 @WORD 50 )")
-				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib sim/sprite/Module.M,\n//[名称] 精灵,\n//[语言] chinese,\n//[坐标] X = 300,\n//[坐标] Y = 450,\n//[仿真] 100,50,0,True,120,120,\n//[组件结束],\n//[EventIns],"));
-			G.ccode = new CCode(Dir + "sprite.linkb");
-			HardModule sprite = (HardModule)p.myModuleList.GetModuleFromName("精灵");
-			HardModule key = (HardModule)p.myModuleList.GetModuleFromName("按键");
-			n_SimForm.SimForm.Simlate();
+			SimControlTests.Simulate("sim/sprite/Module.M", "精灵", "?void @MFUNC 精灵 前进 ( ?int32 @WORD 50 )", "//[仿真] 100,50,0,True,120,120,\n");
+			HardModule sprite = (HardModule)G.CGPanel.myModuleList.GetModuleFromName("精灵");
 			try {
-				Assert.True(Wait(() => G.SimulateMode && AVM.isRunning), n_Debug.Warning.WarningMessage);
 				n_SOblect.SObject o = n_SimPanel.SimPanel.O_Start.O_Next;
 				Assert.Same(sprite.TargetSObject, o);
 				Assert.Same(n_SimPanel.SimPanel.O_End, o.O_Next);
 				Assert.True(G.SimBox.Visible);
 				Assert.Equal(new float[] { 100, 50, 120 }, new[] { o.MidX, o.MidY, o.Width });
 
-				p.LeftMouseDown(key.MidX, key.MidY);
-				Assert.True(Wait(() => o.MidX == 150), o.MidX + n_Debug.Warning.WarningMessage);
-				p.LeftMouseUp(key.MidX, key.MidY);
+				Assert.True(SimControlTests.Press(() => o.MidX == 150), o.MidX + n_Debug.Warning.WarningMessage);
 			}
 			finally {
 				n_SimForm.SimForm.Simlate();
 			}
 			Assert.Same(n_SimPanel.SimPanel.O_End, n_SimPanel.SimPanel.O_Start.O_Next);
 			G.ccode.Save();
-			Assert.Contains("//[仿真] 100,50,0,True,120,120,\n//[S_Image] ModuleLib sim/sprite/sprite.png,", File.ReadAllText(Dir + "sprite.linkb"));
+			Assert.Contains("//[仿真] 100,50,0,True,120,120,\n//[S_Image] ModuleLib sim/sprite/sprite.png,", File.ReadAllText(Dir + "c.linkb"));
 		}
 
 		//下载: 画布程序编译后经过 Debian 的 avrdude 写入电路板的替身 (stubs/uno-board, 伪终端上的 UNO 引导程序), 它的 flash 就是 hex 文件的内容

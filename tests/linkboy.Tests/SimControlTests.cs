@@ -19,6 +19,13 @@ namespace linkboy.Tests
 		//按键按下时的指令换成 Ins (事件 Event 不为空时, 指令在这个事件中); 打开并开始仿真
 		static UIModule Start(string Path, string Name, string Ins, string Ex = "", string Event = null)
 		{
+			Simulate("common/" + Path + "/Pack.B", Name, Ins, Ex, Event);
+			return (UIModule)G.CGPanel.myModuleList.GetModuleFromName(Name);
+		}
+
+		//同上, 模块为模块库中的文件 ModuleFile
+		internal static void Simulate(string ModuleFile, string Name, string Ins, string Ex = "", string Event = null)
+		{
 			Open();
 			string s = File.ReadAllText("data/hub.linkb");
 			if (Event != null) {
@@ -26,18 +33,17 @@ namespace linkboy.Tests
 				Ex += "//[事件] " + Event + " -> " + Name + "_" + Event + ",\n";
 			}
 			File.WriteAllText(Dir + "c.linkb", s.Replace("?void @MFUNC LED灯 点亮", Ins)
-				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib common/" + Path + "/Pack.B,\n//[名称] " + Name + ",\n//[语言] chinese,\n" + Ex +
+				.Replace("//[EventIns],", "//[组件],\n//[组件路径] ModuleLib " + ModuleFile + ",\n//[名称] " + Name + ",\n//[语言] chinese,\n" + Ex +
 					"//[坐标] X = 300,\n//[坐标] Y = 450,\n//[组件结束],\n//[EventIns],"));
 			G.ccode = new CCode(Dir + "c.linkb");
 			n_SimForm.SimForm.Simlate();
 			Assert.True(Wait(() => G.SimulateMode && AVM_Running()), n_Debug.Warning.WarningMessage);
-			return (UIModule)G.CGPanel.myModuleList.GetModuleFromName(Name);
 		}
 
 		static bool AVM_Running() { return n_Interface.AVM.isRunning; }
 
 		//按住画布上的按键, 直到条件成立, 再松开
-		static bool Press(Func<bool> c)
+		internal static bool Press(Func<bool> c)
 		{
 			HardModule key = (HardModule)G.CGPanel.myModuleList.GetModuleFromName("按键");
 			G.CGPanel.LeftMouseDown(key.MidX, key.MidY);
