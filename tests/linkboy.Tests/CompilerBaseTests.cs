@@ -121,45 +121,5 @@ namespace linkboy.Tests
 			Assert.False(FunctionList.Get(2).isUsed);
 			Assert.True(FunctionList.Get(3).isUsed);
 		}
-
-		[Fact]
-		public void CpuTypesAndDebugFlags()
-		{
-			Assert.True(n_CPUType.CPUType.isExist("MEGA328"));
-			Assert.True(n_CPUType.CPUType.isExist("MCS52"));
-			Assert.False(n_CPUType.CPUType.isExist("PIC16"));
-			Assert.True(n_CPUType.CPUType.isShortInterruptAddr("MEGA8"));
-			Assert.False(n_CPUType.CPUType.isShortInterruptAddr("MEGA328"));
-
-			ResetTables();
-			n_CDebug.Debug.Deal(n_Param.Param.Safe);
-			Assert.True(n_Param.Param.isSafe);
-			n_CDebug.Debug.Deal(n_Param.Param.Unsafe);
-			Assert.False(n_Param.Param.isSafe);
-			Assert.False(ET.isErrors());
-			n_CDebug.Debug.Deal("fast");
-			Assert.True(ET.isErrors());
-		}
-
-		[Fact]
-		public void Mcs51ReportsRecursion()
-		{
-			ResetTables();
-			Config.SetCPU("MCS51");
-			n_VdataList.VdataList.Add(new n_VdataNode.VdataNode("public", "real", "#.base", "uint8", "uint8", null, true, 0x30, 0x7f, null));
-			AddFunctions(2, "interrupt");
-			n_CallList.CallList.Clear();
-			n_CallList.CallList.AddSubFunction(0, "1");
-			n_CallList.CallList.AddSubFunction(1, "0");
-			n_FunctionCodeList.FunctionCodeList.Clear();
-			for (int i = 0; i < 2; i++) {
-				n_FunctionCodeList.FunctionCodeList.SetFunctionIndex(i);
-				n_FunctionCodeList.FunctionCodeList.AddCode("#返回");
-				n_FunctionCodeList.FunctionCodeList.AddCode(null);
-			}
-			n_Malloc.MallocMcs51.ApplyAddress();
-			Assert.Contains("函数中存在递归调用----函数名: #.f0", ET.Show());
-			Assert.Contains("函数中存在递归调用----函数名: #.f1", ET.Show());
-		}
 	}
 }

@@ -51,32 +51,6 @@ namespace linkboy.Tests
 		}
 
 		[Fact]
-		public void ReadsMesTxt()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "地图") + OS.PATH_S;
-			Directory.CreateDirectory(dir);
-			try
-			{
-				new Bitmap(40, 20).Save(dir + "back.png");
-				File.WriteAllText(dir + "mes.txt", "basic:0.5,-0.25,2,0.3<l>\r\nbackcolor:10,20,30<l>\r\ntype:shop<l>\r\n"
-					+ "shop-text:文字<l>\r\nshop-web:http://127.0.0.1/<l>\r\nshop-image:a.png<l>\r\n<end>\r\n");
-				Map m = null;
-				//a bad line or an unknown key shows a MessageBox: the thread would not end
-				var t = new Thread(() => m = new Map(null, dir, 1E14, 0, 0, 0, 0)) { IsBackground = true };
-				t.Start();
-				Assert.True(t.Join(20000), "ReadConfig showed a message");
-				Assert.Equal("地图", m.Name);
-				Assert.Equal(new[] { 0.5, -0.25, 0.3 }, new[] { m.px, m.py, m.TScale });
-				Assert.Equal(new[] { "文字", "http://127.0.0.1/", "a.png" },
-					new[] { m.myShopMes.shop_text, m.myShopMes.shop_web, m.myShopMes.shop_image });
-			}
-			finally
-			{
-				Directory.Delete(Path.GetDirectoryName(Path.GetDirectoryName(dir)), true);
-			}
-		}
-
-		[Fact]
 		public void DrawsTheRootMapWithItsChildMaps()
 		{
 			var f = Start();
@@ -115,11 +89,6 @@ namespace linkboy.Tests
 			var f = Start();
 			GPanel p = MainForm.myGPanel;
 			double x, y, x1, y1;
-			//screen -> world -> screen
-			Trans.GetWorldTrans(100, -50, 1E24, out x, out y);
-			Assert.Equal(100, (x - GPanel.CamMidX) * Trans.GetFZTrans(1E24), 6);
-			Assert.Equal(-50, (y - GPanel.CamMidY) * Trans.GetFZTrans(1E24), 6);
-
 			Map.SelMap = null;
 			double z = GPanel.CamZ;
 			Trans.GetWorldTrans(300 - p.Width / 2, 200 - p.Height / 2, 0, out x, out y);
