@@ -26,10 +26,10 @@ namespace linkboy.Tests
 			n_VdataList.VdataList.Init();
 		}
 
-		static void AddFunctions(int n, string interType = "")
+		static void AddFunctions(int n)
 		{
 			for (int i = 0; i < n; i++)
-				FunctionList.Add(new FunctionNode("public", "real", interType, "void", "#.f" + i, null, 0, null));
+				FunctionList.Add(new FunctionNode("public", "real", "", "void", "#.f" + i, null, 0, null));
 		}
 
 		[Fact]
