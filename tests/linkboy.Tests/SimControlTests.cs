@@ -157,12 +157,21 @@ namespace linkboy.Tests
 			}
 		}
 
+		//设置图片 选择的两个图片 (工程目录中的) 里的第一个 (蓝色) 画在控件移到的位置上
 		[Fact]
 		public void SpriteControlMoves()
 		{
-			UIModule m = Start("spritecontrol", "角色控件", "?void @MFUNC 角色控件 设置X坐标为 ( ?int32 @WORD 50 )");
+			Directory.CreateDirectory(Dir);
+			foreach (Color c in new Color[] { Color.Blue, Color.Red }) {
+				using (Bitmap b = new Bitmap(4, 4)) {
+					using (Graphics g = Graphics.FromImage(b)) g.Clear(c);
+					b.Save(Dir + c.Name + ".png", System.Drawing.Imaging.ImageFormat.Png);
+				}
+			}
+			UIModule m = Start("spritecontrol", "角色控件", "?void @MFUNC 角色控件 设置X坐标为 ( ?int32 @WORD 50 )", "//[扩展参数] Blue.png|Red.png,\n");
 			try {
 				Assert.True(Press(() => m.myControl.V_StaX == 50));
+				using (Bitmap b = Draw(m)) Assert.Equal(Color.Blue.ToArgb(), b.GetPixel(50 + m.Width / 2, m.SY + m.Height / 2).ToArgb());
 			}
 			finally {
 				Stop();
@@ -229,13 +238,13 @@ namespace linkboy.Tests
 			}
 		}
 
-		//模块的文字是串口名称; 没有这个串口时仿真的消息中是打开失败
+		//模块的文字是串口名称; 没有这个串口时画布的提示中是打开失败
 		[Fact]
 		public void SerialPortOpensTheNamedPort()
 		{
 			Start("serialport", "串口", "?void @MFUNC 串口 打开串口", "//[文字] /dev/ttyNONE,\n");
 			try {
-				Assert.True(Press(() => n_SYS.SYS.Message.Contains("SerialPort Open Error")));
+				Assert.True(Press(() => n_Debug.Warning.WarningMessage != null && n_Debug.Warning.WarningMessage.Contains("SerialPort Open Error")));
 			}
 			finally {
 				Stop();

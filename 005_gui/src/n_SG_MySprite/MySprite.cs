@@ -1,20 +1,32 @@
 namespace n_SG_MySprite
 {
+	using System.Drawing;
+	using System.IO;
 	using n_SG_MyControl;
 	using n_SG;
 
-	//角色控件: 界面控件模块 Sprite 的虚拟控件 (UIModule.myControl). 程序中还没有创建它的地方,
-	//Sprite 的图片设置窗口 (SpriteSetForm) 只用到这个类型; 这里是一个只有通用属性和边框的控件
+	//角色控件: 界面控件模块 Sprite 的虚拟控件 (UIModule.myControl), 仿真开始时由 UIModule.CreateControl 创建.
+	//画出 设置图片 (SpriteSetForm) 选择的图片 (模块的扩展参数, 以|分隔的列表中的第一个, 相对路径在工程目录中),
+	//在控件的位置和大小上; 没有选择图片时只画边框
 	public class MySprite : MyControl
 	{
-		public MySprite(int x, int y, int w, int h) : base(x, y, w, h)
+		Bitmap Image;
+
+		public MySprite(string ImageList, int x, int y, int w, int h) : base(x, y, w, h)
 		{
+			string path = n_CommonData.CommonData.Flag_GetRealPath(ImageList.Split('|')[0]);
+			if (File.Exists(path)) {
+				Bitmap b = new Bitmap(path);
+				Image = new Bitmap(b);
+				b.Dispose();
+			}
 		}
 
 		public override void Draw()
 		{
 			if (!Visible) return;
-			SG.MRectangle.Draw(FrameColor, 1, GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
+			if (Image != null) SG.MBitmap.Draw(Image, GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
+			else SG.MRectangle.Draw(FrameColor, 1, GetAbsoluteStaX(), GetAbsoluteStaY(), DL_Width, DL_Height);
 		}
 
 		public override bool TouchDown(int x, int y)

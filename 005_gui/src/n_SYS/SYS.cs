@@ -1,6 +1,7 @@
 namespace n_SYS
 {
-	//虚拟机的系统信息: 消息记录和仿真窗口的标题, 由仿真窗口读取显示
+	//虚拟机的系统信息: 消息记录和仿真窗口的标题; 记录的消息同时加到画布的提示 (n_Debug.Warning) 中,
+	//和虚拟机的运行错误 (AVM.ShowError, 见 SimForm.SimStart) 显示在同一处
 	public static class SYS
 	{
 		//消息记录
@@ -24,6 +25,7 @@ namespace n_SYS
 		public static void AddMessage(string s)
 		{
 			Message += s;
+			n_Debug.Warning.WarningMessage += s;
 		}
 
 		//设置仿真窗口的标题

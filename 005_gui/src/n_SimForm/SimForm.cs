@@ -59,7 +59,7 @@ namespace n_SimForm
 			Linker.d_SendByte = delegate(byte b) { AVM.Receive(0, b); };
 			n_ESP8266.ESP8266.d_SendByte = delegate(byte b) { AVM.Receive(2, b); };
 			AVM.Bind = SimBind;
-			AVM.ShowError = delegate(string Mes) { n_Debug.Warning.WarningMessage = Mes; };
+			AVM.ShowError = delegate(string Mes) { n_Debug.Warning.WarningMessage += Mes; };
 			n_SG.SG.Running = true;
 			Linker.Init();
 			n_KeyBoard.KeyBoard.Init();

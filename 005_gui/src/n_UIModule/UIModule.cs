@@ -99,7 +99,7 @@ namespace n_UIModule
 				case "SYS_Keyboard": myControl = new n_SG_MyKeyBoard.MyKeyBoard(); break;
 				case "MIDI": myControl = new n_SG_MyMIDI.MyMIDI(); break;
 				case "OpenCV": myControl = new n_SG_MyOpenCV.MyOpenCV(BackColor, TextFont.Size, ForeColor, SX, SY, Width, Height); break;
-				case "Sprite": myControl = new n_SG_MySprite.MySprite(SX, SY, Width, Height); break;
+				case "Sprite": myControl = new n_SG_MySprite.MySprite(ExtendValue, SX, SY, Width, Height); break;
 				case "WaveBox": myControl = new n_SG_MyWaveBox.MyWaveBox(BackColor, (int)TextFont.Size, ForeColor, SX, SY, Width, Height); break;
 				case "Panel": myControl = new n_SG_MyPanel.MyPanel(SX, SY, Width, Height); break;
 				case "BitmapBox": myControl = new n_SG_MyBitmapBox.MyBitmapBox(BackColor, ForeColor, SX, SY, Width, Height); break;
