@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using n_AVRdude;
@@ -297,7 +298,7 @@ namespace linkboy.Tests
 		}
 
 		//精灵模块 (有仿真数据的模块): 仿真开始时它的物体的副本放进场景, 场景窗口显示出来; 按键事件中的指令经过
-		//REMO_ModuleWrite 让场景中的精灵前进; 停止后场景清空, 保存的工程中还是开始时的位置
+		//REMO_ModuleWrite 让场景中的精灵前进; 停止后场景中又是设计时的物体, 保存的工程中还是开始时的位置
 		[Fact]
 		public void SimulationShowsTheSpriteInTheSceneAndItsDriverMovesIt()
 		{
@@ -315,9 +316,27 @@ namespace linkboy.Tests
 			finally {
 				n_SimForm.SimForm.Simlate();
 			}
-			Assert.Same(n_SimPanel.SimPanel.O_End, n_SimPanel.SimPanel.O_Start.O_Next);
+			Assert.Same(sprite.InitTargetSObject, n_SimPanel.SimPanel.O_Start.O_Next);
 			G.ccode.Save();
 			Assert.Contains("//[仿真] 100,50,0,True,120,120,\n//[S_Image] ModuleLib sim/sprite/sprite.png,", File.ReadAllText(Dir + "c.linkb"));
+		}
+
+		//从模块库放上精灵, 场景窗口显示它的物体 (在视野中心); 在场景中把它向左拖动 100, 保存的工程中是新的位置
+		[Fact]
+		public void DraggingTheSpriteInTheSceneIsWhatTheProjectSaves()
+		{
+			HardModule sprite = CanvasTests.Place(Open(), "sim/sprite", 300, 450);
+			Assert.True(G.SimBox.Visible);
+			int x = (int)n_SimPanel.SimPanel.CamWidth / 2, y = (int)n_SimPanel.SimPanel.CamHeight / 2;
+			Action<string, int> Mouse = (On, dx) => typeof(Control).GetMethod(On, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(G.SimBox.SPanel, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x + dx, y, 0) });
+			Mouse("OnMouseMove", 0);
+			Mouse("OnMouseDown", 0);
+			Mouse("OnMouseMove", -100);
+			Mouse("OnMouseUp", -100);
+			Assert.Equal(-100, sprite.InitTargetSObject.MidX);
+			Assert.True(G.ccode.isChanged);
+			G.ccode.Save();
+			Assert.Contains("//[仿真] -100,0,0,True,300,300,\n", File.ReadAllText(Dir + "hub.linkb"));
 		}
 
 		//下载: 画布程序编译后经过 Debian 的 avrdude 写入电路板的替身 (stubs/uno-board, 伪终端上的 UNO 引导程序), 它的 flash 就是 hex 文件的内容

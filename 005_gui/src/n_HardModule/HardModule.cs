@@ -21,7 +21,7 @@ namespace n_HardModule
 		public SObject InitTargetSObject;
 		public SObject TargetSObject;
 
-		//模块放到画布上时: 按仿真数据建立设计时的物体 (电机为 SimModule), 工程保存的是它的数据
+		//模块放到画布上时: 按仿真数据建立设计时的物体 (电机为 SimModule, 在场景中可以拖动, 改变大小和旋转), 工程保存的是它的数据
 		public void CreateSObject()
 		{
 			Sprite s = SimStartPower == -1 ? new Sprite(this, Index) : new n_SimModule.SimModule(this, Index);
@@ -47,6 +47,8 @@ namespace n_HardModule
 				s.SpeedDown = SimSpeedDown;
 				s.Inertia = SimInertia;
 			}
+			s.EnableSize = true;
+			s.EnableAngle = true;
 			InitTargetSObject = s;
 		}
 

@@ -84,9 +84,13 @@ namespace n_MyObjectList
 			m.myObjectList = this;
 			MLength++;
 			NeedDrawLineMap = true;
-			//有仿真数据的模块 (角色, 电机) 得到它在仿真场景中的物体
+			//有仿真数据的模块 (角色, 电机) 得到它在仿真场景中的物体; 在画布上时物体放入场景, 场景窗口显示出来
 			if (m is HardModule && ((HardModule)m).ExistSimValue) {
 				((HardModule)m).CreateSObject();
+				if (GPanel != null && this == GPanel.myModuleList) {
+					n_SimPanel.SimPanel.Add(((HardModule)m).InitTargetSObject);
+					G.SimBox.Show();
+				}
 			}
 		}
 

@@ -8,7 +8,7 @@ namespace n_SimForm
 	using n_Linker;
 	using n_VM;
 
-	//仿真场景窗口 (角色, 地图): 仿真开始时显示并按节拍推进场景, 结束时隐藏
+	//仿真场景窗口 (角色, 地图): 画布上有场景物体的模块时显示, 仿真时按节拍推进场景中的副本
 	public class SimForm : Form
 	{
 		public delegate void D_Simlate();
@@ -63,10 +63,11 @@ namespace n_SimForm
 			n_SG.SG.Running = true;
 			Linker.Init();
 			n_KeyBoard.KeyBoard.Init();
-			//界面控件模块得到它的控件; 有仿真数据的模块的物体 (的副本) 放入场景
+			//界面控件模块得到它的控件; 场景中有仿真数据的模块的物体换成它的副本 (运行不改变设计)
 			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
 				if (mo is n_UIModule.UIModule) ((n_UIModule.UIModule)mo).CreateControl();
 				if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).InitTargetSObject != null) {
+					SPanel.Remove((n_HardModule.HardModule)mo);
 					SimPanel.Add(((n_HardModule.HardModule)mo).CopySObject());
 				}
 			}
@@ -141,11 +142,12 @@ namespace n_SimForm
 			n_SG.SG.Running = false;
 			RunTimer.Enabled = false;
 			SPanel.StartRun = false;
-			//场景中的物体去掉
+			//场景中的副本去掉, 设计时的物体放回
 			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
 				if (mo is n_HardModule.HardModule) SPanel.Remove((n_HardModule.HardModule)mo);
+				if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).InitTargetSObject != null) SimPanel.Add(((n_HardModule.HardModule)mo).InitTargetSObject);
 			}
-			Visible = false;
+			SPanel.Invalidate();
 		}
 	}
 }

@@ -40,6 +40,9 @@ namespace n_SimPanel
 		//仿真进行中
 		public bool StartRun;
 
+		//鼠标左键按下了场景中的物体
+		bool ObjectPressed;
+
 		static SimPanel()
 		{
 			Init();
@@ -99,6 +102,40 @@ namespace n_SimPanel
 				}
 				tt = nn;
 			}
+		}
+
+		//不在仿真时鼠标左键交给场景中的物体 (设计时的物体, 工程保存它们): 拖动, 四角改变大小, 旋转按钮; 按下从最上面的物体开始,
+		//一个物体接受后不再往下传; 坐标换成场景的 (视野中心是相机中心)
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			if (StartRun || e.Button != MouseButtons.Left) return;
+			for (SObject tt = O_End.O_Pre; tt != O_Start && !ObjectPressed; tt = tt.O_Pre)
+			{
+				ObjectPressed = tt.LeftMouseDown(e.X - CamWidth / 2 + CamMidX, e.Y - CamHeight / 2 + CamMidY);
+			}
+			Invalidate();
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			if (StartRun) return;
+			for (SObject tt = O_Start.O_Next; tt != O_End; tt = tt.O_Next)
+			{
+				tt.LeftMouseMove(e.X - CamWidth / 2 + CamMidX, e.Y - CamHeight / 2 + CamMidY, false);
+			}
+			Invalidate();
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			if (StartRun || e.Button != MouseButtons.Left) return;
+			for (SObject tt = O_Start.O_Next; tt != O_End; tt = tt.O_Next)
+			{
+				tt.LeftMouseUp(e.X - CamWidth / 2 + CamMidX, e.Y - CamHeight / 2 + CamMidY);
+			}
+			if (ObjectPressed && G.ccode != null) G.ccode.isChanged = true;
+			ObjectPressed = false;
+			Invalidate();
 		}
 
 		//仿真的一个节拍, 每个物体运行一步
