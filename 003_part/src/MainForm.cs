@@ -73,8 +73,9 @@ namespace n_App
 			};
 			ControlCenter.deleUseSerialPort = delegate { n_RemoPad.RemoPad.StopDebug(); };
 			CThread.D_ShowError = delegate(bool isLinkboy) {
-				//编译器已经加到提示中的错误 (ET.ShowError) 留在语法错误的后面
-				Warning.WarningMessage = "出现了语法错误:\n" + (isLinkboy ? n_ET.ET.Show() : n_PyET.ET.Show()) + "\n" + Warning.WarningMessage;
+				//编译器已经加到提示中的错误 (ET.ShowError) 留在语法错误的后面, 控制中心已经加上的同样的错误 (编译错误, 请检查程序) 去掉
+				string e = isLinkboy ? n_ET.ET.Show() : n_PyET.ET.Show();
+				Warning.WarningMessage = "出现了语法错误:\n" + e + "\n" + (Warning.WarningMessage + "").Replace("编译错误, 请检查程序:\n" + e + "\n", "");
 				p.Invalidate();
 			};
 			CThread.D_HiddError = delegate {

@@ -49,7 +49,7 @@ namespace linkboy.Tests
 		}
 
 		//画一次画布 (事件框在绘制时连接到模块)
-		static void Draw(ImagePanel p)
+		internal static void Draw(ImagePanel p)
 		{
 			using (Bitmap b = new Bitmap(800, 600)) {
 				p.DrawToBitmap(b, new Rectangle(0, 0, 800, 600));
@@ -148,6 +148,21 @@ namespace linkboy.Tests
 			Assert.NotEqual(e.Name, e2.Name);
 			Assert.IsType<CondiEndIns>(e2.NextIns.NextIns.NextIns);
 			Assert.Same(e2, e2.NextIns.PreIns);
+		}
+
+		//点击面板上的右转后, 面板在模块新的右边: 鼠标从模块横向移到面板上时面板不关闭
+		[Fact]
+		public void PanelOfRotatedModuleStaysInReach()
+		{
+			ImagePanel p = Canvas();
+			HardModule uno = Place(p, "common/uno", 300, 300);
+			Move(p, 300, 300, 1);
+			n_MyButton.MyButton b = ((n_MyFileObjectPanel.MyFileObjectPanel)uno.VPanel).RolRightButton;
+			Click(p, (int)(uno.VPanel.X + b.X + 5), (int)(uno.VPanel.Y + b.Y + 5));
+			Assert.True(uno.Width < uno.Height);
+			Move(p, 700, 550, 1);
+			for (int x = 300; x <= uno.VPanel.X + 5; x += 5) Move(p, x, (int)uno.VPanel.Y + 5, 1);
+			Assert.True(uno.isHighLight);
 		}
 
 		//框选画布上的全部对象, Ctrl+C, Ctrl+V: 粘贴的模块重名时取新名称, 粘贴的事件链接和指令使用新名称

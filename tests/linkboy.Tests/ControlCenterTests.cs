@@ -91,6 +91,19 @@ namespace linkboy.Tests
 			Assert.Contains("存储空间不足: #.base 需要 3000 字节", n_Debug.Warning.WarningMessage);
 		}
 
+		//下载时的语法错误: 控制中心 (编译错误, 请检查程序) 和 CThread (出现了语法错误) 先后都显示它, 提示中只有一次
+		[Fact]
+		public void ParseErrorsStayOnceInTheWarning()
+		{
+			Open();
+			G.ccode.UserText = "#setcpu MEGA328\nvoid main0() { break; }\n#._start_ = main0;\n";
+			G.ccode.Save();
+			ControlCenter.Compile(false, true);
+			int n = 0;
+			Assert.True(Wait(() => n_Debug.Warning.WarningMessage != null && n_Debug.Warning.WarningMessage.StartsWith("出现了语法错误") && n++ > 15));
+			Assert.Equal(2, n_Debug.Warning.WarningMessage.Split(new[] { "break语句不能独立出现" }, StringSplitOptions.None).Length);
+		}
+
 		[Fact]
 		public void CompileWritesTheHexOfACanvasProject()
 		{

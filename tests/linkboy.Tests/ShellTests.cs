@@ -1,6 +1,9 @@
+using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using n_GUIcoder;
+using n_HardModule;
 using n_ImagePanel;
 using n_ModuleLibPanel;
 using Xunit;
@@ -20,6 +23,30 @@ namespace linkboy.Tests
 			Assert.True(ModuleTree.CurrentLine >= 1);
 			Assert.NotNull(G.ccode);
 			f.Close();
+		}
+
+		//模块库: 点击 主控板 显示它的模块列表, 鼠标经过列表中的模块回到分类树点击 灯光: 点击到达分类树, 不被模块列表拿走
+		[Fact]
+		public void TreeGetsTheClickAfterTheModuleList()
+		{
+			ImagePanel p = CanvasTests.Canvas();
+			ModuleTree.ItemView[] List = (ModuleTree.ItemView[])typeof(ModuleTree).GetField("List", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Func<string, ModuleTree.ItemView> Item = t => Array.Find(List, v => v != null && v.Text == t);
+			Action<string> Click = t => {
+				MyModuleLibPanel.MouseMove(MyModuleLibPanel.SX + 50, MyModuleLibPanel.SY + Item(t).Y + 5);
+				MyModuleLibPanel.MouseDown(MyModuleLibPanel.SX + 50, MyModuleLibPanel.SY + Item(t).Y + 5);
+			};
+			//展开 基础 (分类树在每次绘制时显示一项)
+			if (!Item("灯光").Visible) Click("基础");
+			for (int i = 0; i < 10; i++) CanvasTests.Draw(p);
+			Click("主控板");
+			HardModule uno = (HardModule)ModuleDetail.myModuleList.ModuleList[0];
+			MyModuleLibPanel.MouseMove(MyModuleLibPanel.SX + (int)ModuleDetail.SX + uno.MidX, MyModuleLibPanel.SY + (int)ModuleDetail.SY + uno.MidY);
+			Assert.Same(uno, ModuleDetail.myModuleList.MouseOnObject);
+			Click("灯光");
+			Assert.Same(Item("灯光"), ModuleTree.CurrentItemView);
+			Assert.Null(p.myModuleList.GetModuleFromName("主控板"));
+			MyModuleLibPanel.CanelHilight();
 		}
 
 		//对话框关闭后主窗口仍然接受输入 (Mono 下以 Visible = false 结束的模态对话框不会恢复主窗口)

@@ -127,7 +127,7 @@ bind 读取 温度
 		{
 			ET.Clear();
 			i_Compiler.Compiler.Message = "";
-			Decode.Assemble("跳转 nowhere\n乘法 int32\n读 C int32 100\n写 A int32 #5\n标号 x\n标号 x\nCODE 1,300\n加 int64\n");
+			Decode.Assemble("跳转 nowhere\n乘法 int32\n读 C int32 100\n写 A int32 #5\n标号 x\n标号 x\nCODE 1,300\n加 int64\nCODE &Lnone,&Hnone\n");
 			Assert.True(ET.isErrors());
 			string mes = i_Compiler.Compiler.Message;
 			Assert.Contains("第1行: 未定义的标号: nowhere", mes);
@@ -137,6 +137,8 @@ bind 读取 温度
 			Assert.Contains("第6行: 标号重复定义: x", mes);
 			Assert.Contains("第7行: 字节数据超出范围: 300", mes);
 			Assert.Contains("第8行: 未知的数据类型", mes);
+			//一行只报告一次 (同一个标号的 &L 和 &H)
+			Assert.Equal(2, mes.Split(new[] { "第9行: 未定义的标号: none" }, StringSplitOptions.None).Length);
 
 			string error = null;
 			AVM.ShowError = s => error = s;

@@ -98,6 +98,7 @@ namespace n_Decode
 		static int Addr;
 		static int LineIndex;
 		static string Line;
+		static int ErrorLine;	//已经报告了错误的行 (一行只报告第一个错误, 如 CODE 行中同一个标号的 &L 和 &H)
 
 		//汇编一段VM汇编文本, 结果在 ByteCodeList 和 BCLength 中, 错误记录在 ET 中
 		public static void Assemble(string Source)
@@ -106,6 +107,7 @@ namespace n_Decode
 			LabelName = new string[100];
 			LabelAddr = new int[100];
 			LabelNumber = 0;
+			ErrorLine = -1;
 
 			Emit = false;
 			Pass(Lines);
@@ -347,7 +349,8 @@ namespace n_Decode
 		//只在第二遍报告错误, 第一遍只计算长度和标号地址
 		static void Error(string Mes)
 		{
-			if (Emit) {
+			if (Emit && ErrorLine != LineIndex) {
+				ErrorLine = LineIndex;
 				ET.ShowError("虚拟机汇编错误, 第" + (LineIndex + 1) + "行: " + Mes + " <" + Line + ">");
 			}
 		}

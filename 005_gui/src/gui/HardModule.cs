@@ -1728,6 +1728,7 @@ namespace n_HardModule {
 			
 			
 			RefreshIPortList();
+			RefreshPanelLocation();
 		}
 	}
 }

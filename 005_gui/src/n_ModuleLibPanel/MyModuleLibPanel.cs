@@ -71,7 +71,8 @@ namespace n_ModuleLibPanel
 		public static bool MouseDown(int mX, int mY)
 		{
 			if (!Visible) return false;
-			if (ModuleDetail.ShowDetail && ModuleDetail.myModuleList != null) {
+			bool inTree = mX - SX >= 0 && mX - SX < ModuleTree.Width && mY >= TopY;
+			if (ModuleDetail.ShowDetail && ModuleDetail.myModuleList != null && !inTree) {
 				MyObject mo = ModuleDetail.myModuleList.MouseOnObject;
 				if (mo is HardModule) {
 					AddModule(((HardModule)mo).MacroFilePath);
@@ -81,7 +82,7 @@ namespace n_ModuleLibPanel
 				if (ModuleDetail.isMouseOn) return true;
 			}
 			//点击分类: 展开或者折叠, 点击子类: 显示它的模块列表
-			if (mX - SX >= 0 && mX - SX < ModuleTree.Width && mY >= TopY) {
+			if (inTree) {
 				ModuleTree.UserMouseMove(0, mX - SX, mY - SY);
 				ModuleTree.UserMouseDown(mX - SX, mY - SY);
 				return true;

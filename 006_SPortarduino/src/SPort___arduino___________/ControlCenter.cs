@@ -558,7 +558,8 @@ namespace n_ControlCenter
                         }
                         catch
                         {
-                            Warning.AddErrMessage("编译错误, 请检查程序:\n" + n_ET.ET.Show());
+                            //提示中已经有这些错误时 (语法错误已经显示, 或者前面一行已经加上) 不再重复
+                            if (!(Warning.WarningMessage + "").Contains(ss)) Warning.AddErrMessage("编译错误, 请检查程序:\n" + n_ET.ET.Show());
                             continue;
                         }
                         break;
