@@ -144,8 +144,10 @@ namespace n_SimForm
 			SPanel.StartRun = false;
 			//场景中的副本去掉, 设计时的物体放回
 			foreach (n_MyObject.MyObject mo in G.CGPanel.myModuleList) {
-				if (mo is n_HardModule.HardModule) SPanel.Remove((n_HardModule.HardModule)mo);
-				if (mo is n_HardModule.HardModule && ((n_HardModule.HardModule)mo).InitTargetSObject != null) SimPanel.Add(((n_HardModule.HardModule)mo).InitTargetSObject);
+				if (mo is n_HardModule.HardModule) {
+					SPanel.Remove((n_HardModule.HardModule)mo);
+					if (((n_HardModule.HardModule)mo).InitTargetSObject != null) SimPanel.Add(((n_HardModule.HardModule)mo).InitTargetSObject);
+				}
 			}
 			SPanel.Invalidate();
 		}
