@@ -163,6 +163,11 @@ namespace linkboy.Tests
 			Move(p, 700, 550, 1);
 			for (int x = 300; x <= uno.VPanel.X + 5; x += 5) Move(p, x, (int)uno.VPanel.Y + 5, 1);
 			Assert.True(uno.isHighLight);
+			//左转只转回来, 面板移动后说明按钮不会收到这次点击
+			b = ((n_MyFileObjectPanel.MyFileObjectPanel)uno.VPanel).RolLeftButton;
+			Click(p, (int)(uno.VPanel.X + b.X + 5), (int)(uno.VPanel.Y + b.Y + 5));
+			Assert.True(uno.Width > uno.Height);
+			Assert.False(G.DescriptionBox.Visible);
 		}
 
 		//框选画布上的全部对象, Ctrl+C, Ctrl+V: 粘贴的模块重名时取新名称, 粘贴的事件链接和指令使用新名称

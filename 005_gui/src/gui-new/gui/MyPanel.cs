@@ -87,10 +87,11 @@ namespace n_MyPanel {
         public bool MouseDown(float mX, float mY) {
             if (Visible == false) return false;
             if (MouseIsInside(mX, mY) == false) return false;
+            float x = X, y = Y;
             for (int i = 0; i < MyControlListLength; i++) {
                 if (MyControlList[i] == null) continue;
                 if (MyControlList[i].Visible == false) continue;
-                MyControlList[i].MouseDown(mX - X, mY - Y);
+                MyControlList[i].MouseDown(mX - x, mY - y);
             }
             return true;
         }
