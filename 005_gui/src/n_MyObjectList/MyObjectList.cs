@@ -90,6 +90,7 @@ namespace n_MyObjectList
 				if (GPanel != null && this == GPanel.myModuleList) {
 					n_SimPanel.SimPanel.Add(((HardModule)m).InitTargetSObject);
 					G.SimBox.Show();
+					G.SimBox.SPanel.Invalidate();
 				}
 			}
 		}
