@@ -26,8 +26,11 @@ namespace n_SpriteSetForm
 			add.Click += delegate {
 				OpenFileDialog d = new OpenFileDialog();
 				d.Filter = "图片文件|*.png;*.jpg;*.bmp";
+				//和模块设置按钮选择的文件一样: 对话框从工程目录开始, 工程目录中的文件记录相对路径
+				if (!G.ccode.isStartFile) d.InitialDirectory = G.ccode.FilePath;
 				if (d.ShowDialog() == DialogResult.OK) {
-					ValueBox.Text = ValueBox.Text == "" ? d.FileName : ValueBox.Text + "|" + d.FileName;
+					string f = d.FileName.StartsWith(G.ccode.FilePath) ? d.FileName.Remove(0, G.ccode.FilePath.Length) : d.FileName;
+					ValueBox.Text = ValueBox.Text == "" ? f : ValueBox.Text + "|" + f;
 				}
 			};
 			Button ok = new Button();
