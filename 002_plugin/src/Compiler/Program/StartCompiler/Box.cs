@@ -227,7 +227,7 @@ namespace n_Box
             Output.Append("	AREA |.text|, CODE, READONLY\n");//设置区名为.text，CODE表示代码区，READONLY为只读区
             Output.Append("	ENTRY\n");
             Output.Append("Reset_Handler\n");
-            Output.Append("	b " + Config.PreLabel.Function + MainLabel + "\n");
+            Output.Append("	b " + MainLabel + "\n");
             Output.Append(Program + "\n");
             Output.Append(CORTEX_M0_Lib);
             return Output.ToString();
