@@ -16,7 +16,7 @@ namespace n_ConstExpression
 			int i = 0;
 			while (i < Code.Length) {
 				char c = Code[i];
-				bool Start = (CharType.isNumber(c) || c == '(') && (i == 0 || !CharType.isLetterOrNumber(Code[i - 1]));
+				bool Start = (CharType.isNumber(c) || c == '(' || c == '-') && (i == 0 || !CharType.isLetterOrNumber(Code[i - 1])) && (c != '-' || i == 0 || Code[i - 1] != ')');
 				if (!Start) {
 					Out.Append(c);
 					i++;
