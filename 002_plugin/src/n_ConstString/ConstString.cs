@@ -336,7 +336,7 @@ namespace n_ConstString
             Const = Const.Substring(1, Const.Length - 2);
             if (Const == "\\r") return ('\r');
             if (Const == "\\n") return ('\n');
-            if (Const == "\\t") return 11;
+            if (Const == "\\t") return ('\t');
             if (Const == "\\\\") return ('\\');
             if (Const.Length != 1)
             {
@@ -562,7 +562,7 @@ namespace n_ConstString
                             case '0':Result +="0,"; break;
                             case 'r':  Result += "13,";  break;
                             case 'n': Result += "10,"; break;
-                            case 't': Result += "11,"; break;
+                            case 't': Result += "9,"; break;
                             case 'z': Result += "26,"; break;//插入EOF结束符
                             case '\\': Result += (int)OneWord + ","; break;
                             case '"': Result += (int)OneWord + ","; break;
