@@ -80,6 +80,7 @@ namespace n_ControlSence
 
             int MidExpIndex = Int32.Parse(n_ParseNet.ParseNet.NodeSet[Index][3]);
             int MidV = 计算整型表达式(MidExpIndex);
+            if(MidV == -1) return;
 
             string MiddVarType = n_VarList.VarList.Get(MidV).Type;
             if(MiddVarType != "uint8")
