@@ -2,6 +2,7 @@ namespace n_Malloc
 {
 using System;
 using System.Text;
+using System.Collections.Generic;
 using n_VarType;
 using n_VarList;
 using n_FunctionCodeList;
@@ -68,7 +69,7 @@ public static partial class MallocMcs51
             string FuncNameTrim = FuncName.Trim(' ');
             if(FuncNameTrim != "")
             {
-                string[] FuncIndexArray  = FuncNameTrim.Split(' ');
+                string[] FuncIndexArray  = GetAllSubFunction(i);
                 do
                 {
                     NotComplete = false;
@@ -110,6 +111,30 @@ public static partial class MallocMcs51
         }
 
         return Malloc.Result.ToString();
+    }
+
+    private static string[] GetAllSubFunction(int FuncIndex)
+    {
+        List<string> Result = new List<string>();
+        List<int> Pending = new List<int>();
+        Pending.Add(FuncIndex);
+        for(int k = 0; k < Pending.Count; k++)
+        {
+            string Sub = CallList.GetSubFunction(Pending[k]).Trim(' ');
+            if(Sub == "")
+            {
+                continue;
+            }
+            foreach(string s in Sub.Split(' '))
+            {
+                if(!Result.Contains(s))
+                {
+                    Result.Add(s);
+                    Pending.Add(Int32.Parse(s));
+                }
+            }
+        }
+        return Result.ToArray();
     }
 
     private static void MallocFunction(string[] Function, int FuncIndex, int ChipIndex)
