@@ -33,7 +33,7 @@ namespace n_App
 						cnt = 0;
 						for (i = cnt; i <= args.Length - 1; i++)
 						{
-							strParam = strParam + " " + args[i];
+							strParam = strParam + " \"" + args[i] + "\"";
 						}
 						strParam = (new string(strParam.ToCharArray())).Trim(' ');
 					
