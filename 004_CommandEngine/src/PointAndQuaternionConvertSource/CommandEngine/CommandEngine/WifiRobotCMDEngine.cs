@@ -32,6 +32,7 @@ namespace CommandEngine
             }
             catch (Exception E)
             {
+                System.Windows.Forms.MessageBox.Show("数据发送失败！" + E.Message);
             }
         }
 
@@ -56,6 +57,7 @@ namespace CommandEngine
             }
             catch (Exception E)
             {
+                System.Windows.Forms.MessageBox.Show("数据发送失败！" + E.Message);
             }
             finally
             { }
