@@ -983,7 +983,7 @@ namespace n_EXP
                 }
                 else if (type == "!=")
                 {
-                    Exp = Exp + "(!sys_string_lib.equal((" + ve + "),(" + vj + ")))";
+                    Exp = Exp + "(not sys_string_lib.equal((" + ve + "),(" + vj + ")))";
                 }
                 else
                 {
@@ -1012,11 +1012,11 @@ namespace n_EXP
                 {
                     if (comm == "启用")
                     {
-                        Exp = e.WordList[3] + "_enable = true";
+                        Exp = e.WordList[3] + "_enable = True";
                     }
                     if (comm == "禁用")
                     {
-                        Exp = e.WordList[3] + "_enable = false";
+                        Exp = e.WordList[3] + "_enable = False";
                     }
                     if (comm == "结束")
                     {
