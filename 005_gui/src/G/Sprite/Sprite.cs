@@ -33,7 +33,7 @@ namespace n_Sprite
 		#endregion
 		#region
 		
-		public string[]           ImagePathList    = new string[Addr_IgnoreHit];
+		public string[]           ImagePathList    = new string[50];
 		public Bitmap[]           ImageList        = new Bitmap[50];
 		public int                ILength          = 0;
 		public int                IIndex           = 0;
@@ -82,7 +82,7 @@ namespace n_Sprite
 			Z = 0;
 			Scale = 1;
 			EnableHit = true;
-			ImagePathList  = new string[Addr_IgnoreHit];
+			ImagePathList  = new string[50];
 			ImageList      = new Bitmap[50];
 			ILength        = 0;
 			IIndex         = 0;
