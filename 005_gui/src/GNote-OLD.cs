@@ -282,7 +282,6 @@ namespace n_GNote_Old
                     xxWidth = xxWidth + (mX - Last_mX);
                     break;
                 case 7:
-                    SX = SX + (mX - Last_mX);
                     xxWidth = xxWidth - (mX - Last_mX);
                     break;
                 }
@@ -291,6 +290,7 @@ namespace n_GNote_Old
                 if (xxWidth >= 11)
                 {
                     BaseWidth = xxWidth;
+                    if (MouseSelectSizePort == 7) SX = SX + (mX - Last_mX);
                     Last_mX = mX;
                 }
                 Width = BaseWidth;
