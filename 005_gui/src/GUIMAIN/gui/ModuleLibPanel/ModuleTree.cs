@@ -274,7 +274,7 @@ namespace n_ModuleLibPanel
 
             ItemView.Init();
 
-            List = new ItemView[200];
+            List = new ItemView[350];
             ListLength = 0;
 
             CurrentLine = 0;
