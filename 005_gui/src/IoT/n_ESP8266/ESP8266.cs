@@ -108,6 +108,7 @@ namespace n_ESP8266
 					}
 				tcpClient = null;
 				}
+			Connected = false;
 			}
 		public static void SentString(string ss)
 			{
@@ -231,8 +232,17 @@ namespace n_ESP8266
 							}
 						}
 					}
-				catch
+				catch(ThreadAbortException)
 					{
+					}
+				catch(Exception e)
+					{
+					Connected = false;
+					TCPOK = false;
+					if(SimStatue)
+						{
+						MessageBox.Show("ESP8266 网络连接失败!\n" + e);
+						}
 					}
 				}
 			}
