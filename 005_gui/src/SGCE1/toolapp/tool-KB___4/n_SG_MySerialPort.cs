@@ -201,9 +201,12 @@ namespace n_SG_MySerialPort
                     else
                         if (Command == 160)
                         {
-                            DL[v_Data] = RBuffer[Start];
-                            Start += 1;
-                            Start %= MaxLength;
+                            if (Start != Length)
+                            {
+                                DL[v_Data] = RBuffer[Start];
+                                Start += 1;
+                                Start %= MaxLength;
+                            }
 
                             this.V_Decode(160, Buffer);
                         }
@@ -306,6 +309,7 @@ namespace n_SG_MySerialPort
             }
             catch (Exception e)
             {
+                p = null;
                 n_SYS.SYS.AddMessage("SerialPort Open Error" + "\n");
             }
         }
@@ -317,9 +321,12 @@ namespace n_SG_MySerialPort
             {
                 if (p != null)
                 {
-                    RBuffer[Length] = (byte)p.ReadByte();
-                    Length += 1;
-                    Length %= MaxLength;
+                    while (p.BytesToRead > 0)
+                    {
+                        RBuffer[Length] = (byte)p.ReadByte();
+                        Length += 1;
+                        Length %= MaxLength;
+                    }
                 }
             }
             catch (Exception)
