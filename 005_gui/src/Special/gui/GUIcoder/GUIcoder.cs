@@ -527,6 +527,17 @@ namespace n_GUIcoder
                         }
                     }
                     newModule = GetModuleFromMacroFileLoad(loadFilePath, isuser);
+                    if (newModule == null)
+                    {
+                        for (i++; i < ConfigList.Length; i++)
+                        {
+                            if (ConfigList[i][0] == "[组件结束]")
+                            {
+                                return i;
+                            }
+                        }
+                        return i;
+                    }
                     newModule.isUserPathMod = isuser;
                 }
                 else if (Config[0] == "[名称]")
