@@ -225,7 +225,7 @@ namespace n_UserFunctionIns
 						ShowFollow=false;
 						SetFollowVisible(ShowFollow);
 					}
-				} else {
+				} else if (vStr!=null) {
 					isEvent=false;
 				}
 				if (vStr!=null)
