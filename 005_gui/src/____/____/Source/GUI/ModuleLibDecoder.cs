@@ -221,6 +221,8 @@ namespace n_ModuleLibDecoder
                         Int32.Parse(color_in_string[2])
                     );
 
+                    Boolean outerIgnoreFold = ignoreFold;
+                    String outerTempName = tempName;
                     ignoreFold = LibConfig.IndexOf("\n" + name +"\n") != -1;
 
                     if ((NotShowPack || !Sale) && name == "temp,temp")
@@ -259,6 +261,8 @@ namespace n_ModuleLibDecoder
                     Index++;
 
                     ReadFolderToNode(Line, ref Index);
+                    ignoreFold = outerIgnoreFold;
+                    tempName = outerTempName;
                 }
                 else if (onethHeadWord.StartsWith("<item>"))
                 {
