@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 
 namespace n_PyVar
@@ -347,6 +348,8 @@ namespace n_PyVar
         public static int Angle = 0;
         public static int STAngle = 0;
 
+        private static HashSet<int> DrawPath = new HashSet<int>();
+
         private const float RWidth = 80;
         private const float RHeight = 30;
         private const float RX = 200;
@@ -476,13 +479,23 @@ namespace n_PyVar
 
 
 
-                for (int i = 0; i < Length; i++)
+                if (DRef.DrawPath.Add(Addr))
                 {
-                    int Val = (int)n_Data.Data.GetUint16(PyVar.BASE, PyVar.HeapAddr + (int)HAddr + 2 + i * 2);
+                    try
+                    {
+                        for (int i = 0; i < Length; i++)
+                        {
+                            int Val = (int)n_Data.Data.GetUint16(PyVar.BASE, PyVar.HeapAddr + (int)HAddr + 2 + i * 2);
 
-                    DRef.Draw(Val, MidX + OX * i, MidY + OY * i, g, OLevel);
+                            DRef.Draw(Val, MidX + OX * i, MidY + OY * i, g, OLevel);
 
-                    g.DrawString("序号:" + i, n_GUIset.GUIset.Font12, Brushes.Black, RLX + (OX * i), RLY + 4 + (OY * i));
+                            g.DrawString("序号:" + i, n_GUIset.GUIset.Font12, Brushes.Black, RLX + (OX * i), RLY + 4 + (OY * i));
+                        }
+                    }
+                    finally
+                    {
+                        DRef.DrawPath.Remove(Addr);
+                    }
                 }
             }
             else
