@@ -79,10 +79,10 @@ namespace n_GUIcoder {
 						ExtIns ext = (ExtIns)((CondiEndIns)m).InsStart;
 
 						if(ext.ShunXu) {
-							ret += tab+ModName+".设置为下一个();\n";
+							ret += tab+ext.MyEXP.GetExpCode()+".设置为下一个();\n";
 						}
 						else {
-							ret += tab+ModName+".设置为上一个();\n";
+							ret += tab+ext.MyEXP.GetExpCode()+".设置为上一个();\n";
 						}
 					}
 
@@ -263,7 +263,7 @@ namespace n_GUIcoder {
 
 					ret += AddInsSim(tab, ChipIndex, m);
 
-					ret += tab+"while !("+wait.MyEXP.Py_GetExpCode(tab)+"): pass\n";
+					ret += tab+"while not ("+wait.MyEXP.Py_GetExpCode(tab)+"): pass\n";
 					m = m.NextIns;
 
 				}
@@ -385,7 +385,7 @@ namespace n_GUIcoder {
 
 					ret += AddInsSim(tab, ChipIndex, m);
 
-					ret += tab+"while !("+wait.MyEXP.GetExpCode()+"): pass\n";
+					ret += tab+"while not ("+wait.MyEXP.GetExpCode()+"): pass\n";
 					m = m.NextIns;
 
 				}
