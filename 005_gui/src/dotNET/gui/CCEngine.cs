@@ -188,7 +188,7 @@ namespace n_CCEngine
                 string[] s = lineList[i].Split(new char[] { ' ' });
                 for (int wi = 0; wi < s.Length; wi++)//以空格分割
                 {
-                    if (s[wi] == "") continue;
+                    if (s[wi].Trim() == "") continue;
 
                     String tmp = s[wi];
                     int d = int.Parse(tmp, System.Globalization.NumberStyles.HexNumber);
