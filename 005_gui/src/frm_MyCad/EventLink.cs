@@ -55,6 +55,10 @@ namespace n_EventLink
                 }
             }
 
+            if (Length >= EventList.Length)
+            {
+                System.Array.Resize(ref EventList, EventList.Length * 2);
+            }
             EventList[Length] = n;
             Length++;
         }
