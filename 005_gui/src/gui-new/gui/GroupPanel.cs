@@ -54,6 +54,7 @@ namespace n_GroupPanel {
                 mb.iMes = i;
                 mb.MyMouseDown = EventButtonMouseDown;
                 AddControl(mb);
+                if (i >= InsList.Length) Array.Resize(ref InsList, InsList.Length * 2);
                 InsList[i] = ufi;
                 i++;
                 y += 25;
