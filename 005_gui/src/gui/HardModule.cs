@@ -1627,20 +1627,20 @@ namespace n_HardModule {
 			//-----------------------
 			switch(Angle){
 			case 0:
-				Width=(int)(SourceWidth*Scale);
-				Height=(int)(SourceHeight*Scale);
+				Width=(int)(SourceWidth*CScale);
+				Height=(int)(SourceHeight*CScale);
 				break;
 			case 90:
-				Width=(int)(SourceHeight*Scale);
-				Height=(int)(SourceWidth*Scale);
+				Width=(int)(SourceHeight*CScale);
+				Height=(int)(SourceWidth*CScale);
 				break;
 			case 180:
-				Width=(int)(SourceWidth*Scale);
-				Height=(int)(SourceHeight*Scale);
+				Width=(int)(SourceWidth*CScale);
+				Height=(int)(SourceHeight*CScale);
 				break;
 			case 270:
-				Width=(int)(SourceHeight*Scale);
-				Height=(int)(SourceWidth*Scale);
+				Width=(int)(SourceHeight*CScale);
+				Height=(int)(SourceWidth*CScale);
 				break;
 			}
 			
