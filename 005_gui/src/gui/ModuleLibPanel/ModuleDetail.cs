@@ -11,6 +11,7 @@ using n_HardModule;
 using n_UIModule;
 using n_MainSystemData;
 using n_MyObject;
+using n_MyFileObject;
 using n_MyObjectList;
 using n_DescriptionForm;
 using n_MesPanel;
@@ -353,7 +354,7 @@ namespace n_ModuleLibPanel
             if (LastMouseOnObject != myO)
             {
                 LastMouseOnObject = myO;
-                string imgList = ((HardModule)myO).ModuleImageList;
+                string imgList = ((MyFileObject)myO).ModuleImageList;
                 ModuleImageList = null;
                 if (imgList != "")
                 {
@@ -361,7 +362,7 @@ namespace n_ModuleLibPanel
                     ModuleImageList = new Image[sList.Length];
                     for (int ii = 0; ii < sList.Length; ii++)
                     {
-                        ModuleImageList[ii] = Image.FromFile(((HardModule)myO).BasePath + sList[ii]);
+                        ModuleImageList[ii] = Image.FromFile(((MyFileObject)myO).BasePath + sList[ii]);
                     }
                 }
             }
