@@ -330,6 +330,9 @@ public abstract class MyIns : n_MyObject.MyObject
 				if (G.CGPanel.myRecycler.isInside(mtleft, mttop)) {		//模块被移动到回收站
 					if(G.SimulateMode) {
 						n_Debug.Warning.WarningMessage = "仿真模式下无法删除模块, 请先结束仿真";
+						if (isNewTick == 0) {
+							isMousePress = false;
+						}
 						return;
 					}
 					n_MyIns.MyIns ins = this;
