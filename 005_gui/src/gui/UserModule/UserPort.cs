@@ -84,7 +84,8 @@ namespace n_UserModule
             }
             else
             {
-                MessageBox.Show("<Module Draw> 未知的端口类型: " + this.FuncType);
+                System.Diagnostics.Debug.WriteLine("<Module Draw> 未知的端口类型: " + this.FuncType);
+                b = Brushes.Gray;
             }
 
             g.FillEllipse(b, xx, yy, 2 * PortR, 2 * PortR);
