@@ -278,6 +278,7 @@ namespace n_SelectPanel
 							if(Gr.Expand == false && O.GroupMes == Gr.GMes)
 							{
 								O.isSelect = true;
+								ExistSelect = true;
 							}
 						}
 					}
