@@ -241,7 +241,7 @@ namespace n_MyFileObject
                 for (int j = 0; j < LinkInterfaceList.Length; ++j)
                 {
                     IPortList[p].MidX = i;
-                    IPortList[p].MidY = -Height / 2 + 10;
+                    IPortList[p].MidY = Height / 2 + ExYLPadding / 2;
                     p++;
                     i += Theta;
                 }
