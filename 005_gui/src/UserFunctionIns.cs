@@ -216,7 +216,7 @@ namespace n_UserFunctionIns
 			if ((mX-SX)<HeadWidth) {
 				if (G.UserFuncEXPBox==null)
 					G.UserFuncEXPBox=new n_UserFuncEXPForm.UserFuncEXPForm();
-				string vStr=G.UserFuncEXPBox.Run(UserName);
+				string vStr=G.UserFuncEXPBox.Run((isEvent ? "*" : "") + UserName);
 				if (vStr!=null && vStr.StartsWith("*")) {
 					vStr=vStr.Remove(0,1);
 					isEvent=true;

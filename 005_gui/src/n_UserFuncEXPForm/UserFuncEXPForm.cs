@@ -43,10 +43,12 @@ namespace n_UserFuncEXPForm
 		public string Run(string UserName)
 		{
 			Result = null;
+			bool isEvent = UserName.StartsWith("*", StringComparison.Ordinal);
+			if (isEvent) UserName = UserName.Remove(0, 1);
 			int i = UserName.IndexOf(' ');
 			TypeBox.Text = UserName.Remove(i);
 			NameBox.Text = UserName.Remove(0, i + 1);
-			EventBox.Checked = false;
+			EventBox.Checked = isEvent;
 			ShowDialog();
 			return Result;
 		}
