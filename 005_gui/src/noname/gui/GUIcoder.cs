@@ -33,10 +33,10 @@ using n_ImagePanel;
 							IncPack += "const " + s[1] + " " + um.Name + "_" + um.VarList[i][um.GetLC()] + " = " + s1 + ";\n";
 						}
 						else if( s[1] == "fix" && um.VarList[i][0].IndexOf( "." ) == -1 ) {
-							IncPack += "const aaa " + s[1] + " " + um.Name + "_" + um.VarList[i][um.GetLC()] + " = " + um.VarList[i][0] + ".0;\n";
+							IncPack += "const " + s[1] + " " + um.Name + "_" + um.VarList[i][um.GetLC()] + " = " + um.VarList[i][0] + ".0;\n";
 						}
 						else {
-							IncPack += "const bbb " + s[1] + " " + um.Name + "_" + um.VarList[i][um.GetLC()] + " = " + um.VarList[i][0] + ";\n";
+							IncPack += "const " + s[1] + " " + um.Name + "_" + um.VarList[i][um.GetLC()] + " = " + um.VarList[i][0] + ";\n";
 						}
 					}
 					else if( s[0] + "_" == "linkvar_" ) {
