@@ -297,6 +297,8 @@ namespace n_GNote
                 {
                     int num = this.BaseWidth;
                     int num2 = this.BaseHeight;
+                    int sx0 = this.SX;
+                    int sy0 = this.SY;
                     switch (this.MouseSelectSizePort)
                     {
                         case 0:
@@ -340,11 +342,19 @@ namespace n_GNote
                         BaseWidth = num;
                         Last_mX = mX;
                     }
+                    else
+                    {
+                        SX = sx0;
+                    }
 
                     if (num2 >= 11)
                     {
                         BaseHeight = num2;
                         Last_mY = mY;
+                    }
+                    else
+                    {
+                        SY = sy0;
                     }
                     this.Width = BaseWidth;
                     this.Height = BaseHeight;
