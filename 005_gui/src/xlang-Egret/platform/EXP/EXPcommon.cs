@@ -44,6 +44,9 @@ namespace n_EXPcommon
 				if ("?" + vType != NeedType) {
 					Err = ErrorConst;
 				}
+				if (Number == Buffer.Length) {
+					Array.Resize(ref Buffer, Buffer.Length * 2);
+				}
 				Buffer[Number] = Err + ins.GetFuncCall();
 				Number++;
 			}
@@ -284,7 +287,7 @@ namespace n_EXPcommon
 				}
 				if (!(mo is GVar)) continue;
 				GVar v = (GVar)mo;
-				if (gr != null && InsGroupMes != gr.GMes && gr.MM != null && gr.MM.GetMemberMessageFromName(v.Name).Type != "public") {
+				if (gr != null && InsGroupMes != gr.GMes && gr.MM != null && gr.MM.GetMemberMessageFromName(v.Name) != null && gr.MM.GetMemberMessageFromName(v.Name).Type != "public") {
 					continue;
 				}
 				string vt = "?" + v.VarType;
