@@ -51,6 +51,7 @@ namespace n_extendEXPForm
 			if (this.Visible == true) {
 				return null;
 			}
+			isOK = false;
 			
 			
 			RefreshModuleList(); 
