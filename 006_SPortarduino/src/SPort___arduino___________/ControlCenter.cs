@@ -166,7 +166,7 @@ namespace n_ControlCenter
         static public  void CompileAndDown(bool isShowForm, bool isThread)
         {
             Compile(isShowForm,isThread);
-            DownLoad( 0);
+            if (!isThread || G.ccode == null) DownLoad( 0);
         }
 
 
