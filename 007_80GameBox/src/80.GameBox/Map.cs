@@ -71,7 +71,7 @@ namespace n_Map
             else
             {
                 Width = (long)(w * TScale);
-                Height = (long)(w / ImgWidth * ImgHeight * TScale);
+                Height = (long)((double)w / ImgWidth * ImgHeight * TScale);
             }
 
 
@@ -225,6 +225,7 @@ namespace n_Map
             System.IO.DirectoryInfo theFolder = new System.IO.DirectoryInfo(sSourcePath);
 
             System.IO.DirectoryInfo[] sList = theFolder.GetDirectories();
+            Array.Resize(ref MapList, Math.Max(MapList.Length, MapLen + sList.Length));
 
             foreach (System.IO.DirectoryInfo NextFolder in sList)
             {
