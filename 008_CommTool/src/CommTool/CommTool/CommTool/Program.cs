@@ -53,7 +53,14 @@ namespace CommTool
                 Info.FileName = Application.ExecutablePath;
                 Info.Arguments = string.Join(" ", args);
                 Info.Verb = "runas";                                       //以管理员身份运行
-                Process.Start(Info);
+                try
+                {
+                    Process.Start(Info);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // 用户取消了权限提升
+                }
                 Application.Exit();
             }
         }
