@@ -254,8 +254,8 @@ namespace n_PyDeploy
             AddNewIns();
             int ExpNode = int.Parse(ParseNet.NodeSet[Index][2]);
             string Code = Expression.表达式(ExpNode);
+            Code += "RAISE\n";
             Code += "RETURN_VALUE\n";
-            Code = "RAISE\n";
             AddCode(Code, VarLevel);
         }
         #endregion
