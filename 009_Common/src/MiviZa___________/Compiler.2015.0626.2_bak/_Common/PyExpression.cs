@@ -328,6 +328,7 @@ namespace n_PyExpression
 			//如果目标是元件名则返回 未知: 元件名
 			if(!(n_PyUnitList.UnitList.GetIndex(Name)==-1))
 			{
+				ET.WriteParseError(Index,"元件名不能作为变量使用:"+secname);
 				return "未知: 元件名";
 			}
 			
