@@ -82,6 +82,9 @@ namespace n_PyFunctionList
 			if(re==-1)
 			{
 				int fileindex=Name.LastIndexOf(".");
+				if(fileindex==-1){
+					return -1;
+				}
 				string unitname=Name.Remove(fileindex);
 				string funcname=Name.Remove(0,fileindex);
 				int  nodeindex=n_PyUnitList.UnitList.GetIndex(unitname);
