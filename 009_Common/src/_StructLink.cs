@@ -87,6 +87,7 @@ namespace n_PyStructLink
                     if (StructList.Get(ii).Size != -1)//已经标准化过的肯定已经有配置值（-1是未配置，0是空值）
                         continue;
                     int OffSet = 0;
+                    bool Pending = false;
                     string BaseType = null;//基础类型要么为bit，要么为存储类型
                     MemberNode[] memberlist = StructList.Get(ii).MemberList;
                     for (int jj = 0; jj < memberlist.Length; jj++)
@@ -124,7 +125,8 @@ namespace n_PyStructLink
                                 return;
                             }
                             MemberHasStruct = true;
-                            continue;
+                            Pending = true;
+                            break;
                         }
 
                         string StoreType = VarType.GetStoreTypeonce(MemberType);
@@ -144,6 +146,8 @@ namespace n_PyStructLink
 
 
                     }
+                    if (Pending)
+                        continue;
                     StructList.Get(ii).Size = OffSet;
                     StructList.Get(ii).StoreType = BaseType;
                 }
