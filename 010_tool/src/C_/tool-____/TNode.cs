@@ -401,6 +401,7 @@ namespace n_VersionConvert
 			string[] sl = am.Split(new char[]{','});
 			int Length = sl.Length;
 			int[] l = new int[Length] ;
+			ToneList = new Node[Math.Max(Length, 500)];
 			
 			for ( int i=0;i<sl.Length;i++){
 				sl[i] = sl[i].Trim(new char[]{' '});
