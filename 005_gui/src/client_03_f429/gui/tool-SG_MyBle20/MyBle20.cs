@@ -104,8 +104,11 @@ namespace n_SG_MyBle20
                         break;
                     }
                 case v_Data + 128:
-                    DL[v_Data] = RBuffer[Start];
-                    Start = (Start + 1); Start %= MaxLength;
+                    if (Start != Length)
+                    {
+                        DL[v_Data] = RBuffer[Start];
+                        Start = (Start + 1); Start %= MaxLength;
+                    }
                     V_Decode(Command, Buffer);
                     break;
                 case v_Number + 128:
