@@ -129,6 +129,7 @@ namespace n_TNodeSet
 			for ( int i=0;i<TNodeListLength;i++){
 				if ( TNodeList[i] == SelectedTNode){
 					
+					if (TNodeListLength == TNodeList.Length) Array.Resize(ref TNodeList, TNodeList.Length * 2);
 					TNodeListLength ++;
 				
 					for ( int j=TNodeListLength-2;j>i;j--){
@@ -148,6 +149,7 @@ namespace n_TNodeSet
 		/// </summary>
 		public void AddEnd( int ToneIndex , int Time,bool ly)
 		{
+			if (TNodeListLength == TNodeList.Length) Array.Resize(ref TNodeList, TNodeList.Length * 2);
 			TNodeList[TNodeListLength] = new TNode ( this,ToneIndex , Time); 
 			TNodeList[TNodeListLength].LianYin = ly;
 			TNodeListLength ++;
