@@ -229,7 +229,7 @@ namespace n_ControlCenter.n_CThread
                         if (n_GUIcoder.GUIcoder.isClientProgram && (MessageBox.Show(Ask, "启动虚拟机",
                              MessageBoxButtons.YesNo) == DialogResult.Yes))
                         {
-                            Info.Arguments = saveName;
+                            Info.Arguments = "\"" + saveName + "\"";
                             Proc = System.Diagnostics.Process.Start(Info);
 
                             if (Proc == null) MessageBox.Show("启动失败");
