@@ -61,7 +61,7 @@ namespace n_ModuleLibPanel
             MinX = 0; MaxX = 0; MinY = 0; MaxY = 0;
             isMouseOn = false;
 
-            myModuleListSet = new MyObjectList[150];
+            myModuleListSet = new MyObjectList[350];
             myModuleList = null;
             TrigPath = null;
 
