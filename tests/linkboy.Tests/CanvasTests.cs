@@ -168,6 +168,14 @@ namespace linkboy.Tests
 			Click(p, (int)(uno.VPanel.X + b.X + 5), (int)(uno.VPanel.Y + b.Y + 5));
 			Assert.True(uno.Width > uno.Height);
 			Assert.False(G.DescriptionBox.Visible);
+
+			//电路元件的缩放是 1: 在模块放缩为 0.5 的工程中转过来后长宽互换
+			float scale = HardModule.Scale;
+			HardModule.Scale = 0.5f;
+			HardModule r = Place(p, "circuit/resistor", 600, 150);
+			r.Rol(1);
+			HardModule.Scale = scale;
+			Assert.Equal(new[] { r.SourceHeight, r.SourceWidth }, new[] { r.Width, r.Height });
 		}
 
 		//框选画布上的全部对象, Ctrl+C, Ctrl+V: 粘贴的模块重名时取新名称, 粘贴的事件链接和指令使用新名称

@@ -48,6 +48,7 @@ namespace linkboy.Tests
 			Assert.Equal("10", ConstString.GetValue(ref type, "10s", 0));
 			Assert.Equal("uint32,int32", type);
 			Assert.Equal("65", ConstString.GetValue(ref type, "'A'", 0));
+			Assert.Equal("9", ConstString.GetValue(ref type, "'\\t'", 0));
 			Assert.False(ET.isErrors());
 			ConstString.GetValue(ref type, "0x123", 0);
 			Assert.Contains("十六进制常量的数值符号数目要求为", ET.Show());
@@ -61,6 +62,7 @@ namespace linkboy.Tests
 			Assert.Equal("65,214,208,10,0", StringCoder.GetCode("\"A中\\n\"", ref length, ref codeType, 0));
 			Assert.Equal(5, length);
 			Assert.Equal(0, codeType);
+			Assert.Equal("97,9,0", StringCoder.GetCode("\"a\\t\"", ref length, ref codeType, 0));
 			Assert.Equal("65,20013,0", StringCoder.GetCode("\"A中\"(unicode)", ref length, ref codeType, 0));
 			Assert.Equal(2, codeType);
 		}

@@ -80,6 +80,7 @@ namespace linkboy.Tests
 			Assert.StartsWith("词 0 2 15 1 ,第2行有错: 语法错误: 缺少 ;", Check("#setcpu MEGA328\nvoid f() { f() }\n"));
 			Assert.Contains("未知的芯片类型: PIC16", Check("#setcpu PIC16\n"));
 			Assert.Contains("未定义的变量: #.x", Check("#setcpu MEGA328\nvoid main0() { x = 1; }\n#._start_ = main0;\n"));
+			Assert.Contains("未定义的变量: #.x", Check("#setcpu MEGA328\nvoid main0() { switch( x ) { case 1: break; } }\n#._start_ = main0;\n"));
 			Assert.Contains("找不到包含的文件", Check("#include <nothing.txt>\n"));
 		}
 	}

@@ -350,6 +350,11 @@ namespace linkboy.Tests
 			Assert.True(G.ccode.isChanged);
 			G.ccode.Save();
 			Assert.Contains("//[仿真] -100,0,0,True,300,300,\n", File.ReadAllText(Dir + "hub.linkb"));
+
+			//二十一张图片的精灵
+			sprite.SpriteFilePath = string.Join("|", System.Linq.Enumerable.Repeat("ModuleLib sim/sprite/sprite.png", 21));
+			sprite.CreateSObject();
+			Assert.Equal(21, ((n_Sprite.Sprite)sprite.InitTargetSObject).ILength);
 		}
 
 		//下载: 画布程序编译后经过 Debian 的 avrdude 写入电路板的替身 (stubs/uno-board, 伪终端上的 UNO 引导程序), 它的 flash 就是 hex 文件的内容

@@ -62,6 +62,17 @@ namespace linkboy.Tests
 			Func<Point, int> rgb = q => bmp.GetPixel(q.X, q.Y).ToArgb() & 0xffffff;
 			Assert.Equal(new[] { 0xdfe9f3, 0xbfe3c0, 0xf6d5a8 }, new[] { rgb(At(0, -0.4)), rgb(At(-0.22, 0.05)), rgb(At(0.22, 0.05)) });
 			f.Close();
+
+			//a map folder of eleven child maps (学堂 eleven times)
+			string h = OS.SystemRoot + "history" + OS.PATH_S, dir = Path.Combine(Path.GetTempPath(), "lb-map-" + System.Diagnostics.Process.GetCurrentProcess().Id) + OS.PATH_S;
+			for (int i = 0; i <= 11; i++) {
+				string d = i == 0 ? dir : dir + i + OS.PATH_S;
+				Directory.CreateDirectory(d);
+				File.Copy(h + (i == 0 ? "" : "学堂" + OS.PATH_S) + "mes.txt", d + "mes.txt", true);
+				File.Copy(h + "back.png", d + "back.png", true);
+			}
+			Assert.Equal(12, new Map(null, dir, 1E14, 0, 0, 0, 0).GetConfig(0).Split('\n').Length - 1);
+			Directory.Delete(dir, true);
 		}
 
 		//the dot list: a dot for each 10x10 cell whose middle is not the background, drawn scaled into the root map's rectangle

@@ -30,6 +30,11 @@ namespace linkboy.Tests
 			Assert.Equal("V1 我的音乐\n66,32,", v1);
 			s.Open(v1.Split('\n')[1], true);
 			Assert.Equal(60, s.TNodeList[0].Tone);
+
+			//a V0 score of 501 notes
+			v1 = VersionConvert.Get(string.Join(",", System.Linq.Enumerable.Repeat("0xfe,66,0xfc,32", 501)));
+			s.Open(v1.Split('\n')[1], true);
+			Assert.Equal(501, s.TNodeListLength);
 		}
 
 		[Fact]

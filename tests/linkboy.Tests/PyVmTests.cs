@@ -78,7 +78,7 @@ namespace linkboy.Tests
 				"class Foo:\n    def __init__(self, v):\n        self.v = v\n    def twice(self):\n        return self.v * 2\no = Foo(21)\nui.show(o.twice())\n" +
 				"l = [1, 2, 3]\nl[0] = l[2] + l[-2]\nl.append(9)\nui.show(l[0] * 10 + l.pop())\n" +
 				"t = \"ab\" + \"cd\"\nui.show(t[2] == \"c\" and t > \"abc\")\nui.show(7 / 2)\nui.t = 5\nui.show(ui.t + 1)\n" +
-				"keep = []\nn = 0\nwhile n < 100:\n    tmp = [n, \"x\" + \"y\"]\n    if n % 25 == 0:\n        keep.append(tmp)\n    n += 1\nui.show(keep[3][0])\n");
+				"keep = []\nn = 0\nwhile n < 100:\n    tmp = [n, \"x\" + \"y\"]\n    if n % 25 == 0:\n        keep.append(tmp)\n    n += 1\nui.show(keep[3][0])\nkeep.append(keep)\n");
 			WaitEnd();
 			Assert.Equal(new[] { 18, 42, 250, 3, 6, 43, 42, 59, 1, 3584, 6, 75 }, Shown.ToArray());
 			Assert.Equal(0, Get("Error") & 0xFF);
@@ -92,7 +92,7 @@ namespace linkboy.Tests
 			Assert.Equal(3, t.Type);
 			Assert.Equal(4, t.Length);
 			Assert.Equal((byte)'c', VM.BASE[PyVar.HeapAddr + t.HeapOffset + 2 + 2]);
-			Assert.Equal(4, Global("keep").Length);
+			Assert.Equal(5, Global("keep").Length);
 			Assert.Equal(7, Global("o").Type);
 			if (n_GUIset.GUIset.Font12 == null)
 				n_GUIset.GUIset.Font12 = SystemFonts.DefaultFont;
