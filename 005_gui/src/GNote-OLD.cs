@@ -274,22 +274,22 @@ namespace n_GNote_Old
             }
             else
             {
-                int xxWidth = BaseWidth;
+                int newWidth = BaseWidth;
 
                 switch (MouseSelectSizePort)
                 {
                 case 3:
-                    xxWidth = xxWidth + (mX - Last_mX);
+                    newWidth = newWidth + (mX - Last_mX);
                     break;
                 case 7:
-                    xxWidth = xxWidth - (mX - Last_mX);
+                    newWidth = newWidth - (mX - Last_mX);
                     break;
                 }
 
                 //--不可以缩小的条件
-                if (xxWidth >= 11)
+                if (newWidth >= 11)
                 {
-                    BaseWidth = xxWidth;
+                    BaseWidth = newWidth;
                     if (MouseSelectSizePort == 7) SX = SX + (mX - Last_mX);
                     Last_mX = mX;
                 }

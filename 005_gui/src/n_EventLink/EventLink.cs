@@ -33,10 +33,10 @@ namespace n_EventLink
 
                 if (EventList[a].EventSource == m)
                 {
-                    n_EventIns.EventIns xxx = (n_EventIns.EventIns)EventList[a].Target;
-                    if (xxx.EventEntry == EventMes)
+                    n_EventIns.EventIns e = (n_EventIns.EventIns)EventList[a].Target;
+                    if (e.EventEntry == EventMes)
                     {
-                        return xxx;
+                        return e;
                     }
                 }
             }

@@ -139,12 +139,12 @@ namespace n_UserModule
 
                 g.DrawEllipse(p, xx, yy, 2 * PortR, 2 * PortR);
 
-                string xxx = Index + " " + this.Name + "<" + this.FuncType + "-" + this.FuncName + "> (" + this.Style
+                string text = Index + " " + this.Name + "<" + this.FuncType + "-" + this.FuncName + "> (" + this.Style
                     + ")[" + this.SubPortConfig + "]" + this.ExtValue;
-                SizeF s = g.MeasureString(xxx, this.f);
+                SizeF s = g.MeasureString(text, this.f);
                 g.FillRectangle(Brushes.White, xx - s.Width / 2, yy - s.Height - 1 - 9, s.Width, s.Height);
                 g.DrawRectangle(Pens.Red, xx - s.Width / 2, yy - s.Height - 1 - 9, s.Width, s.Height);
-                g.DrawString(xxx, this.f, Brushes.Black, xx - s.Width / 2, yy - s.Height - 0 - 9);
+                g.DrawString(text, this.f, Brushes.Black, xx - s.Width / 2, yy - s.Height - 0 - 9);
             }
 
         }

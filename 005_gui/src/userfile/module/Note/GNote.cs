@@ -295,51 +295,51 @@ namespace n_GNote
                 }
                 else
                 {
-                    int num = this.BaseWidth;
-                    int num2 = this.BaseHeight;
+                    int newWidth = this.BaseWidth;
+                    int newHeight = this.BaseHeight;
                     int sx0 = this.SX;
                     int sy0 = this.SY;
                     switch (this.MouseSelectSizePort)
                     {
                         case 0:
                             SX = this.SX + mX - Last_mX;
-                            num -= mX - Last_mX;
+                            newWidth -= mX - Last_mX;
                             SY = this.SY + mY - Last_mY;
-                            num2 -= mY - Last_mY;
+                            newHeight -= mY - Last_mY;
                             break;
                         case 1:
                             SY = this.SY + mY - Last_mY;
-                            num2 -= mY - Last_mY;
+                            newHeight -= mY - Last_mY;
                             break;
                         case 2:
                             SY = this.SY + mY - Last_mY;
-                            num2 -= mY - Last_mY;
-                            num += mX - Last_mX;
+                            newHeight -= mY - Last_mY;
+                            newWidth += mX - Last_mX;
                             break;
                         case 3:
-                            num += mX - Last_mX;
+                            newWidth += mX - Last_mX;
                             break;
                         case 4:
-                            num += mX - Last_mX;
-                            num2 += (mY - Last_mY);
+                            newWidth += mX - Last_mX;
+                            newHeight += (mY - Last_mY);
                             break;
                         case 5:
-                            num2 += (mY - Last_mY);
+                            newHeight += (mY - Last_mY);
                             break;
                         case 6:
-                            num2 += (mY - Last_mY);
+                            newHeight += (mY - Last_mY);
                             SX = this.SX + mX - Last_mX;
-                            num -= mX - Last_mX;
+                            newWidth -= mX - Last_mX;
                             break;
                         case 7:
                             SX = this.SX + mX - Last_mX;
-                            num -= mX - Last_mX;
+                            newWidth -= mX - Last_mX;
                             break;
                     }
 
-                    if (num >= 11)
+                    if (newWidth >= 11)
                     {
-                        BaseWidth = num;
+                        BaseWidth = newWidth;
                         Last_mX = mX;
                     }
                     else
@@ -347,9 +347,9 @@ namespace n_GNote
                         SX = sx0;
                     }
 
-                    if (num2 >= 11)
+                    if (newHeight >= 11)
                     {
-                        BaseHeight = num2;
+                        BaseHeight = newHeight;
                         Last_mY = mY;
                     }
                     else
