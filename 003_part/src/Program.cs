@@ -35,7 +35,7 @@ namespace n_App
 						{
 							strParam = strParam + " \"" + args[i] + "\"";
 						}
-						strParam = (new string(strParam.ToCharArray())).Trim(' ');
+						strParam = strParam.Trim(' ');
 					
 				}
 

@@ -18,8 +18,8 @@ namespace CommandEngine
         {
             try
             {
-                ips = IPAddress.Parse(controlIp.ToString());
-                ipe = new IPEndPoint(ips, Convert.ToInt32(port.ToString()));
+                ips = IPAddress.Parse(controlIp);
+                ipe = new IPEndPoint(ips, Convert.ToInt32(port));
                 this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);//建立一个通讯端口
                 this.socket.Connect(ipe);
                 byte[] sendBuffer;
@@ -43,8 +43,8 @@ namespace CommandEngine
         {
             try
             {
-                ips = IPAddress.Parse(controlIp.ToString());
-                ipe = new IPEndPoint(ips, Convert.ToInt32(port.ToString()));
+                ips = IPAddress.Parse(controlIp);
+                ipe = new IPEndPoint(ips, Convert.ToInt32(port));
                 this.socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);//建立一个通讯端口
                 this.socket.Connect(ipe);
                 byte[] sendBuffer;
@@ -117,7 +117,7 @@ namespace CommandEngine
                 }
                 byte[] buffer = new byte[s.Length / 2];
                 for (int i = 0; i < s.Length; i += 2)
-                    buffer[i / 2] = (byte)Convert.ToByte(s.Substring(i, 2), 16);
+                    buffer[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);
                 return buffer;
             }
             catch
