@@ -77,6 +77,9 @@ namespace linkboy.Tests
 			{
 				Environment.SetEnvironmentVariable("PATH", path);
 				Directory.Delete(dir, true);
+				//下载结束后画布头部不再显示下载进度 (ControlCenter.DownLoad 在下载后也这样做)
+				if (G.CGPanel != null)
+					G.CGPanel.GHead.isDownLoad = false;
 			}
 		}
 	}
