@@ -33,9 +33,9 @@ namespace n_App
 						cnt = 0;
 						for (i = cnt; i <= args.Length - 1; i++)
 						{
-							strParam = strParam + " " + args[i];
+							strParam = strParam + " \"" + args[i] + "\"";
 						}
-						strParam = (new string(strParam.ToCharArray())).Trim(' ');
+						strParam = strParam.Trim(' ');
 					
 				}
 
