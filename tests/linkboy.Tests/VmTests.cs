@@ -18,12 +18,12 @@ namespace linkboy.Tests
 	//手写的VM程序(f_0 为起始函数)经 Box 加上启动代码和中断向量, 由 Decode 汇编, 在 AVM 上运行
 	public class VmTests
 	{
-		static void Start(string program, params int[] vectorAndFunction)
+		static void Reset(string CPU)
 		{
 			Config.Init();
 			ET.Clear();
 			i_Compiler.Compiler.Message = "";
-			Config.SetCPU("VM");
+			Config.SetCPU(CPU);
 			FunctionList.Init();
 			for (int i = 0; i < 4; i++)
 				FunctionList.Add(new FunctionNode("public", "real", "", "void", "#.f" + i, null, 0, null));
@@ -35,10 +35,15 @@ namespace linkboy.Tests
 			AddressList.Reset();
 			AddressList.StaticMaxAddr[0] = 999;	//静态变量在 1000 以下, 堆栈从 1000 开始
 			n_Interrupt.Interrupt.Reset();
-			for (int i = 0; i < vectorAndFunction.Length; i += 2)
-				n_Interrupt.Interrupt.Add(vectorAndFunction[i], vectorAndFunction[i + 1]);
 			n_CodeData.CodeData.Reset(1);
 			n_Box.Box.LoadFile();
+		}
+
+		static void Start(string program, params int[] vectorAndFunction)
+		{
+			Reset("VM");
+			for (int i = 0; i < vectorAndFunction.Length; i += 2)
+				n_Interrupt.Interrupt.Add(vectorAndFunction[i], vectorAndFunction[i + 1]);
 			Decode.Assemble(n_Box.Box.OncePack(program, 0));
 			Assert.False(ET.isErrors(), i_Compiler.Compiler.Message);
 			AVM.Init();
@@ -120,6 +125,15 @@ bind 读取 温度
 			Assert.Equal(new[] { 256 + 0x42 }, sent.ToArray());
 			Assert.Equal(42, I32(m, 508));
 			Assert.Equal(1234, I32(m, 512));
+		}
+
+		//8051 的 uint16 常量数据: 函数地址写成标号的低/高字节, 数值按小尾端
+		[Fact]
+		public void Mcs51CodeDataTakesFunctionAddresses()
+		{
+			Reset("MCS51");
+			n_CodeData.CodeData.Add("uint16 ##.f1,300");
+			Assert.Contains("db &Lf_1,&Hf_1,44,1\n_main:", n_Box.Box.OncePack("", 0));
 		}
 
 		[Fact]

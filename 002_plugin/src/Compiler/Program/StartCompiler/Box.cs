@@ -330,8 +330,9 @@ namespace n_Box
                     string[] Cut0 = Value.Split(',');
                     for (int j = 0; j < Cut0.Length; j++)//j是列
                     {
-                        int Val = int.Parse(Cut0[j]);
-                        Out.Append((Val % 256) + "," + (Val / 256));
+                        string Name = null;
+                        long Val = GetStaticVarAddr(Cut0[j], ref Name);
+                        Out.Append(Name != null ? "&L" + Name + ",&H" + Name : (Val % 256) + "," + (Val / 256));
                         if (j != Cut0.Length - 1)
                         {
                             Out.Append(",");
