@@ -59,7 +59,7 @@ namespace n_PyVdata
             string DataType = null;
             string RefType = null;
             string TargetName = null;
-            int startaddr=0, endaddr=0;
+            long startaddr=0, endaddr=0;
             bool constaddr=false;
 
 
@@ -121,8 +121,8 @@ namespace n_PyVdata
                         string val1=null,val2=null;
                         value1 = ConstString.GetValue(ref val1, value1, startaddrIndex);
                         value2 = ConstString.GetValue(ref val2, value2, endaddrIndex);
-                        startaddr = int.Parse(value1);
-                        endaddr = int.Parse(value2);
+                        startaddr = long.Parse(value1);
+                        endaddr = long.Parse(value2);
                         if (startaddr > endaddr)
                             ET.WriteParseError(startaddrIndex, "虚拟数据类型中的起始地址不能大于结束地址: " + startaddr+" - "+endaddr);
 

@@ -10,13 +10,13 @@ namespace n_PyVdataNode
 		public string RefType;
 		public string TargetName;
 		public bool ConstAddr;
-		public int StartAddress;
-		public int EndAddress;
+		public long StartAddress;
+		public long EndAddress;
 		public string UnitName;
 		public string TargetMemberName;
 
 		public VdataNode(string vControlWord, string vRealRefType, string vName, string vDataType, string vRefType,
-			string vTargetName, bool vConstAddr, int vStart, int vEnd, string vUnitName)
+			string vTargetName, bool vConstAddr, long vStart, long vEnd, string vUnitName)
 		{
 			ControlWord = vControlWord;
 			RealRefType = vRealRefType;
