@@ -230,5 +230,29 @@ namespace linkboy.Tests
 			Assert.Null(p.myModuleList.GetModuleFromName(uno.Name));
 			Assert.Null(led.GetPort("D").TargetPort);
 		}
+
+		//图片变量的编辑: 点阵编辑窗口第一次打开 16x16 的图片, 确定后第12行的点还在
+		[Fact]
+		public void BitmapEditorKeepsTheImage()
+		{
+			Canvas();
+			bool[,] d = new bool[16, 16];
+			d[3, 12] = true;
+			string v = n_LatticeForm.LatticeForm.Encode(d);
+			n_GVar.GVar g = new n_GVar.GVar();
+			g.SetUserValue("图片", "", "bitmap", "", v, true, 100, 100, 16, 16);
+			var t = new System.Windows.Forms.Timer();
+			t.Interval = 50;
+			t.Tick += delegate {
+				if (!G.LatticeBox.Visible) return;
+				t.Stop();
+				foreach (System.Windows.Forms.Control c in G.LatticeBox.Controls) {
+					if (c.Text == "确定") ((System.Windows.Forms.Button)c).PerformClick();
+				}
+			};
+			t.Start();
+			typeof(n_VarPanel.VarBitmapPanel).GetMethod("EditButtonMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(g.VPanel, new object[] { null });
+			Assert.Equal(v, g.Value);
+		}
 	}
 }

@@ -138,9 +138,9 @@ namespace n_LatticeForm
 		public bool RunBitmap(string Value, ref int w, ref int h, ref string NewValue, ref string Value1)
 		{
 			Ok = false;
-			Dots = Decode(w, h, Value);
 			WBox.Value = w;
 			HBox.Value = h;
+			Dots = Decode(w, h, Value);
 			ShowDialog();
 			if (!Ok) return false;
 			w = Dots.GetLength(0);
