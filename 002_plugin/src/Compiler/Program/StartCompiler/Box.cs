@@ -330,9 +330,7 @@ namespace n_Box
                     string[] Cut0 = Value.Split(',');
                     for (int j = 0; j < Cut0.Length; j++)//j是列
                     {
-                        string Name = null;
-                        long Val = GetStaticVarAddr(Cut0[j], ref Name);
-                        Out.Append(Name != null ? "&L" + Name + ",&H" + Name : (Val % 256) + "," + (Val / 256));
+                        Out.Append(AddUint16(new string[] { Cut0[j] }));
                         if (j != Cut0.Length - 1)
                         {
                             Out.Append(",");
